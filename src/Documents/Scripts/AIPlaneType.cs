@@ -1,0 +1,5 @@
+public enum AIPlaneType
+{
+	ALLY,
+	ENEMY
+}

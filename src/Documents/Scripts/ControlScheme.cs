@@ -1,0 +1,5 @@
+public enum ControlScheme
+{
+    OLD_SCHOOL,
+    NEW_SCHOOL
+}

@@ -1,0 +1,6 @@
+public enum CreditsElementType
+{
+    CREDIT,
+    TEXT_BLOCK,
+    SPACE
+}

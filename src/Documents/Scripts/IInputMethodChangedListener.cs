@@ -1,0 +1,4 @@
+public interface IInputMethodChangedListener
+{
+	void OnInputMethodChanged( PlayerInputType _newType );
+}

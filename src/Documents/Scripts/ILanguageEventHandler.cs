@@ -1,0 +1,4 @@
+public interface ILanguageEventHandler
+{
+    void OnLanguageUpdated( LanguageType _newLanguage );
+}

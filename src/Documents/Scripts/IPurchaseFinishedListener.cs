@@ -1,0 +1,4 @@
+public interface IPurchaseFinishedListener
+{
+	void OnPurchaseFinished( bool _successful );
+}

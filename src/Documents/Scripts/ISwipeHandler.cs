@@ -1,0 +1,4 @@
+public interface ISwipeHandler
+{
+    void OnSwipe( SwipeType _type );       
+}

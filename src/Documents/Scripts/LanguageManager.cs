@@ -1,0 +1,6 @@
+public enum LanguageType
+{
+    ENGLISH,
+    FRENCH,
+    COUNT
+}

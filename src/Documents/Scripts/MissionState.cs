@@ -1,0 +1,7 @@
+public enum MissionState
+{
+    LOCKED,
+    UNLOCKED,
+    COMPATIBILITY_BUFFER,
+    FINISHED
+}

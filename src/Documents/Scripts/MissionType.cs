@@ -1,0 +1,6 @@
+public enum MissionType
+{
+    AIR_COMBAT,
+    ESCORT_ALLIES,
+    BALLOON_FIGHT
+}

@@ -1,0 +1,20 @@
+public enum PlaneModelType
+{
+    NONE,
+    SOPWITH_PUP,
+    SOPWITH_STRUTTER,
+    SOPWITH_TRIPLANE,
+    NIEUPORT_17,
+    BRISTOL,
+    AIRCO_DE_HAVILLAND,
+    RAF_RE8,
+    HALBERSTADT_D_II,
+    FOKKER_III,
+    ALBATROS_I,
+    ALBATROS_II,
+    ALBATROS_III,
+    ALBATROS_C_III,
+    RUMPLER_C_IV,
+    RAF_BE2C,
+    COUNT
+}

@@ -1,0 +1,6 @@
+public enum PlayerCameraMode
+{
+    NONE,
+    FIRST_PERSON,
+    THIRD_PERSON
+}

@@ -1,0 +1,7 @@
+public enum PlayerInputAxisType
+{
+    HORIZONTAL_MOVEMENT,
+    VERTICAL_MOVEMENT,
+    SPEED_MODIFIER,
+    AXIS_COUNT
+}

@@ -1,0 +1,7 @@
+public enum PlayerInputButtonState
+{
+    IDLE,
+    DOWN,
+    HELD,
+    UP
+}

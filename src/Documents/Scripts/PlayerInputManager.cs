@@ -1,0 +1,7 @@
+public enum PlayerInputType
+{
+    NONE,
+    TOUCH,
+    TILT,
+    CONTROLLER
+}

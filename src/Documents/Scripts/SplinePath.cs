@@ -1,0 +1,5 @@
+public enum SplinePathType
+{
+    CATMULL_ROM,
+    BEZIER
+}

@@ -1,0 +1,8 @@
+public enum SwipeType
+{
+    NONE,
+    LEFT,
+    UP,
+    RIGHT,
+    DOWN
+}

@@ -1,0 +1,38 @@
+using System;
+
+[Flags]
+public enum TutorialIdentifier
+{
+    None = 0,
+    bulletTimeActive = 1 << 0,
+    OpenLootboxMenu = 1 << 1,
+    OpenPilotScreen = 1 << 2,
+    ChangePlayerIcon = 1 << 3,
+    SpendSkillPoints = 1 << 4,
+    Respec = 1 << 5,
+    MoveJoystick = 1 << 6,
+    MoveTilt = 1 << 7,
+    Shoot = 1 << 8,
+    Reload = 1 << 9,
+    Health = 1 << 10,
+    Ammo = 1 << 11,
+    EnemyCount = 1 << 12,
+    AllyCount = 1 << 13,
+    TargetArrows = 1 << 14,
+    Maneuver = 1 << 15,
+    ManeuverCooldown = 1 << 16,
+    Thottle = 1 << 17,
+    Clouds = 1 << 18,
+    GroupUp = 1 << 19,
+    Ungroup = 1 << 20,
+    EscortProtectAllies = 1 << 21,
+    EscortWaypoint = 1 << 22,
+    DificultyMods = 1 << 23,
+    SelectPlane = 1 << 24,
+    Customize = 1 << 25,
+    start = 1 << 26,
+    UnlockMission = 1 << 27,
+    MissionTypes = 1 << 28,
+    OpenLootboxVictory = 1 << 29,
+    returnView = 1 << 30,
+}

@@ -1,0 +1,6 @@
+public enum TutorialTimeScaleMode
+{
+    SLOW_MO,
+    INSTANT,
+    NO_EFFECT
+}

@@ -1,0 +1,9 @@
+public enum TutorilaPopupDirection
+{
+    AUTO,
+    UP,
+    DOWN,
+    LEFT,
+    RIGHT,
+    NONE
+}

@@ -1,0 +1,9 @@
+using UnityEngine.UI;
+
+public class UITouchableArea : Text
+{
+    protected override void Awake()
+    {
+        base.Awake();
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MissionTypeController : MonoBehaviour {
+
+    public MissionType missionType;
+    public GameObject[] escortTargets;
+    public int[] spawnWavesThreshold;
+}
