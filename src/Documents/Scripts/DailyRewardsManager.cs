@@ -3,7 +3,7 @@ using UnityEngine;
 
 public enum DailyRewardType
 {
-    EXP,
+    EXPERIENCE,
     LOOTBOX
 }
 

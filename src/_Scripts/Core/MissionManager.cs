@@ -378,7 +378,7 @@ public class MissionManager : MonoBehaviour
         PlaneModelLoader loader;
         loader = GameplayPlane.GetComponent<PlaneModelLoader>();
         loader.UnloadModel();
-        if (CachePlayerSelection.GetPlaneModelTypeSelection() != PlaneModelType.NULL)
+        if (CachePlayerSelection.GetPlaneModelTypeSelection() != PlaneModelType.NONE)
         {
             loader.LoadModel(CachePlayerSelection.GetPlaneModelTypeSelection(), true, true);
         }

@@ -207,7 +207,7 @@ public class ExperienceManager : MonoBehaviour
 		highestAIDuringMuiltKill = AIDifficulty.LEVEL_1;
 	}
 
-	public void AddXPAwardEarned(XPAwardsType xPAwardsType, bool IsAILevelBasedReward, AIDifficulty aIDifficulty, bool _displayAward = true)
+	public void AddXPAwardEarned(XPAwardsType xPAwardsType, bool IsAILevelBasedReward, AIDifficulty aIDifficulty = 0, bool _displayAward = true)
 	{
 		XPAward temp = GetXPAwardFromType(xPAwardsType);
 

@@ -52,7 +52,7 @@ public class PlaneWingmanAreaController : MonoBehaviour
             if(playAreaController != null)
             {
                 AIPlaneEntity aIPlaneEntity = playAreaController.aiController;
-                if ((aIPlaneEntity != null) && (aIPlaneEntity.GetPlaneType() == PlaneModelType.Model_1) && !aIPlaneEntity.IsInEscortStandby())
+                if ((aIPlaneEntity != null) && (aIPlaneEntity.GetPlaneType() == AIPlaneType.ALLY) && !aIPlaneEntity.IsInEscortStandby())
                 {
                     targetWingman = aIPlaneEntity;
                     targetButton.SwitchState(WingmanButtonState.GROUP_UP);

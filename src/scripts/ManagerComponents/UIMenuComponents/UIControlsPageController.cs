@@ -112,7 +112,7 @@ public class UIControlsPageController : MonoBehaviour
 	}
 	public void OnControlSchemeChanged(bool _value)
 	{
-		GameSettings.Instance.ControlScheme = _value ? ControlScheme.NEW_SCHOOL : ControlScheme.CLASSIC;
+		GameSettings.Instance.ControlScheme = _value ? ControlScheme.NEW_SCHOOL : ControlScheme.OLD_SCHOOL;
 
 		if (GoogleAnalyticsV4.instance != null)
 		{

@@ -30,7 +30,7 @@ public class UISetLanguageOptions : MonoBehaviour
             return;
         }
 
-        englishButton.interactable = GameSettings.Instance.ActiveLanguage != Language.ENGLISH;
-        frenchButton.interactable = GameSettings.Instance.ActiveLanguage == Language.ENGLISH;
+        englishButton.interactable = GameSettings.Instance.ActiveLanguage != LanguageType.ENGLISH;
+        frenchButton.interactable = GameSettings.Instance.ActiveLanguage == LanguageType.ENGLISH;
     }
 }

@@ -119,7 +119,7 @@ public class PlaneMovementController : MonoBehaviour
 
     void FixedUpdate()
     {
-        if(GameSettings.Instance.ControlScheme == ControlSchemeType.CSA)
+        if(GameSettings.Instance.ControlScheme == ControlScheme.OLD_SCHOOL)
         {
             StepMovement();
         }

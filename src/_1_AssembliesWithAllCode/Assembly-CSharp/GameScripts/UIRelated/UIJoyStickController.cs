@@ -1,5 +1,4 @@
 using UnityEngine;
-using SubjectNerd.Utilities;
 using UnityEngine.UI;
 
 public class UIJoystickController : MonoBehaviour

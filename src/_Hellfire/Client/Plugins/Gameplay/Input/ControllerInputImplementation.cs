@@ -317,7 +317,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 					uIThrottleController.SetThrottleValue( Mathf.Clamp( controllerThrottleValue, 0.1f, 1.0f ), false );
 				}
 
-				axisStates[ (int) PlayerInputAxisType.GAMEPLAY_SPEED ] = uIThrottleController.GetThrottleValue();	
+				axisStates[ (int) PlayerInputAxisType.SPEED_MODIFIER ] = uIThrottleController.GetThrottleValue();	
 			}
 		}
 		else if ( !isActive && disconnectedDisplay != null && disconnectedDisplay.activeSelf )
@@ -352,8 +352,8 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 
 		controlBindings[ (int) PlayerInputButtonType.MENU_CANCEL ]		   = new ControllerControlBinding( KeyCode.JoystickButton1, "controller_menu_cancel" );
 		controlBindings[ (int) PlayerInputButtonType.MENU_CONFIRM ]		   = new ControllerControlBinding( KeyCode.JoystickButton0, "controller_menu_confirm" );
-		controlBindings[ (int) PlayerInputButtonType.MENU_PREVBUTTON ]     = new ControllerControlBinding( KeyCode.JoystickButton4, "controller_menu_prev" );
-		controlBindings[ (int) PlayerInputButtonType.MENU_NEXTBUTTON ]     = new ControllerControlBinding( KeyCode.JoystickButton5, "controller_menu_next" );
+		controlBindings[ (int) PlayerInputButtonType.MENU_PREV_OPTION ]     = new ControllerControlBinding( KeyCode.JoystickButton4, "controller_menu_prev" );
+		controlBindings[ (int) PlayerInputButtonType.MENU_NEXT_OPTION ]     = new ControllerControlBinding( KeyCode.JoystickButton5, "controller_menu_next" );
 
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_SHOOT ]      = new ControllerControlBinding( KeyCode.JoystickButton7, "controller_shoot" );
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_RELOAD ]     = new ControllerControlBinding( KeyCode.JoystickButton3, "controller_reload" );
@@ -364,7 +364,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_DODGE_RIGHT] = new ControllerControlBinding( "joystick_axis_3", "controller_right_dodge", false );
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_DODGE_DOWN ] = new ControllerControlBinding( "joystick_axis_4", "controller_down_dodge", false );
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_DODGE_UP ]   = new ControllerControlBinding( "joystick_axis_4", "controller_up_dodge", true );
-		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_BULLET_TIME] = new ControllerControlBinding( KeyCode.JoystickButton4, "controller_bullettime" );
+		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_BULLETTIME] = new ControllerControlBinding( KeyCode.JoystickButton4, "controller_bullettime" );
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_SPEED_DOWN ] = new ControllerControlBinding( "joystick_axis_6", "controller_speed_down", true );
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_SPEED_UP ]   = new ControllerControlBinding( "joystick_axis_6", "controller_speed_up", false );
 
@@ -373,9 +373,9 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 
 		axisBindings = new ControllerControlBinding[3];
 
-		axisBindings[ (int) PlayerInputAxisType.MENU_HORIZONTAL ]   = new ControllerControlBinding( "joystick_axis_1", "controller_horizontal", false );
-		axisBindings[ (int) PlayerInputAxisType.MENU_VERTICAL ] 	= new ControllerControlBinding( "joystick_axis_2", "controller_vertical", true );
-		axisBindings[ (int) PlayerInputAxisType.GAMEPLAY_SPEED ]	= new ControllerControlBinding( "joystick_axis_7", "controller_speed", false );
+		axisBindings[ (int) PlayerInputAxisType.HORIZONTAL_MOVEMENT ]   = new ControllerControlBinding( "joystick_axis_1", "controller_horizontal", false );
+		axisBindings[ (int) PlayerInputAxisType.VERTICAL_MOVEMENT ] 	= new ControllerControlBinding( "joystick_axis_2", "controller_vertical", true );
+		axisBindings[ (int) PlayerInputAxisType.SPEED_MODIFIER ]	= new ControllerControlBinding( "joystick_axis_7", "controller_speed", false );
 	}
 
 	public override void SaveControlBindings()

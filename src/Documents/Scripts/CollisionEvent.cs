@@ -1,3 +1,0 @@
-using UnityEngine;
-
-public delegate void CollisionEvent( GameObject _collider, float _severity );

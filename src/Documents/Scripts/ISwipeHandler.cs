@@ -1,4 +1,0 @@
-public interface ISwipeHandler
-{
-    void OnSwipe( SwipeType _type );       
-}

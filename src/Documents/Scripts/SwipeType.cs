@@ -1,8 +1,0 @@
-public enum SwipeType
-{
-    NONE,
-    LEFT,
-    UP,
-    RIGHT,
-    DOWN
-}
