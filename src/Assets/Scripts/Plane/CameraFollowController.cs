@@ -363,7 +363,8 @@ public class CameraFollowController : MonoBehaviour
 		mode = CameraMode.IDLE;
 
 		// As when there is nothing to film (UIResultScreenController.BeginEndOfLevel)
-		UIResultScreenController resultScreenController = FindObjectOfType<UIResultScreenController>();
+		// (on the Victory menu, which is still hidden: FindObjectOfType would not see it)
+		UIResultScreenController resultScreenController = MissionManager.Instance != null ? MissionManager.Instance.uIResultScreenController : null;
 		if (resultScreenController != null)
 		{
 			resultScreenController.ShowResultAnimationAndScreen();
