@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's options and progress. Every getter reads the saved value and every setter saves at once:
-/// options in PlayerPrefs, progress (XP, level, skill points, pilot skills, loot boxes, counters) in
-/// SecurePlayerPrefs, beside the planes and missions.
+/// The player's options and progress. Every getter reads the saved value and every setter saves at once,
+/// in SecurePlayerPrefs, beside the planes and missions.
 /// On a new save (no set-up flag yet) it gives the starting planes, level and missions, through
 /// PlaneUnlockManager.InitStartingPlanes(), ExperienceManager.InitStartingLevel() and
 /// LevelManager.InitStartingLevels(), once each, as soon as that object can be found in the scene.
@@ -21,7 +20,7 @@ public class GameSettings
 	private const int DEFAULT_PLAYER_LEVEL = 1;
 	private const int DEFAULT_PILOT_SKILL_LEVEL_CAP = 5;
 
-	// ------------- Option keys (PlayerPrefs)
+	// ------------- Option keys
 	private const string KEY_LANGUAGE = "settings_language";
 	private const string KEY_CONTROL_SCHEME = "settings_control_scheme";
 	private const string KEY_CONTROL_SENSITIVITY = "settings_control_sensitivity";
@@ -32,7 +31,7 @@ public class GameSettings
 	private const string KEY_STICKY_AIM = "settings_sticky_aim";
 	private const string KEY_DIFFICULTY_MOD = "settings_difficulty_mod_";
 
-	// ------------- Progress keys (SecurePlayerPrefs)
+	// ------------- Progress keys
 	private const string KEY_CURRENT_XP = "progress_current_xp";
 	private const string KEY_PLAYER_LEVEL = "progress_player_level";
 	private const string KEY_CURRENT_SKILL_POINTS = "progress_current_skill_points";
@@ -78,13 +77,13 @@ public class GameSettings
 
 	public LanguageType ActiveLanguage
 	{
-		get { return (LanguageType)PlayerPrefs.GetInt(KEY_LANGUAGE, (int)DEFAULT_LANGUAGE); }
+		get { return (LanguageType)GetProgress(KEY_LANGUAGE, (int)DEFAULT_LANGUAGE); }
 		set { SaveOption(KEY_LANGUAGE, (int)value); }
 	}
 
 	public ControlScheme ControlScheme
 	{
-		get { return (ControlScheme)PlayerPrefs.GetInt(KEY_CONTROL_SCHEME, (int)DEFAULT_CONTROL_SCHEME); }
+		get { return (ControlScheme)GetProgress(KEY_CONTROL_SCHEME, (int)DEFAULT_CONTROL_SCHEME); }
 		set { SaveOption(KEY_CONTROL_SCHEME, (int)value); }
 	}
 
@@ -93,7 +92,7 @@ public class GameSettings
 	/// </summary>
 	public float ControlSensitivity
 	{
-		get { return Mathf.Clamp(PlayerPrefs.GetFloat(KEY_CONTROL_SENSITIVITY, DEFAULT_CONTROL_SENSITIVITY), 0f, 1f); }
+		get { return Mathf.Clamp(GetOption(KEY_CONTROL_SENSITIVITY, DEFAULT_CONTROL_SENSITIVITY), 0f, 1f); }
 		set { SaveOption(KEY_CONTROL_SENSITIVITY, Mathf.Clamp(value, 0f, 1f)); }
 	}
 
@@ -102,37 +101,37 @@ public class GameSettings
 	/// </summary>
 	public float JoystickResetSpeed
 	{
-		get { return Mathf.Clamp(PlayerPrefs.GetFloat(KEY_JOYSTICK_RESET_SPEED, DEFAULT_JOYSTICK_RESET_SPEED), 0f, 1f); }
+		get { return Mathf.Clamp(GetOption(KEY_JOYSTICK_RESET_SPEED, DEFAULT_JOYSTICK_RESET_SPEED), 0f, 1f); }
 		set { SaveOption(KEY_JOYSTICK_RESET_SPEED, Mathf.Clamp(value, 0f, 1f)); }
 	}
 
 	public bool InvertHorizontal
 	{
-		get { return PlayerPrefs.GetInt(KEY_INVERT_HORIZONTAL, 0) != 0; }
+		get { return GetProgress(KEY_INVERT_HORIZONTAL, 0) != 0; }
 		set { SaveOption(KEY_INVERT_HORIZONTAL, value ? 1 : 0); }
 	}
 
 	public bool InvertVertical
 	{
-		get { return PlayerPrefs.GetInt(KEY_INVERT_VERTICAL, 0) != 0; }
+		get { return GetProgress(KEY_INVERT_VERTICAL, 0) != 0; }
 		set { SaveOption(KEY_INVERT_VERTICAL, value ? 1 : 0); }
 	}
 
 	public bool FixedJoystick
 	{
-		get { return PlayerPrefs.GetInt(KEY_FIXED_JOYSTICK, 0) != 0; }
+		get { return GetProgress(KEY_FIXED_JOYSTICK, 0) != 0; }
 		set { SaveOption(KEY_FIXED_JOYSTICK, value ? 1 : 0); }
 	}
 
 	public bool StickyAimEnabled
 	{
-		get { return PlayerPrefs.GetInt(KEY_STICKY_AIM, DEFAULT_STICKY_AIM ? 1 : 0) != 0; }
+		get { return GetProgress(KEY_STICKY_AIM, DEFAULT_STICKY_AIM ? 1 : 0) != 0; }
 		set { SaveOption(KEY_STICKY_AIM, value ? 1 : 0); }
 	}
 
 	public bool IsDifficultyModActive(DifficultyModType _mod)
 	{
-		return PlayerPrefs.GetInt(KEY_DIFFICULTY_MOD + _mod.ToString(), 0) != 0;
+		return GetProgress(KEY_DIFFICULTY_MOD + _mod.ToString(), 0) != 0;
 	}
 
 	public void SetDifficultyModActive(DifficultyModType _mod, bool _isActive)
@@ -200,8 +199,8 @@ public class GameSettings
 	/// </summary>
 	public int PilotSkillLevelCap
 	{
-		get { return Mathf.Max(1, GetProgress(KEY_PILOT_SKILL_LEVEL_CAP, DEFAULT_PILOT_SKILL_LEVEL_CAP)); }
-		set { SaveProgress(KEY_PILOT_SKILL_LEVEL_CAP, Mathf.Max(1, value)); }
+		get { return System.Math.Max(1, GetProgress(KEY_PILOT_SKILL_LEVEL_CAP, DEFAULT_PILOT_SKILL_LEVEL_CAP)); }
+		set { SaveProgress(KEY_PILOT_SKILL_LEVEL_CAP, System.Math.Max(1, value)); }
 	}
 
 	public int LootboxCount
@@ -287,14 +286,23 @@ public class GameSettings
 
 	private void SaveOption(string _key, int _value)
 	{
-		PlayerPrefs.SetInt(_key, _value);
-		PlayerPrefs.Save();
+		SaveProgress(_key, _value);
 	}
 
 	private void SaveOption(string _key, float _value)
 	{
-		PlayerPrefs.SetFloat(_key, _value);
-		PlayerPrefs.Save();
+		SecurePlayerPrefs.SetFloat(_key, _value);
+		SecurePlayerPrefs.Save();
+	}
+
+	private float GetOption(string _key, float _default)
+	{
+		if (SecurePlayerPrefs.HasKey(_key))
+		{
+			return SecurePlayerPrefs.GetFloat(_key);
+		}
+
+		return _default;
 	}
 
 	private int GetProgress(string _key, int _default)
