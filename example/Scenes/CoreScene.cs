@@ -210,6 +210,7 @@ class CoreBuilder
         player.AddComponent<PlayerCameraController>();
         PlayerOutOfBoundsController outOfBounds = player.AddComponent<PlayerOutOfBoundsController>();
         outOfBounds.outOfBoundsDuration = 10f;
+        player.AddComponent<GrabBombController>(); // editor debug key b: the gravity bomb
 
         // Wingman slots left and right behind the player (trigger volumes that notice allies)
         playerFormation = player.AddComponent<PlaneFormationController>();
@@ -238,6 +239,7 @@ class CoreBuilder
 
         PlaneEffectsController effects = player.GetComponent<PlaneEffectsController>();
         effects.cloudBurstPrefab = CloudBurstPrefab();
+        effects.damageMaterials = new[] { SceneKit.BlankMaterial() };   // the damage shader (_Cutoff)
         prefabs.aiPlane.GetComponent<PlaneEffectsController>().cloudBurstPrefab = effects.cloudBurstPrefab;
 
         result.playerPlane = player;
@@ -424,7 +426,9 @@ class CoreBuilder
         hud.AddComponent<Animator>();
 
         // Crosshair (follows the guns' aim point, locks onto enemies)
-        GameObject crosshairObject = UI("Crosshair", t, ScreenSize * 0.5f, new Vector2(64f, 64f));
+        // (anchored at the screen centre: CrosshairController places it relative to the centre)
+        Transform crosshairCentre = UI("CrosshairCentre", t, ScreenSize * 0.5f, new Vector2(64f, 64f)).transform;
+        GameObject crosshairObject = UI("Crosshair", crosshairCentre, Vector2.zero, new Vector2(64f, 64f));
         crosshairObject.AddComponent<Image>().sprite = SceneKit.BlankSprite();
         crosshairObject.AddComponent<CrosshairSetGraphics>();
         crosshair = crosshairObject.AddComponent<CrosshairController>();
@@ -554,6 +558,19 @@ class CoreBuilder
         Button menu = SceneKit.Press("MenuButton", t);
         menu.onClick.AddListener(() => levelManager.StartLoadingScreen("menu"));
         result.pauseMenuButton = menu;
+
+        // Gamepad: the stick moves up and down the list from Resume, confirm presses, cancel resumes
+        Button[] order = { resume, options, restart, menu };
+        UIControllerNavigationNode[] nodes = new UIControllerNavigationNode[order.Length];
+        for (int i = 0; i < order.Length; i++)
+            nodes[i] = order[i].gameObject.AddComponent<UIControllerNavigationNode>();
+        for (int i = 0; i < order.Length; i++)
+        {
+            nodes[i].upElement = i > 0 ? nodes[i - 1] : null;
+            nodes[i].downElement = i < order.Length - 1 ? nodes[i + 1] : null;
+        }
+        nodes[0].startSelected = true;
+        nodes[0].shortcutButton = PlayerInputButtonType.MENU_CANCEL;
     }
 
     /// <summary>In-game options: the controls page (input method, sensitivity, inversion) and the graphics quality.</summary>

@@ -99,6 +99,7 @@ public static class MissionScenes
             controller.aiArea = aiArea.transform;
 
             typeController = Root("MissionType").AddComponent<MissionTypeController>();
+            Root("MissionCreationManager").AddComponent<MissionCreationManager>(); // the authoring checks (inspector buttons)
             typeController.missionType = _type;
             markers = Root("DevPlanes").transform;
             hiddenMarkers = SceneKit.Obj("CheckpointWavePlanes", markers, false).transform;
@@ -162,6 +163,7 @@ public static class MissionScenes
             plane.planeModelType = _model;
             plane.difficulty = _difficulty;
             plane.wingManPlanes = new GameObject[0];
+            go.AddComponent<SphereCollider>().radius = 5f; // the preview's collider, which ValidateMission looks for in the play area
             return plane;
         }
 

@@ -243,7 +243,6 @@ public class HealthController : MonoBehaviour {
     {
         SetInvincible(false);
         Damage(currentHealth, null, Vector3.zero, Vector3.zero, 0, false, false);
-        OnHealthModified();
     }
 
     private void CheckAIDeathXPRewards()

@@ -428,6 +428,7 @@ public class PlaneEffectsController : VehicleEffectsControllerBase
         {
             activeDeathEffect.GetComponent<PooledObject>().ReturnToPool();
         }
+        halfDamagePooled = null; halfDamagedEngineParticles = null; deadEnginePooled = null; deadEngineParticles = null; activeDeathEffect = null; smokeFadeController = null;
 
         //reset our damage materials
         if (damageMaterials != null)
