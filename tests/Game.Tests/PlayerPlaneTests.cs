@@ -394,6 +394,7 @@ public class PlayerPlaneTests : GameTest
     [Fact]
     public void J67_ShotsUseAmmoReloadWhenEmptyAndHitThePlaneAhead()
     {
+        PlayerPrefs.SetInt("seenTutorials", -1);        // every tip seen: no tip slows time while firing
         Play.Mission("B", 1);
         PlaneShootingController guns = Player.GetComponent<PlaneShootingController>();
         AIPlaneEntity enemy = FirstOf(ENEMY);
