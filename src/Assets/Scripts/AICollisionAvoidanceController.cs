@@ -24,7 +24,7 @@ public class AICollisionAvoidanceController : MonoBehaviour {
         }
     }
 
-    //turn the proposed rotation away from the nearest obstacle, harder the closer it is
+    //turn the proposed rotation away from the nearest obstacle, harder the closer it is (faster than the state turned it toward its goal)
     public void AdjustForCollisions(ref Vector2 _input, PlaneParameters _planeParams, AIPlaneParameters _aiParams, float _deltaTime, ref Vector3 _position, ref Quaternion _rotation) {
         Transform nearest = null;
         float nearestDistanceSqr = float.MaxValue;
@@ -73,7 +73,7 @@ public class AICollisionAvoidanceController : MonoBehaviour {
             up = forward * -Mathf.Sign(upDot);
         }
 
-        _rotation = Quaternion.RotateTowards(_rotation, Quaternion.LookRotation(desiredForward, up), _planeParams.turnSpeed * _deltaTime);
+        _rotation = Quaternion.RotateTowards(_rotation, Quaternion.LookRotation(desiredForward, up), _planeParams.turnSpeed * (1.0f + urgency) * _deltaTime);
     }
 
     //forget every obstacle (the plane was unloaded)
