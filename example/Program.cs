@@ -141,8 +141,8 @@ public static class Program
             if (menu == "DailyReward")
             {
                 if (dailyRewardShown < 0f)
-                    dailyRewardShown = Time.unscaledTime;
-                else if (Time.unscaledTime - dailyRewardShown > 2f)
+                    dailyRewardShown = EngineHost.RealTime;
+                else if (EngineHost.RealTime - dailyRewardShown > 2f)
                 {
                     Console.WriteLine("Player: taps Okay on the daily reward");
                     MenuActions.CloseDailyReward();
@@ -191,22 +191,22 @@ public static class Program
 
         Vector2 thumbStart = new Vector2(300f, 300f);
         Input.SetTouches(new Touch(0, thumbStart), new Touch(1, core.shootButton.transform.position));
-        float flightStart = Time.time;
-        float realStart = Time.unscaledTime;
+        float flightStart = EngineHost.GameTime;
+        float realStart = EngineHost.RealTime;
         float nextStatus = 0f;
         bool finished = RunUntil(() =>
         {
             if (MissionManager.Instance.GetMissionComplete())
                 return true;
-            if (Time.time - flightStart >= nextStatus)
+            if (EngineHost.GameTime - flightStart >= nextStatus)
             {
-                PrintStatus(Time.time - flightStart);
+                PrintStatus(EngineHost.GameTime - flightStart);
                 nextStatus += 10f;
             }
             Vector2 stick = Steer(core.playerPlane.transform);
             Input.SetTouches(new Touch(0, thumbStart + JoystickOffset(stick)), new Touch(1, core.shootButton.transform.position));
             return false;
-        }, FlightTimeCap, null, () => Math.Max(Time.time - flightStart, (Time.unscaledTime - realStart) / 3f));
+        }, FlightTimeCap, null, () => Math.Max(EngineHost.GameTime - flightStart, (EngineHost.RealTime - realStart) / 3f));
 
         Input.SetTouches();
         core.shootButton.OnPointerUp(new PointerEventData(core.shootButton.transform.position));
@@ -306,8 +306,8 @@ public static class Program
 
     public static bool RunUntil(Func<bool> _done, float _cap, string _what, Func<float> _clock = null)
     {
-        float start = Time.unscaledTime;
-        Func<float> clock = _clock ?? (() => Time.unscaledTime - start);
+        float start = EngineHost.RealTime;
+        Func<float> clock = _clock ?? (() => EngineHost.RealTime - start);
         while (!_done())
         {
             if (clock() > _cap)

@@ -40,7 +40,7 @@ partial class MenuBuilder
             planeManager.planeModelPrefabs[i] = PlaneModelPrefab((PlaneModelType)i);
 
         Transform hangar = Root("Hangar").transform;
-        int slots = Mathf.Max(BritishHangar.Length, GermanHangar.Length);
+        int slots = System.Math.Max(BritishHangar.Length, GermanHangar.Length);
         hangarLoaders = new PlaneModelLoader[slots];
         planeAnchors = new Transform[slots];
         for (int i = 0; i < slots; i++)

@@ -117,7 +117,7 @@ public static class MenuActions
     }
 
     /// <summary>
-    /// Taps the loot box in the loot-box menu (opened first), then runs the opening animation's events
+    /// Taps the loot box in the loot-box menu (opened first); when a box opens, runs the opening animation's events
     /// (flash, prize shown, rarity, duplicate XP), which the engine stand-in does not fire by itself.
     /// </summary>
     public static void OpenLootBox()
@@ -125,7 +125,10 @@ public static class MenuActions
         MenuObjects menu = Scene();
         if (menu.uiManager.currentState != "LootBox")
             menu.uiManager.ActivateUIMenu("LootBox");
+        int opened = GameSettings.Instance.LootboxOpenedCount;
         menu.lootbox.TappedLootBox();
+        if (GameSettings.Instance.LootboxOpenedCount == opened)
+            return;
         menu.lootboxEvents.DisplayScreenFlash();
         menu.lootboxEvents.DisplayPrizeResult();
         menu.lootboxEvents.DisplayRareity();

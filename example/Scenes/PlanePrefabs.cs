@@ -290,7 +290,7 @@ public class PlanePrefabs
         {
             float angle = i * 45f;
             float rad = angle * Mathf.Deg2Rad;
-            Vector3 pos = new Vector3(60f * (1f - Mathf.Cos(rad)), _climb * 10f * i, 60f * Mathf.Sin(rad));
+            Vector3 pos = new Vector3(60f * (1f - (float)System.Math.Cos(rad)), _climb * 10f * i, 60f * Mathf.Sin(rad));
             points[i] = Child("Point" + i, go.transform, pos).transform;
             points[i].localRotation = Quaternion.Euler(-_climb * 10f, angle, 0f);
         }

@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
     public struct AnimatorStateInfo
     {

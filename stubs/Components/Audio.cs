@@ -17,7 +17,7 @@ namespace UnityEngine
             this.lengthSeconds = lengthSeconds;
         }
 
-        public float length => lengthSeconds;
+        internal float length => lengthSeconds;
     }
 
     public class AudioSource : Behaviour

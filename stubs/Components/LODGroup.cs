@@ -1,10 +1,8 @@
-// Stand-in for UnityEngine.LODGroup: remembers the level forced with ForceLOD (host: forcedLOD, -1 = none).
+// Stand-in for UnityEngine.LODGroup: nothing is drawn, so ForceLOD has no effect.
 namespace UnityEngine
 {
     public class LODGroup : Component
     {
-        public int forcedLOD { get; private set; } = -1;
-
-        public void ForceLOD(int index) { forcedLOD = index; }
+        public void ForceLOD(int index) { }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Material: a named bag of shader properties (colours, floats, textures).
 // Get* returns what was set (by the host or an earlier Set*), or 0 / a zero colour / null if never set.
-// new Material(other) copies the name and all properties. Host: new Material() or new Material(name).
+// new Material(other) copies the name and all properties. Host: new Material(name).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,8 +10,6 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-
-        public Material() { }
 
         public Material(string name) { this.name = name; }
 

@@ -9,7 +9,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         /// <summary>particleCount reported while a system plays.</summary>
-        public const int PlayingParticleCount = 10;
+        const int PlayingParticleCount = 10;
 
         bool playing;
 

@@ -1,5 +1,5 @@
 // Stand-ins for UnityEngine.Renderer, MeshRenderer, TrailRenderer, SpriteRenderer, ParticleSystemRenderer.
-// Nothing is drawn. A renderer has material slots: host sets sharedMaterial / sharedMaterials (the assets).
+// Nothing is drawn. A renderer has material slots: host sets sharedMaterial (the asset in slot 0).
 // materials (and material, slot 0) replace each slot's asset by this renderer's own copy the first
 // time they are read and then keep returning those copies (the same array), so Set* on them changes
 // only this renderer. Setting sharedMaterial puts the given material in slot 0 as is.
@@ -18,12 +18,6 @@ namespace UnityEngine
         Material[] slots = new Material[0];
 
         public bool enabled = true;
-
-        public Material[] sharedMaterials
-        {
-            get => (Material[])slots.Clone();
-            set => slots = value == null ? new Material[0] : (Material[])value.Clone();
-        }
 
         public Material sharedMaterial
         {

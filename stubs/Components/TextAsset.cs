@@ -16,7 +16,7 @@ namespace UnityEngine
         public byte[] bytes => (byte[])data.Clone();
 
         /// <summary>The contents decoded as UTF-8 (a leading byte-order mark is dropped).</summary>
-        public string text => new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF');
+        internal string text => new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF');
 
         public override string ToString() => text;
     }

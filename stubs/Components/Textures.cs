@@ -4,8 +4,8 @@ namespace UnityEngine
 {
     public abstract class Texture : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
     }
 
     public class Texture2D : Texture
@@ -21,13 +21,11 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         Sprite() { }
 
-        /// <summary>A sprite showing the rect part of texture; pivot is kept as given.</summary>
+        /// <summary>A sprite showing the rect part of texture (only the texture is kept).</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+            new Sprite { texture = texture, name = texture != null ? texture.name : "" };
     }
 }

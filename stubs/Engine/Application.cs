@@ -11,10 +11,8 @@ namespace UnityEngine
     {
         public static bool isEditor { get; set; }
         public static bool isPlaying => true;
-        public static string version { get; set; } = "1.0";
-        public static string bundleIdentifier { get; set; } = "com.example.aceswings";
-        public static string identifier => bundleIdentifier;
-        public static string applicationIdentifier => bundleIdentifier;
+        public static string version { get; } = "1.0";
+        public static string bundleIdentifier { get; } = "com.example.aceswings";
 
         public static string persistentDataPath
         {
@@ -27,7 +25,7 @@ namespace UnityEngine
         }
 
         /// <summary>Host-readable: the last URL passed to OpenURL (null after ResetWorld).</summary>
-        public static string LastOpenedURL { get; set; }
+        public static string LastOpenedURL { get; internal set; }
 
         public static void OpenURL(string url)
         {
@@ -36,6 +34,5 @@ namespace UnityEngine
         }
 
         public static bool CanStreamedLevelBeLoaded(string levelName) => SceneLoader.FindRegistered(levelName) != int.MinValue;
-        public static bool CanStreamedLevelBeLoaded(int levelIndex) => Runtime.Registered.ContainsKey(levelIndex);
     }
 }

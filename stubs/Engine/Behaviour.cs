@@ -32,8 +32,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -49,11 +47,5 @@ namespace UnityEngine
             }
             return Coroutines.Start(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-        public void StopAllCoroutines() => Coroutines.StopOwner(this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

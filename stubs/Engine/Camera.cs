@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Camera: a perspective camera over the whole screen (Screen.width x Screen.height).
-// Nothing is rendered (Render() only counts calls). fieldOfView is vertical, in degrees (default 60); aspect is
-// Screen.width / Screen.height unless set. Camera.main is the first enabled Camera (in creation order) on an
+// Nothing is rendered (Render() does nothing). fieldOfView is vertical, in degrees (default 60); aspect is
+// Screen.width / Screen.height. Camera.main is the first enabled Camera (in creation order) on an
 // active GameObject whose tag is "MainCamera".
 using System;
 
@@ -11,27 +11,13 @@ namespace UnityEngine
         float m_FieldOfView = 60f;
         float m_Near = 0.3f;
         float m_Far = 1000f;
-        float m_Aspect = -1f;
 
         public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_Near; set => m_Near = value; }
         public float farClipPlane { get => m_Far; set => m_Far = value; }
 
-        public float aspect
-        {
-            get => m_Aspect > 0f ? m_Aspect : Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
-            set => m_Aspect = value;
-        }
+        public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
-        public void ResetAspect() => m_Aspect = -1f;
-
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-
-        /// <summary>Host-readable: how many times Render() was called.</summary>
-        public int RenderCount { get; private set; }
-
-        public void Render() => RenderCount++;
+        public void Render() { }
 
         public static Camera main
         {

@@ -1,22 +1,15 @@
 // Stand-ins for UnityEngine.Collider, SphereCollider and BoxCollider: shapes for trigger overlaps and Physics
 // queries (see Physics.cs). There is no rigid-body simulation.
-// DECISION: isTrigger defaults to TRUE (the game only uses trigger colliders; a pair overlaps only if at least
-// one of the two is a trigger). A sphere's world radius is radius * the largest |lossyScale| component; a box is
-// an oriented box (centre, rotation, size * lossyScale). Colliders take part only while enabled, not destroyed
-// and on an active object.
+// DECISION: every collider is a trigger (the game only uses trigger colliders). A sphere's world radius is
+// radius * the largest |lossyScale| component; a box is an oriented box (rotation, size * lossyScale). Both are
+// centred on their object (center is zero). Colliders take part only while not destroyed and on an active object.
 using System;
 
 namespace UnityEngine
 {
     public class Collider : Component
     {
-        bool m_Enabled = true;
-        bool m_IsTrigger = true;
-
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
-
-        internal bool Live => !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+        internal bool Live => !m_Destroyed && m_GameObject != null && m_GameObject.activeInHierarchy;
 
         internal virtual bool GetShape(out Shape s) { s = default; return false; }
     }
@@ -26,7 +19,7 @@ namespace UnityEngine
         Vector3 m_Center;
         float m_Radius = 0.5f;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 center => m_Center;
         public float radius { get => m_Radius; set => m_Radius = value; }
 
         internal override bool GetShape(out Shape s)
@@ -42,10 +35,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        Vector3 m_Center;
         Vector3 m_Size = Vector3.one;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
         public Vector3 size { get => m_Size; set => m_Size = value; }
 
         internal override bool GetShape(out Shape s)
@@ -56,7 +47,7 @@ namespace UnityEngine
             s = new Shape
             {
                 isBox = true,
-                center = t.TransformPoint(m_Center),
+                center = t.TransformPoint(Vector3.zero),
                 half = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z)),
                 ax = r * Vector3.right, ay = r * Vector3.up, az = r * Vector3.forward,
             };

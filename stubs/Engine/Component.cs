@@ -15,14 +15,6 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.m_Transform;
 
-        public string tag
-        {
-            get => m_GameObject?.tag;
-            set { if (m_GameObject != null) m_GameObject.tag = value; }
-        }
-
-        public bool CompareTag(string t) => m_GameObject != null && m_GameObject.tag == t;
-
         internal override string GetNameCore() => m_GameObject != null ? m_GameObject.name : m_Name;
         internal override void SetNameCore(string value)
         {
@@ -33,7 +25,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject != null ? m_GameObject.GetComponent<T>() : default;
         public Component GetComponent(Type type) => m_GameObject?.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject != null ? m_GameObject.GetComponents<T>() : new T[0];
         public T GetComponentInChildren<T>() => m_GameObject != null ? m_GameObject.GetComponentInChildren<T>(false) : default;
         public T GetComponentInChildren<T>(bool includeInactive) =>
             m_GameObject != null ? m_GameObject.GetComponentInChildren<T>(includeInactive) : default;

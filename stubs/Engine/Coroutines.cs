@@ -1,5 +1,5 @@
-// Stand-ins for UnityEngine coroutines: Coroutine, YieldInstruction, WaitForSecondsRealtime (unscaled time),
-// WaitForSeconds (scaled time) and WaitForEndOfFrame, plus the scheduler EngineHost.RunFrame drives.
+// Stand-ins for UnityEngine coroutines: Coroutine, YieldInstruction, WaitForSecondsRealtime (unscaled time)
+// and WaitForEndOfFrame, plus the scheduler EngineHost.RunFrame drives.
 // StartCoroutine runs the routine up to its first yield at once. Yielding null (or anything unknown) resumes in the
 // next frame after Update; an IEnumerator is run nested (the caller resumes when it ends); a Coroutine is waited
 // for; WaitForEndOfFrame resumes after LateUpdate (and the engine ticks) of the same frame. A coroutine stops when
@@ -14,22 +14,15 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-
     public class WaitForSecondsRealtime : YieldInstruction
     {
-        public float waitTime { get; set; }
+        internal float waitTime { get; }
         public WaitForSecondsRealtime(float time) { waitTime = time; }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal Coroutines.Wait m_Wait;
@@ -42,13 +35,13 @@ namespace UnityEngine
 
     internal static class Coroutines
     {
-        internal enum Wait { NextFrame, Realtime, Scaled, EndOfFrame, Other }
+        internal enum Wait { NextFrame, Realtime, EndOfFrame, Other }
 
         static readonly List<Coroutine> s_All = new List<Coroutine>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
+            var co = new Coroutine { m_Owner = owner };
             co.m_Stack.Push(routine);
             s_All.Add(co);
             Advance(co);
@@ -84,9 +77,6 @@ namespace UnityEngine
                     case WaitForSecondsRealtime r:
                         co.m_Wait = Wait.Realtime; co.m_Until = Time.s_UnscaledTime + r.waitTime;
                         return;
-                    case WaitForSeconds s:
-                        co.m_Wait = Wait.Scaled; co.m_Until = Time.s_Time + s.m_Seconds;
-                        return;
                     case WaitForEndOfFrame _:
                         co.m_Wait = Wait.EndOfFrame;
                         co.m_Frame = EngineHost.s_InFrame && !EngineHost.s_EndOfFrame ? EngineHost.FrameCount : EngineHost.FrameCount + 1;
@@ -114,20 +104,11 @@ namespace UnityEngine
                     case Wait.EndOfFrame: due = endOfFrame && EngineHost.FrameCount >= co.m_Frame; break;
                     case Wait.NextFrame: due = !endOfFrame && EngineHost.FrameCount >= co.m_Frame; break;
                     case Wait.Realtime: due = !endOfFrame && Time.s_UnscaledTime >= co.m_Until - 1e-6; break;
-                    case Wait.Scaled: due = !endOfFrame && Time.s_Time >= co.m_Until - 1e-6; break;
                     default: due = !endOfFrame && co.m_WaitFor.m_Done; break;
                 }
                 if (due) Advance(co);
             }
             s_All.RemoveAll(c => c.m_Done);
-        }
-
-        internal static void Stop(Coroutine co) { if (co != null) co.m_Done = true; }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in s_All)
-                if (co.m_Owner == owner && co.m_Routine == routine) co.m_Done = true;
         }
 
         internal static void StopOwner(MonoBehaviour owner)

@@ -4,11 +4,10 @@
 // the trigger checks, see Physics.cs); Update; coroutines; LateUpdate; EngineTick of engine components;
 // WaitForEndOfFrame coroutines; then the due Destroy calls take effect.
 // A script exception (in a message, coroutine or EngineTick) is printed and recorded in ScriptExceptions, and the
-// loop goes on, as Unity does; set RethrowScriptExceptions to let it escape instead.
+// loop goes on, as Unity does.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -18,7 +17,7 @@ namespace UnityEngine
         public static float FixedStep = 0.02f;
 
         /// <summary>Unscaled seconds per RunFrame.</summary>
-        public static float FrameTime = 1f / 30f;
+        internal static float FrameTime = 1f / 30f;
 
         static string s_SaveFolder;
 
@@ -40,16 +39,19 @@ namespace UnityEngine
             }
         }
 
-        public static int FrameCount { get; private set; }
+        internal static int FrameCount { get; private set; }
+
+        /// <summary>Scaled seconds since the world started (the last ResetWorld).</summary>
+        public static float GameTime => (float)Time.s_Time;
+
+        /// <summary>Unscaled seconds since the world started (the last ResetWorld): FrameTime per frame run.</summary>
+        public static float RealTime => (float)Time.s_UnscaledTime;
 
         /// <summary>Exceptions thrown by scripts since the last ResetWorld (or Clear()).</summary>
         public static List<Exception> ScriptExceptions { get; } = new List<Exception>();
 
-        /// <summary>If true, a script exception escapes from RunFrame (or from the call that sent the message).</summary>
-        public static bool RethrowScriptExceptions { get; set; }
-
         /// <summary>Other stand-ins (ads, purchasing, analytics) clear their static state here.</summary>
-        public static event Action ResetHooks;
+        internal static event Action ResetHooks;
 
         internal static bool s_InFrame;
         internal static bool s_EndOfFrame;
@@ -124,8 +126,9 @@ namespace UnityEngine
         }
 
         /// <summary>Forgets every object (including DontDestroyOnLoad ones; no messages run), loaded and registered
-        /// scenes, coroutines and trigger state; resets time (timeScale 1, FrameCount 0), Input, Screen (1920x1080),
-        /// Application.isEditor (false); drops the PlayerPrefs cache; clears ScriptExceptions; invokes ResetHooks.</summary>
+        /// scenes, coroutines and trigger state; resets time (timeScale 1, GameTime and RealTime 0), Input, Screen
+        /// (1920x1080), Application.isEditor (false); drops the PlayerPrefs cache; clears ScriptExceptions; invokes
+        /// ResetHooks.</summary>
         public static void ResetWorld()
         {
             if (s_InFrame) throw new InvalidOperationException("EngineHost.ResetWorld called from inside a frame.");
@@ -151,7 +154,6 @@ namespace UnityEngine
             string where = context is null ? what
                 : context.GetType().Name + "." + what + " on '" + context.name + "'";
             Debug.LogError("Exception in " + where + ": " + e);
-            if (RethrowScriptExceptions) ExceptionDispatchInfo.Capture(e).Throw();
         }
     }
 }

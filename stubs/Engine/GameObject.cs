@@ -8,7 +8,6 @@
 // to "Untagged"; Camera.main looks for "MainCamera". Find(name) returns active objects only.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -21,8 +20,6 @@ namespace UnityEngine
         int m_Layer;
 
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
 
@@ -65,8 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public Scene scene => new Scene(transform.root.gameObject.m_Scene);
-
         public void SetActive(bool value)
         {
             if (m_Destroyed || m_ActiveSelf == value) return;
@@ -86,7 +81,7 @@ namespace UnityEngine
         // ---- components ----
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type componentType)
+        internal Component AddComponent(Type componentType)
         {
             if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
                 throw new ArgumentException("AddComponent: not a concrete Component type: " + componentType);
@@ -109,26 +104,18 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in m_Components)
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in m_Components)
-                if (!c.m_Destroyed && c is T t) list.Add(t);
-            return list.ToArray();
-        }
-
         /// <summary>Self first (even if inactive), then descendants depth-first, skipping inactive
         /// subtrees unless includeInactive.</summary>
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
-        public T GetComponentInChildren<T>(bool includeInactive)
+        internal T GetComponentInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
             CollectInChildren(this, includeInactive, list, true);
@@ -157,7 +144,7 @@ namespace UnityEngine
             return false;
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
             {
@@ -175,15 +162,5 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.m_Name == name && go.activeInHierarchy) return go;
             return null;
         }
-
-        /// <summary>The first active object (in creation order) with this tag, or null.</summary>
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Runtime.Objects.ToArray())
-                if (!go.m_Destroyed && go.tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-
-        public bool CompareTag(string t) => tag == t;
     }
 }

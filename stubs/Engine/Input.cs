@@ -8,19 +8,14 @@ namespace UnityEngine
     public struct Touch
     {
         public Touch(int fingerId, Vector2 position) { this.fingerId = fingerId; this.position = position; }
-        public Vector2 position { get; set; }
-        public int fingerId { get; set; }
+        public Vector2 position { get; }
+        public int fingerId { get; }
     }
 
     /// <summary>Key codes; JoystickButton0..JoystickButton18 are consecutive.</summary>
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2,
         JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5,
         JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11,
         JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15, JoystickButton16, JoystickButton17,
@@ -38,21 +33,15 @@ namespace UnityEngine
         static readonly HashSet<int> s_Mouse = new HashSet<int>();
         static string[] s_Joysticks = new string[0];
 
-        // Letter and digit key codes share the key names "a".."z", "0".."9" (GetKeyDown("b") == GetKeyDown(KeyCode.B)).
-        static string K(KeyCode k) =>
-            (k >= KeyCode.A && k <= KeyCode.Z) || (k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9) ? ((char)(int)k).ToString()
-            : k == KeyCode.Space ? "space" : "#" + (int)k;
+        static string K(KeyCode k) => "#" + (int)k;
         static string K(string name) => (name ?? "").ToLowerInvariant();
 
         // ---- read by the scripts ----
         public static int touchCount => s_Touches.Length;
         public static Touch[] touches => (Touch[])s_Touches.Clone();
-        public static Touch GetTouch(int index) => s_Touches[index];
         public static Vector3 acceleration => s_Acceleration;
         public static float GetAxis(string axisName) => axisName != null && s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         public static bool GetKey(KeyCode key) => s_Held.Contains(K(key));
-        public static bool GetKey(string name) => s_Held.Contains(K(name));
         public static bool GetKeyDown(KeyCode key) => s_DownNow.Contains(K(key));
         public static bool GetKeyDown(string name) => s_DownNow.Contains(K(name));
         public static bool GetMouseButton(int button) => s_Mouse.Contains(button);

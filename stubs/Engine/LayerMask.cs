@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.LayerMask: a 32-bit layer mask (bit n = layer n) plus the layer-name table.
-// Default names: 0 Default, 5 UI, 20 UIRender, 23 Planes, 24 PlayerShot, 25 Ignore25, 26 EnemyShot, 27 Terrain,
-// 30 Clouds; the host can change them with SetLayerName.
+// Names: 0 Default, 5 UI, 20 UIRender, 23 Planes, 24 PlayerShot, 25 Ignore25, 26 EnemyShot, 27 Terrain,
+// 30 Clouds.
 namespace UnityEngine
 {
     public struct LayerMask
@@ -20,9 +20,6 @@ namespace UnityEngine
             s_Names[24] = "PlayerShot"; s_Names[25] = "Ignore25"; s_Names[26] = "EnemyShot"; s_Names[27] = "Terrain";
             s_Names[30] = "Clouds";
         }
-
-        /// <summary>Host-side: names a layer (null or "" removes the name).</summary>
-        public static void SetLayerName(int layer, string name) => s_Names[layer] = string.IsNullOrEmpty(name) ? null : name;
 
         /// <summary>The layer's name, or "" if it has none.</summary>
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";

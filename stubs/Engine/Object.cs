@@ -25,8 +25,6 @@ namespace UnityEngine
         internal virtual string GetNameCore() => m_Name;
         internal virtual void SetNameCore(string value) { m_Name = value ?? ""; }
 
-        public int GetInstanceID() => m_InstanceID;
-
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
 
         public static bool operator ==(Object a, Object b)
@@ -48,30 +46,13 @@ namespace UnityEngine
 
         // ---- Instantiate ----
         public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Cloner.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Cloner.Instantiate(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
 
         internal Object ShallowCopy() => (Object)MemberwiseClone();
 
         // ---- Destroy ----
         /// <summary>Destroys at the end of the current (or next) frame: OnDisable, OnDestroy, then == null.</summary>
         public static void Destroy(Object obj) => Runtime.ScheduleDestroy(obj, 0f);
-        /// <summary>Destroys after t seconds of scaled time (at the end of a frame).</summary>
-        public static void Destroy(Object obj, float t) => Runtime.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Runtime.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) => Runtime.DontDestroyOnLoad(target);
 
         // ---- Find ----
@@ -87,13 +68,6 @@ namespace UnityEngine
         {
             var list = new List<T>();
             foreach (Object o in Runtime.EnumerateFindable(typeof(T))) list.Add((T)o);
-            return list.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var list = new List<Object>();
-            foreach (Object o in Runtime.EnumerateFindable(type)) list.Add(o);
             return list.ToArray();
         }
     }

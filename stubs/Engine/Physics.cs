@@ -1,10 +1,10 @@
 // Stand-ins for UnityEngine.Physics (queries and trigger events), Ray and RaycastHit. Only colliders that are
-// enabled, not destroyed and on active objects count; triggers count for queries too. A layer mask selects
+// not destroyed and on active objects count; triggers count for queries too. A layer mask selects
 // colliders whose gameObject.layer bit (1 << layer) is set; the default mask is every layer. A ray that starts
 // inside a collider does not hit it. RaycastAll is sorted by distance.
-// Trigger events (after each FixedUpdate pass): a pair of colliders on different GameObjects, at least one a
-// trigger, gets OnTriggerEnter(other) when it starts overlapping and OnTriggerExit(other) when it stops, sent to
-// every script on each of the two objects. DECISION: a pair also "stops" when one collider is disabled,
+// Trigger events (after each FixedUpdate pass): a pair of colliders (all are triggers) on different GameObjects
+// gets OnTriggerEnter(other) when it starts overlapping and OnTriggerExit(other) when it stops, sent to
+// every script on each of the two objects. DECISION: a pair also "stops" when one collider is
 // deactivated or destroyed; then only the side still active receives OnTriggerExit.
 using System;
 using System.Collections.Generic;
@@ -15,27 +15,26 @@ namespace UnityEngine
     {
         Vector3 m_Origin, m_Direction;
 
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+        internal Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+        internal Vector3 origin => m_Origin;
+        internal Vector3 direction => m_Direction;
         public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
     public struct RaycastHit
     {
-        public Collider collider { get; set; }
-        public float distance { get; set; }
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
+        public Collider collider { get; internal set; }
+        public float distance { get; internal set; }
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -1;
-        public const int AllLayers = -1;
+        const int DefaultRaycastLayers = -1;
+        const int AllLayers = -1;
 
         static bool InMask(Collider c, int mask) => (mask & (1 << (c.m_GameObject.layer & 31))) != 0;
 
@@ -44,7 +43,7 @@ namespace UnityEngine
             var hits = new List<RaycastHit>();
             float len = direction.magnitude;
             if (len < 1e-9f || maxDistance < 0f) return hits;
-            Vector3 dir = direction / len;
+            Vector3 dir = new Vector3(direction.x / len, direction.y / len, direction.z / len);
             foreach (Collider c in Runtime.Colliders.ToArray())
             {
                 if (!c.Live || !InMask(c, mask) || !c.GetShape(out Shape s)) continue;
@@ -68,23 +67,13 @@ namespace UnityEngine
             return hits.Count > 0;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction,
-            float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Cast(origin, direction, maxDistance, layerMask, true).Count > 0;
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo,
             float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Raycast(ray.origin, ray.direction, maxDistance, layerMask);
-
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction,
             float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Cast(origin, direction, maxDistance, layerMask, false).ToArray();
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
         {
@@ -126,7 +115,7 @@ namespace UnityEngine
                     int j = order[oj];
                     if (shapes[j].center.x - shapes[j].bound > end) break;
                     Collider a = live[i], b = live[j];
-                    if (ReferenceEquals(a.m_GameObject, b.m_GameObject) || (!a.isTrigger && !b.isTrigger)) continue;
+                    if (ReferenceEquals(a.m_GameObject, b.m_GameObject)) continue;
                     if (Shape.Overlap(shapes[i], shapes[j])) found.Add(i < j ? (i, j) : (j, i));
                 }
             }

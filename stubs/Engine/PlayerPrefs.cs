@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.PlayerPrefs: typed key/value pairs kept in the text file
 // <EngineHost.SaveFolder>/playerprefs.txt, read on first use and rewritten after every change (and on Save).
-// One entry per line: kind (i|f|s), tab, key, tab, value; \ tab and line breaks in keys/values are escaped.
-// A Get of a missing key (or of a key stored with another kind) returns the default: 0, 0f, "".
+// One entry per line: kind (i|s), tab, key, tab, value; \ tab and line breaks in keys/values are escaped.
+// A Get of a missing key (or of a key stored with another kind) returns the default: 0, "".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,23 +36,16 @@ namespace UnityEngine
             }
         }
 
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) =>
-            Data.TryGetValue(key, out var e) && e.kind == 'i' ? int.Parse(e.value, CultureInfo.InvariantCulture) : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) =>
-            Data.TryGetValue(key, out var e) && e.kind == 'f' ? float.Parse(e.value, CultureInfo.InvariantCulture) : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) =>
-            Data.TryGetValue(key, out var e) && e.kind == 's' ? e.value : defaultValue;
+        public static int GetInt(string key) =>
+            Data.TryGetValue(key, out var e) && e.kind == 'i' ? int.Parse(e.value, CultureInfo.InvariantCulture) : 0;
+        public static string GetString(string key) =>
+            Data.TryGetValue(key, out var e) && e.kind == 's' ? e.value : "";
 
         public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-        public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Set(key, 's', value ?? "");
 
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) { if (Data.Remove(key)) Write(); }
-        public static void DeleteAll() { Data.Clear(); Write(); }
         public static void Save() => Write();
 
         static void Set(string key, char kind, string value)

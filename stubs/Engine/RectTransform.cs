@@ -22,7 +22,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
 
         public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
 

@@ -6,7 +6,6 @@
 // GetSceneAt(0) is the first loaded scene. Objects made outside any load belong to the first loaded scene, or to a
 // default scene "Untitled" (build index -1) that is created for them (then sceneCount is 1).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -61,44 +60,21 @@ namespace UnityEngine.SceneManagement
 
         public string name => m_Data?.name;
         public int buildIndex => m_Data?.buildIndex ?? -1;
-        public int handle => m_Data?.handle ?? 0;
-        public bool isLoaded => m_Data != null && Runtime.LoadedScenes.Contains(m_Data);
-        public bool IsValid() => m_Data != null;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject g in Runtime.Roots()) if (g.m_Scene == m_Data) list.Add(g);
-            return list.ToArray();
-        }
-
-        public int rootCount => GetRootGameObjects().Length;
 
         public bool Equals(Scene other) => m_Data == other.m_Data;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
-        public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.m_Data == b.m_Data;
-        public static bool operator !=(Scene a, Scene b) => a.m_Data != b.m_Data;
+        public override int GetHashCode() => m_Data?.handle ?? 0;
     }
 
     public static class SceneManager
     {
         public static int sceneCount => Runtime.LoadedScenes.Count;
-        public static int sceneCountInBuildSettings => Runtime.Registered.Count;
 
         public static Scene GetSceneAt(int index)
         {
             if (index < 0 || index >= Runtime.LoadedScenes.Count)
                 throw new ArgumentException("GetSceneAt: index " + index + " is out of range (sceneCount " + sceneCount + ").");
             return new Scene(Runtime.LoadedScenes[index]);
-        }
-
-        public static Scene GetActiveScene() => Runtime.LoadedScenes.Count > 0 ? new Scene(Runtime.LoadedScenes[0]) : default;
-
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (SceneData sd in Runtime.LoadedScenes) if (sd.name == name) return new Scene(sd);
-            return default;
         }
 
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Time: simulated clocks driven by EngineHost.RunFrame (each frame lasts
 // EngineHost.FrameTime unscaled seconds). deltaTime = unscaled frame time * timeScale, or the fixed step
-// inside FixedUpdate (and the trigger messages of that step).
+// inside FixedUpdate (and the trigger messages of that step). The clocks since the start are host-side:
+// EngineHost.GameTime (scaled) and EngineHost.RealTime (unscaled).
 namespace UnityEngine
 {
     public static class Time
@@ -14,19 +15,12 @@ namespace UnityEngine
 
         public static float deltaTime => s_InFixed ? EngineHost.FixedStep : s_Delta;
         public static float unscaledDeltaTime => s_UnscaledDelta;
-        public static float fixedDeltaTime { get => EngineHost.FixedStep; set => EngineHost.FixedStep = value; }
 
         public static float timeScale
         {
             get => s_TimeScale;
             set => s_TimeScale = value < 0f ? 0f : value;
         }
-
-        /// <summary>Scaled seconds since the start (or the last EngineHost.ResetWorld).</summary>
-        public static float time => (float)s_Time;
-        public static float unscaledTime => (float)s_UnscaledTime;
-        public static float realtimeSinceStartup => (float)s_UnscaledTime;
-        public static int frameCount => EngineHost.FrameCount;
 
         internal static void Reset()
         {

@@ -49,8 +49,8 @@ namespace UnityEngine
 
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
+        public Vector3 localEulerAngles => m_LocalRotation.eulerAngles;
 
         public Vector3 forward
         {
@@ -64,27 +64,18 @@ namespace UnityEngine
             set => rotation = Quaternion.FromToRotation(Vector3.up, value);
         }
 
-        public Vector3 right
-        {
-            get => rotation * Vector3.right;
-            set => rotation = Quaternion.FromToRotation(Vector3.right, value);
-        }
-
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 q = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
             return m_Parent == null ? q : m_Parent.TransformPoint(q);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 q = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
             q = Quaternion.Inverse(m_LocalRotation) * (q - m_LocalPosition);
             return new Vector3(Div(q.x, m_LocalScale.x), Div(q.y, m_LocalScale.y), Div(q.z, m_LocalScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         static float Div(float a, float b) => System.Math.Abs(b) < 1e-12f ? 0f : a / b;
 
@@ -107,9 +98,8 @@ namespace UnityEngine
 
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
 
-        public bool IsChildOf(Transform p)
+        internal bool IsChildOf(Transform p)
         {
             for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true;
             return false;
@@ -152,17 +142,11 @@ namespace UnityEngine
             else if (!wasActive && nowActive) Runtime.Activate(go);
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform ch in m_Children.ToArray()) ch.SetParent(null, true);
-        }
-
         // ---- motion ----
         public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
         public void Rotate(float xAngle, float yAngle, float zAngle) =>
             localRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 
         public void Translate(Vector3 translation) => position = position + rotation * translation;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
     }
 }

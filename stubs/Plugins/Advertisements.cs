@@ -11,7 +11,7 @@ namespace UnityEngine.Advertisements
 
     public class ShowOptions
     {
-        public Action<ShowResult> resultCallback { get; set; }
+        public Action<ShowResult> resultCallback { internal get; set; }
     }
 
     public static class Advertisement

@@ -9,8 +9,19 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 {
     /// <summary>One recorded call. LogScreen: Category = screen name. LogTiming: Action = timing name,
     /// Value = interval in ms.</summary>
-    public sealed record Call(string Method, string Category, string Action, string Label, long Value)
+    public sealed class Call
     {
+        internal Call(string method, string category, string action, string label, long value)
+        {
+            Method = method; Category = category; Action = action; Label = label; Value = value;
+        }
+
+        public string Method { get; }
+        internal string Category { get; }
+        public string Action { get; }
+        public string Label { get; }
+        public long Value { get; }
+
         public override string ToString() => Method switch
         {
             "LogScreen" => "LogScreen(" + Category + ")",

@@ -13,17 +13,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
-    public enum PurchaseFailureReason
-    {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
-    }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable }
 
     public interface IStoreListener
     {
@@ -44,8 +40,7 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; }
-        public ProductType type { get; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        internal ProductDefinition(string id) { this.id = id; }
     }
 
     public class ProductMetadata
@@ -54,7 +49,7 @@ namespace UnityEngine.Purchasing
         public string localizedTitle { get; }
         public string localizedDescription { get; }
 
-        public ProductMetadata(string priceString, string title, string description)
+        internal ProductMetadata(string priceString, string title, string description)
         {
             localizedPriceString = priceString; localizedTitle = title; localizedDescription = description;
         }
@@ -117,7 +112,7 @@ namespace UnityEngine.Purchasing
         /// false (the default) unpaid (OnPurchaseFailed). The receipt is still checked by the game.</summary>
         public static void SetAnswerPaidForTests(bool paid) { AnswersPaid = paid; }
 
-        public static bool AnswersPaid { get; private set; }
+        internal static bool AnswersPaid { get; private set; }
 
         /// <summary>Host: product ids passed to InitiatePurchase, in order.</summary>
         public static IReadOnlyList<string> PurchaseRequests => requests;
@@ -129,8 +124,7 @@ namespace UnityEngine.Purchasing
     {
         sealed class GooglePlayConfiguration : IGooglePlayConfiguration
         {
-            public string publicKey;
-            public void SetPublicKey(string key) { publicKey = key; }
+            public void SetPublicKey(string key) { }
         }
 
         readonly GooglePlayConfiguration googlePlay = new GooglePlayConfiguration();
@@ -148,12 +142,9 @@ namespace UnityEngine.Purchasing
             throw new ArgumentException("No store configuration of type " + typeof(T).Name + " in this stand-in");
         }
 
-        /// <summary>Host: the key given to SetPublicKey (null if none).</summary>
-        public string GooglePlayPublicKey => googlePlay.publicKey;
-
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            definitions.Add(new ProductDefinition(id, type));
+            definitions.Add(new ProductDefinition(id));
             return this;
         }
     }

@@ -9,16 +9,10 @@ namespace UnityEngine.Purchasing.Security
 {
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException() { }
-        public IAPSecurityException(string message) : base(message) { }
+        internal IAPSecurityException(string message) : base(message) { }
     }
 
-    public interface IPurchaseReceipt
-    {
-        string productID { get; }
-        string transactionID { get; }
-        DateTime purchaseDate { get; }
-    }
+    public interface IPurchaseReceipt { }
 
     public class CrossPlatformValidator
     {

@@ -22,8 +22,6 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 position;
 
-        public PointerEventData() { }
-
         public PointerEventData(Vector2 position) { this.position = position; }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T>.
-// Listeners run in the order they were added; Invoke runs over a snapshot, so a listener may add or
-// remove listeners. Inspector-wired (persistent) calls are simply listeners added by the host.
+// Listeners run in the order they were added; Invoke runs over a snapshot, so a listener may add
+// listeners. Inspector-wired (persistent) calls are simply listeners added by the host.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -13,7 +13,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { if (call != null) listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
         public void Invoke()
         {
@@ -26,7 +25,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { if (call != null) listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 
         public void Invoke(T0 arg0)
         {

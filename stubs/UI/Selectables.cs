@@ -33,8 +33,8 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        public float minValue = 0f;
-        public float maxValue = 1f;
+        internal float minValue = 0f;
+        internal float maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
 
         float current;

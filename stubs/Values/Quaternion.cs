@@ -12,9 +12,9 @@ namespace UnityEngine
         public float x;
         public float y;
         public float z;
-        public float w;
+        internal float w;
 
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        internal Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
@@ -108,9 +108,6 @@ namespace UnityEngine
             Vector3 u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
         }
-
-        /// <summary>For the stand-ins' own maths: LookRotation with world up.</summary>
-        internal static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         /// <summary>For the stand-ins' own maths: the shortest rotation taking direction from to direction to.</summary>
         internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
@@ -218,8 +215,8 @@ namespace UnityEngine
         {
             q = Fix(q);
             Vector3 u = new Vector3(q.x, q.y, q.z);
-            Vector3 t = 2f * Vector3.Cross(u, v);
-            return v + q.w * t + Vector3.Cross(u, t);
+            Vector3 t = Vector3.Cross(u, v) * 2f;
+            return v + t * q.w + Vector3.Cross(u, t);
         }
 
         public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);

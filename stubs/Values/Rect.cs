@@ -5,8 +5,8 @@ namespace UnityEngine
 {
     public struct Rect
     {
-        public float x;
-        public float y;
+        internal float x;
+        internal float y;
         public float width;
         public float height;
 

@@ -47,18 +47,8 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-
-        /// <summary>Approximate equality (squared distance below 1e-10).</summary>
-        public static bool operator ==(Vector2 a, Vector2 b)
-        {
-            float dx = a.x - b.x, dy = a.y - b.y;
-            return dx * dx + dy * dy < 1e-10f;
-        }
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
         /// <summary>Vector3 to Vector2: z is dropped.</summary>
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);

@@ -11,7 +11,6 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
@@ -61,7 +60,7 @@ namespace UnityEngine
             Vector3 d = target - current;
             float dist = d.magnitude;
             if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + d / dist * maxDistanceDelta;
+            return current + new Vector3(d.x / dist, d.y / dist, d.z / dist) * maxDistanceDelta;
         }
 
         /// <summary>Component-wise product.</summary>
@@ -71,8 +70,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
         /// <summary>Approximate equality (squared distance below 1e-10).</summary>
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;

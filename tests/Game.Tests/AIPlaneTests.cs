@@ -36,8 +36,8 @@ public class AIPlaneTests : GameTest
     /// <summary>Runs frames for the seconds of game time (the player closing tips), calling the step before each frame (to hold planes in place).</summary>
     static void RunFor(float _seconds, System.Action _step)
     {
-        float end = Time.time + _seconds;
-        for (int frames = 0; Time.time < end; frames++)
+        float end = EngineHost.GameTime + _seconds;
+        for (int frames = 0; EngineHost.GameTime < end; frames++)
         {
             Assert.True(frames < 1000, "time does not run");
             _step();
@@ -175,7 +175,7 @@ public class AIPlaneTests : GameTest
 
         float turnSpeed = fokker.GetPlaneParameters().turnSpeed;
         float angleBefore = Vector3.Angle(fokker.transform.forward, pup.transform.position - fokker.transform.position);
-        float startTime = Time.time;
+        float startTime = EngineHost.GameTime;
         Quaternion before = fokker.transform.rotation;
         RunFor(0.7f, () =>
         {
@@ -186,7 +186,7 @@ public class AIPlaneTests : GameTest
             hold();
         });
         float angleAfter = Vector3.Angle(fokker.transform.forward, pup.transform.position - fokker.transform.position);
-        Assert.True(angleAfter < angleBefore - turnSpeed * (Time.time - startTime) * 0.5f, angleBefore + " -> " + angleAfter);
+        Assert.True(angleAfter < angleBefore - turnSpeed * (EngineHost.GameTime - startTime) * 0.5f, angleBefore + " -> " + angleAfter);
         Assert.Equal(AIPlaneState.FOLLOWING, fokker.GetAIPlaneState());
         Assert.Empty(EngineHost.ScriptExceptions);
     }
@@ -237,7 +237,7 @@ public class AIPlaneTests : GameTest
         Assert.Equal(AIPlaneState.LEADING, fokker.GetAIPlaneState());
         RunFor(1f, () => { });
         Assert.Equal(AIPlaneState.LEADING, fokker.GetAIPlaneState());
-        Assert.True(Program.RunUntil(() => fokker.GetAIPlaneState() == AIPlaneState.FOLLOWING, 5f, null, () => Time.time));
+        Assert.True(Program.RunUntil(() => fokker.GetAIPlaneState() == AIPlaneState.FOLLOWING, 5f, null, () => EngineHost.GameTime));
         Assert.True(fokker.IsAlive());
         Assert.Empty(EngineHost.ScriptExceptions);
     }
@@ -423,18 +423,18 @@ public class AIPlaneTests : GameTest
         Assert.False(time.IsInBulletTime());
 
         Vector3 from = fokker.transform.position;
-        float start = Time.time;
+        float start = EngineHost.GameTime;
         RunFor(0.3f, () => { });
-        float normalSpeed = Vector3.Distance(from, fokker.transform.position) / (Time.time - start);
+        float normalSpeed = Vector3.Distance(from, fokker.transform.position) / (EngineHost.GameTime - start);
 
         time.ModBulletTimeCharge(1f);
         time.SetBulletTime(true);
         Assert.True(time.IsInBulletTime());
         System.Action ahead = () => Put(player, fokker.transform.position + fokker.transform.forward * 40f, fokker.transform.forward);
         from = fokker.transform.position;
-        start = Time.time;
+        start = EngineHost.GameTime;
         RunFor(0.3f, ahead);
-        float slowSpeed = Vector3.Distance(from, fokker.transform.position) / (Time.time - start);
+        float slowSpeed = Vector3.Distance(from, fokker.transform.position) / (EngineHost.GameTime - start);
         Assert.InRange(slowSpeed / normalSpeed, time.bulletTimeSlowMotion * 0.7f, time.bulletTimeSlowMotion * 1.3f);
         Assert.Equal(50, fokker.GetShootingController().GetAmmoCount(0)); // the player ahead in range, no shot
 

@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of every test: an empty world, a fresh save folder, and the game's static fields as they were
-/// before the first test (the game keeps its singletons and caches in statics).
+/// Base of every test: an empty world, a fresh save folder, the game's static fields as they were
+/// before the first test (the game keeps its singletons and caches in statics), and the same random draws.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -28,6 +28,7 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(saveFolder);
         EngineHost.SaveFolder = saveFolder;
         EngineHost.ResetWorld();
+        UnityEngine.Random.InitState(1);
     }
 
     public void Dispose()

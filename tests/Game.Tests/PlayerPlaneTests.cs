@@ -413,7 +413,7 @@ public class PlayerPlaneTests : GameTest
         enemy.transform.rotation = Player.transform.rotation;
         int hp = enemyHealth.GetCurrentHealth();
         Fire(true);
-        for (int i = 0; i < 30 && enemyHealth.GetCurrentHealth() == hp; i++)
+        for (int i = 0; i < 90 && enemyHealth.GetLatestShooter() != Player; i++)   // allies shoot at it too
         {
             enemy.transform.position = Player.transform.position + Player.transform.forward * 30f;
             Frames(1);

@@ -50,7 +50,7 @@ public class GraphicsSettings : MonoBehaviour
 
 		if (!isAwake)
 		{
-			currentGraphicsSetting = Mathf.Clamp(PlayerPrefs.GetInt(PREFS_KEY, defaultGraphicsSetting), LOW, HIGH);
+			currentGraphicsSetting = Mathf.Clamp(PlayerPrefs.HasKey(PREFS_KEY) ? PlayerPrefs.GetInt(PREFS_KEY) : defaultGraphicsSetting, LOW, HIGH);
 			isAwake = true;
 		}
 
