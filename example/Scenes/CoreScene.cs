@@ -634,7 +634,7 @@ class CoreBuilder
         UIResultScreenTotal total = totals.AddComponent<UIResultScreenTotal>();
         total.xPEarnedDuringMissionText = SceneKit.Label("XPEarned", totals.transform);
         total.xPTotalEarned = SceneKit.Label("XPTotal", totals.transform);
-        total.uIPilotUpgradeLevelDisplayIcon = LevelIcon("PilotLevel", totals.transform);
+        total.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("PilotLevel", totals.transform);
         total.PlayerLevelNext = SceneKit.Label("NextLevel", totals.transform);
         total.PlayerLevelProgressBar = SceneKit.Picture("LevelProgress", totals.transform);
         total.playerLevelProgressBarGoal = 1f;
@@ -675,7 +675,7 @@ class CoreBuilder
         levelUp.planeUnlockedObject = UI("PlaneUnlocked", levelUpPanel.transform, Vector2.zero, new Vector2(300f, 200f));
         levelUp.planeUnlockedText = SceneKit.Label("Name", levelUp.planeUnlockedObject.transform);
         levelUp.planeUnlockedImage = SceneKit.Picture("Image", levelUp.planeUnlockedObject.transform);
-        levelUp.uIPilotUpgradeLevelDisplayIcon = LevelIcon("Rank", levelUpPanel.transform);
+        levelUp.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("Rank", levelUpPanel.transform);
         levelUp.unlockPlaneDisplay = new UILevelUpScreenController.UnlockPlaneDisplay[(int)PlaneModelType.COUNT - 1];
         for (int i = 0; i < levelUp.unlockPlaneDisplay.Length; i++)
         {
@@ -695,24 +695,6 @@ class CoreBuilder
         Button next = SceneKit.Press("ContinueButton", t);
         next.onClick.AddListener(() => levelManager.StartLoadingScreen("menu"));
         result.victoryContinueButton = next;
-    }
-
-    static UIPilotUpgradeLevelDisplayIcon LevelIcon(string _name, Transform _parent)
-    {
-        GameObject go = UI(_name, _parent, Vector2.zero, new Vector2(100f, 100f));
-        UIPilotUpgradeLevelDisplayIcon icon = go.AddComponent<UIPilotUpgradeLevelDisplayIcon>();
-        icon.levelDisplay = SceneKit.Label("Level", go.transform);
-        icon.iconDisplay = SceneKit.Picture("Rank", go.transform);
-        int[] ranks = { 1, 5, 10, 20 };
-        icon.iconLevelTypes = new UIPilotUpgradeLevelDisplayIcon.IconLevelType[ranks.Length];
-        for (int i = 0; i < ranks.Length; i++)
-        {
-            UIPilotUpgradeLevelDisplayIcon.IconLevelType rank = new UIPilotUpgradeLevelDisplayIcon.IconLevelType();
-            rank.iconLevelNum = ranks[i];
-            rank.iconSprite = SceneKit.BlankSprite();
-            icon.iconLevelTypes[i] = rank;
-        }
-        return icon;
     }
 
     void BuildGameOver()
@@ -789,8 +771,8 @@ class CoreBuilder
 
         loader.comicLoadingScreen = UI("Comic", t, ScreenSize * 0.5f, ScreenSize);
         loader.comicImage = SceneKit.Picture("Panel", loader.comicLoadingScreen.transform);
-        loader.britishComicPanels = Sprites(25);
-        loader.germanComicPanels = Sprites(25);
+        loader.britishComicPanels = SceneKit.BlankSprites(25);
+        loader.germanComicPanels = SceneKit.BlankSprites(25);
         loader.missionNameLabel = SceneKit.Label("MissionName", loader.comicLoadingScreen.transform);
 
         levelManager.loadingScreen = loader.animator;
@@ -802,14 +784,6 @@ class CoreBuilder
         Animator animator = _object.AddComponent<Animator>();
         animator.updateMode = AnimatorUpdateMode.UnscaledTime;
         return animator;
-    }
-
-    static Sprite[] Sprites(int _count)
-    {
-        Sprite[] sprites = new Sprite[_count];
-        for (int i = 0; i < _count; i++)
-            sprites[i] = SceneKit.BlankSprite();
-        return sprites;
     }
 
     void WireManagers()

@@ -350,14 +350,6 @@ partial class MenuBuilder
         return status;
     }
 
-    static Sprite[] Sprites(int count)
-    {
-        Sprite[] sprites = new Sprite[count];
-        for (int i = 0; i < count; i++)
-            sprites[i] = SceneKit.BlankSprite();
-        return sprites;
-    }
-
     static ObjectPool Pool(string name, Transform parent, params GameObject[] pooled)
     {
         ObjectPool pool = SceneKit.Obj(name, parent).AddComponent<ObjectPool>();

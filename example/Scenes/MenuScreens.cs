@@ -107,30 +107,12 @@ partial class MenuBuilder
 
         loader.comicLoadingScreen = Node("Comic", go.transform, false);
         loader.comicImage = Pic("Panel", loader.comicLoadingScreen.transform);
-        loader.britishComicPanels = Sprites(MissionsPerSide);
-        loader.germanComicPanels = Sprites(MissionsPerSide);
+        loader.britishComicPanels = SceneKit.BlankSprites(MissionsPerSide);
+        loader.germanComicPanels = SceneKit.BlankSprites(MissionsPerSide);
         loader.missionNameLabel = Label("MissionName", loader.comicLoadingScreen.transform);
     }
 
     // ------------------------------------------------------------------ shared widgets
-
-    /// <summary>Pilot rank: level number and rank sprite (UIPilotUpgradeLevelDisplayIcon).</summary>
-    static UIPilotUpgradeLevelDisplayIcon RankIcon(string name, Transform parent)
-    {
-        GameObject go = Node(name, parent);
-        UIPilotUpgradeLevelDisplayIcon icon = go.AddComponent<UIPilotUpgradeLevelDisplayIcon>();
-        icon.levelDisplay = Label("Level", go.transform);
-        icon.iconDisplay = Pic("Rank", go.transform);
-        int[] levels = { 0, 5, 10, 15, 20, 25 };
-        icon.iconLevelTypes = new UIPilotUpgradeLevelDisplayIcon.IconLevelType[levels.Length];
-        for (int i = 0; i < levels.Length; i++)
-        {
-            icon.iconLevelTypes[i] = new UIPilotUpgradeLevelDisplayIcon.IconLevelType();
-            icon.iconLevelTypes[i].iconLevelNum = levels[i];
-            icon.iconLevelTypes[i].iconSprite = SceneKit.BlankSprite();
-        }
-        return icon;
-    }
 
     /// <summary>A "new content" badge on a button (UIPlaneNewContentAvailable).</summary>
     static UIPlaneNewContentAvailable NewBadge(Button button, params RewardManager.TypeOfReward[] types)
@@ -190,7 +172,7 @@ partial class MenuBuilder
         levelUp.planeUnlockedObject = Node("PlaneUnlocked", go.transform);
         levelUp.planeUnlockedText = Label("PlaneName", levelUp.planeUnlockedObject.transform);
         levelUp.planeUnlockedImage = Pic("Plane", levelUp.planeUnlockedObject.transform);
-        levelUp.uIPilotUpgradeLevelDisplayIcon = RankIcon("Rank", go.transform);
+        levelUp.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("Rank", go.transform);
         PlaneUnlockManager.PlaneToUnlock[] unlockable = unlocks.planesToUnlock;
         levelUp.unlockPlaneDisplay = new UILevelUpScreenController.UnlockPlaneDisplay[unlockable.Length];
         for (int i = 0; i < unlockable.Length; i++)
@@ -277,7 +259,7 @@ partial class MenuBuilder
         Button pilot = Btn("Pilot", go.transform, Open("Pilot"), pilotUpgrade.RefreshAllPilotUpgradeButtons, sounds.PlayButtonPress);
         UIPilotUpgradeLevelDisplay levelDisplay = pilot.gameObject.AddComponent<UIPilotUpgradeLevelDisplay>();
         levelDisplay.experienceManager = experience;
-        levelDisplay.uIPilotUpgradeLevelDisplayIcon = RankIcon("Rank", pilot.transform);
+        levelDisplay.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("Rank", pilot.transform);
         UIPilotUpgradeSkillPointsDisplay points = Node("SkillPoints", pilot.transform).AddComponent<UIPilotUpgradeSkillPointsDisplay>();
         points.skillPointDisplay = Label("Count", points.transform);
         points.imageToHide = Pic("Badge", points.transform);
@@ -295,7 +277,7 @@ partial class MenuBuilder
         // The game's logo is drawn per language; the news banner exists in each language
         LanguageImageController logo = Pic("Logo", go.transform).gameObject.AddComponent<LanguageImageController>();
         logo.targetImage = logo.GetComponent<Image>();
-        logo.languageSprites = Sprites((int)LanguageType.COUNT);
+        logo.languageSprites = SceneKit.BlankSprites((int)LanguageType.COUNT);
         LanguageObjectSwapper banner = go.AddComponent<LanguageObjectSwapper>();
         banner.englishObjects = new[] { Pic("BannerEnglish", go.transform).gameObject };
         banner.frenchObjects = new[] { Pic("BannerFrench", go.transform).gameObject };
@@ -360,7 +342,7 @@ partial class MenuBuilder
         button.germanSprite = SceneKit.BlankSprite();
         button.uIButtonSetVisualStatus = Status(buttonPrefab);
         button.GameModeIcon = Pic("GameMode", buttonPrefab.transform);
-        button.missionIcons = Sprites(3); // by MissionType
+        button.missionIcons = SceneKit.BlankSprites(3); // by MissionType
         press.onClick.AddListener(button.SetButtonPressed);
         pages.buttonObject = buttonPrefab;
 
@@ -419,7 +401,7 @@ partial class MenuBuilder
         hangar.startButton = Btn("Start", go.transform, () => levelManager.StartLoadingScreen("newMission")).gameObject;
         Button locked = Btn("PlaneLocked", go.transform, hangar.OpenStoreForLockedPlane);
         hangar.planeNotUnlockedButton = locked.gameObject;
-        hangar.uIPilotUpgradeLevelDisplayIcon = RankIcon("LevelRequired", locked.transform);
+        hangar.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("LevelRequired", locked.transform);
         Btn("Back", go.transform, Open("LevelSelect"));
 
         GameObject rotate = Node("RotateArea", go.transform);
@@ -478,7 +460,7 @@ partial class MenuBuilder
 
         box.lootBoxCountText = Label("Count", t);
         box.LootboxBackgroundImage = Pic("Background", t);
-        box.LootboxBackgroundSprites = Sprites(2);
+        box.LootboxBackgroundSprites = SceneKit.BlankSprites(2);
         box.noLootBoxAvailable = Label("NoLootBox", t, "No loot boxes").gameObject;
         box.NoLootboxFadeAnimator = Anim(box.noLootBoxAvailable);
         box.audioSource = Sound("XPCounter", t);
@@ -530,14 +512,14 @@ partial class MenuBuilder
         Button buyPlane = Btn("BuyPlane", p);
         buyPlane.onClick.AddListener(buyPlane.gameObject.AddComponent<UIBuyPlaneFromLootBox>().ButtonPressed);
         box.buyPlaneButton = buyPlane.gameObject;
-        box.uIPilotUpgradeLevelDisplayIconBuyPlane = RankIcon("LevelRequired", buyPlane.transform);
+        box.uIPilotUpgradeLevelDisplayIconBuyPlane = SceneKit.RankIcon("LevelRequired", buyPlane.transform);
 
         // Duplicate: XP given back, shown on a pilot level bar
         box.duplicateObject = Node("Duplicate", p);
         Transform d = box.duplicateObject.transform;
         box.duplicateTextDisplay = Label("XP", d);
         box.xPEarnedDuringMissionText = Label("XPEarned", d);
-        box.uIPilotUpgradeLevelDisplayIcon = RankIcon("Rank", d);
+        box.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("Rank", d);
         box.PlayerLevelNext = Label("NextLevel", d);
         box.xPTotalEarned = Label("XPTotal", d);
         box.PlayerLevelProgressBar = Pic("Progress", d);
@@ -844,7 +826,7 @@ partial class MenuBuilder
         GameObject layer = Node("Tutorials", canvas);
         TutorialManager manager = layer.AddComponent<TutorialManager>();
         manager.TutorialElements = GameData.Tutorials();
-        manager.HighlightShapes = Sprites(2);
+        manager.HighlightShapes = SceneKit.BlankSprites(2);
         manager.Highlighter = Pic("Highlighter", layer.transform).rectTransform;
         manager.Blocker = Pic("Blocker", layer.transform).gameObject;
 

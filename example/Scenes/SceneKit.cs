@@ -73,6 +73,32 @@ public static class SceneKit
         return Sprite.Create(BlankTexture(), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
     }
 
+    public static Sprite[] BlankSprites(int _count)
+    {
+        Sprite[] sprites = new Sprite[_count];
+        for (int i = 0; i < _count; i++)
+            sprites[i] = BlankSprite();
+        return sprites;
+    }
+
+    /// <summary>A pilot rank badge: the level and the sprite of the highest rank reached (ranks every 5 levels).</summary>
+    public static UIPilotUpgradeLevelDisplayIcon RankIcon(string _name, Transform _parent)
+    {
+        GameObject go = UI(_name, _parent);
+        UIPilotUpgradeLevelDisplayIcon icon = go.AddComponent<UIPilotUpgradeLevelDisplayIcon>();
+        icon.levelDisplay = Label("Level", go.transform);
+        icon.iconDisplay = Picture("Rank", go.transform);
+        int[] levels = { 0, 5, 10, 15, 20, 25 };
+        icon.iconLevelTypes = new UIPilotUpgradeLevelDisplayIcon.IconLevelType[levels.Length];
+        for (int i = 0; i < levels.Length; i++)
+        {
+            icon.iconLevelTypes[i] = new UIPilotUpgradeLevelDisplayIcon.IconLevelType();
+            icon.iconLevelTypes[i].iconLevelNum = levels[i];
+            icon.iconLevelTypes[i].iconSprite = BlankSprite();
+        }
+        return icon;
+    }
+
     public static Material BlankMaterial()
     {
         return new Material("blank");
