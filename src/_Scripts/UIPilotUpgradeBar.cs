@@ -82,7 +82,7 @@ public class UIPilotUpgradeBar : MonoBehaviour {
     public bool CanPlayerAffordThisUpgrade()
     {
         int priceResult = GetNextPrice();
-        if (GameSettings.Instance.CanAffordSkillPoints(priceResult))
+        if (priceResult > 0 && GameSettings.Instance.CanAffordSkillPoints(priceResult))
         {
             return true;
         }

@@ -125,6 +125,13 @@ public class PlayerPlaneTests : GameTest
         Input.SetTouches();
         Frames(60);
         Assert.Equal(0f, AxisX, 3);
+        // Fire held by finger 0, the stick by finger 1; fire lifted: the stick's finger is now the first touch
+        Input.SetTouches(new Touch(0, new Vector2(1700f, 300f)), new Touch(1, new Vector2(300f, 300f)));
+        Frames(2);
+        Input.SetTouches(new Touch(1, new Vector2(300f + 400f / sensitivity, 300f)));
+        Frames(2);
+        Assert.Equal(1f, AxisX, 3);
+        Input.SetTouches();
 
         // Fixed joystick (options toggle): the centre stays where the stick is drawn
         ChooseInput(c => { c.contextFixedJoystick.isOn = true; return c.touchInput.optionsButton; });

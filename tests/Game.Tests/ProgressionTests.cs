@@ -264,6 +264,12 @@ public class ProgressionTests : GameTest
         Assert.False(luck.upgradeButton.interactable);  // 3 costs more than the 2 left
         Assert.True(clip.upgradeButton.interactable);
         Assert.True(pilot.respecButton.interactable);
+        Assert.True(Array.Find(pilot.GetComponentsInChildren<Button>(), b => b.name == "Back").Click());
+        EngineHost.RunFrames(1);
+        UIPilotUpgradeSkillPointsDisplay badge = UnityEngine.Object.FindObjectOfType<UIPilotUpgradeSkillPointsDisplay>();
+        Assert.Equal("2", badge.skillPointDisplay.text);   // the main menu's Pilot button
+        GameObject.Find("Pilot").GetComponent<Button>().Click();
+        EngineHost.RunFrames(1);
 
         luck.SpendUpgrade();                            // unaffordable: nothing happens
         Assert.Equal(2, GameSettings.Instance.GetPilotSkillLevel(PilotSkillType.LUCK));
@@ -293,6 +299,9 @@ public class ProgressionTests : GameTest
         Assert.False(regen.priceOfUpgradeText.enabled);
         Assert.True(regen.priceUpgradeCompleteStarImage.enabled);
         Assert.Equal("3/s", regen.currentSkillpointText.text); // the top of healthRegenBounds
+        Assert.True(Array.Find(pilot.GetComponentsInChildren<Button>(), b => b.name == "Back").Click());
+        EngineHost.RunFrames(1);
+        Assert.False(UnityEngine.Object.FindObjectOfType<UIPilotUpgradeSkillPointsDisplay>().imageToHide.enabled); // nothing affordable
     }
 
     // ------------------------------------------------------------------ J17 pilot skills take effect

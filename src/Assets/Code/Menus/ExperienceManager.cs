@@ -151,6 +151,7 @@ public class ExperienceManager : MonoBehaviour
 		}
 
 		RefreshAllLevelDisplays(currentPlayerLevel);
+		uIPilotUpgradeSkillPointsDisplay = FindObjectsOfType<UIPilotUpgradeSkillPointsDisplay>();
 	}
 	
 	void Update()

@@ -88,7 +88,7 @@ public class UIJoystickController : MonoBehaviour
                 lastNonValidTouchID = i;
 
                 if(!isTouchActive ||
-                   lastNonValidTouchID != touchID)
+                   Input.touches[i].fingerId != touchID)
                 {
                     this.touchID = Input.touches[i].fingerId;
                     if(!isFixedJoystick)
