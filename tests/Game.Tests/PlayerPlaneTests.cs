@@ -269,6 +269,10 @@ public class PlayerPlaneTests : GameTest
         Input.SetJoystickNames();
         Assert.True(Program.RunUntil(() => notice.activeSelf, 5f, null));
         Assert.Equal(0f, Time.timeScale);
+        Input.SetJoystickNames("Gamepad");   // it comes back: time runs again; then it is lost again
+        Assert.True(Program.RunUntil(() => !notice.activeSelf && Time.timeScale > 0f, 5f, null));
+        Input.SetJoystickNames();
+        Assert.True(Program.RunUntil(() => notice.activeSelf, 5f, null));
         notice.GetComponentInChildren<Button>().Click();
         Assert.False(notice.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("ignore_controller_disconnect"));
@@ -301,7 +305,7 @@ public class PlayerPlaneTests : GameTest
         Assert.Equal("joystick_axis_9", Inputs.GetButtonBindingName(B.GAMEPLAY_DODGE_RIGHT));
         Assert.Equal(1, PlayerPrefs.GetInt("controller_left_dodge_neg"));
         Inputs.RecordAxisPress(A.HORIZONTAL_MOVEMENT);
-        Input.SetAxis("joystick_axis_8", 0.7f);
+        Input.SetAxis("joystick_axis_8", -0.7f);   // pushed left: the axis reads inverted
         Frames(1);
         Assert.Equal("joystick_axis_8", PlayerPrefs.GetString("controller_horizontal_pureaxis"));
         Frames(1);
@@ -313,6 +317,9 @@ public class PlayerPlaneTests : GameTest
         Inputs.LoadControls();
         Assert.Equal("4", Inputs.GetButtonBindingName(B.GAMEPLAY_SHOOT));
         Assert.Equal("joystick_axis_9", Inputs.GetButtonBindingName(B.GAMEPLAY_DODGE_LEFT));
+        Input.SetAxis("joystick_axis_8", -0.7f);
+        Frames(1);
+        Assert.Equal(0.7f, AxisX);   // its direction kept too
     }
 
     [Fact]

@@ -213,7 +213,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 		{
 			if ( !ignoreDisconnect )
 			{
-				timeSinceLastConnectionCheck += Time.deltaTime;
+				timeSinceLastConnectionCheck += Time.unscaledDeltaTime;
 
 				if ( timeSinceLastConnectionCheck >= timeBetweenConnectionChecks &&
 					 disconnectedDisplay != null )
@@ -412,6 +412,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 		for ( int i = 0; i < axisBindings.Length; i++ )
 		{
 			PlayerPrefs.SetString( axisBindings[i].prefsName + "_pureaxis", axisBindings[i].axisName );
+			PlayerPrefs.SetInt( axisBindings[i].prefsName + "_neg", axisBindings[i].isNegative ? 1 : 0 );
 		}
 
 		PlayerPrefs.Save();
@@ -439,6 +440,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 			if ( PlayerPrefs.HasKey( axisBindings[i].prefsName + "_pureaxis" ) )
 			{
 				axisBindings[i].axisName = PlayerPrefs.GetString( axisBindings[i].prefsName + "_pureaxis" );
+				axisBindings[i].isNegative = PlayerPrefs.GetInt( axisBindings[i].prefsName + "_neg" ) == 1;
 			}
 		}
 	}
