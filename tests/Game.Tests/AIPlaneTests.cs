@@ -62,6 +62,7 @@ public class AIPlaneTests : GameTest
     [Fact]
     public void J74_PooledAIPlanesLoadTheirParametersAndResetThem()
     {
+        GameSettings.Instance.SetDifficultyModActive(DifficultyModType.MoreAce, true);
         Mission("MissionB1");
         List<AIPlaneEntity> enemies = Planes(AIPlaneType.ENEMY), allies = Planes(AIPlaneType.ALLY);
         Assert.Equal(3, enemies.Count);
@@ -108,6 +109,11 @@ public class AIPlaneTests : GameTest
         Assert.Equal(fokkerHealth.startingHealth, fokkerHealth.currentHealth);
         Assert.Equal(0.5f, fokker.GetComponent<PlaneSpeedController>().SpeedMod);
         Assert.True(fokker.GetComponent<PlaneMovementController>().enabled);
+
+        // Wave 1: its MoreAce ace is more aggressive than the other plane of its difficulty
+        enemies.ForEach(ai => Hit(ai, 10000, manager.GetPlayerPlane()));
+        EngineHost.RunFrames(2);
+        Assert.Equal(Enemy(PlaneModelType.ALBATROS_II).parameters.aggressiveness * manager.GetRawValues().aiAceAggressiveness, Enemy(PlaneModelType.ALBATROS_III).parameters.aggressiveness, 4);
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 

@@ -466,6 +466,7 @@ public class TutorialAndToolsTests : GameTest
         System.Collections.Generic.List<AIPlaneEntity> near = enemies.FindAll(e => Vector3.Distance(e.transform.position, player.position) < range - 100f);
         Press("b");
         RunUntil(() => near.TrueForAll(e => !e.GetComponent<HealthController>().IsAlive()), 300);
+        Assert.Empty(EngineHost.ScriptExceptions);
 
         Press("t");
         Assert.Equal(1, ally.GetCurrentHealth());

@@ -507,7 +507,7 @@ public class AIPlaneEntity : MonoBehaviour {
             value += UnityEngine.Random.Range(0.0f, parameters.healthPercentForLeadChance * _percentOverride);
 
             //if the value is close to one, there is a chance that the ai plane will lead the target
-            if (value >= 1 - parameters.healthPercentForLeadChance) {
+            if (value >= 1 - parameters.healthPercentForLeadChance && _shooter != null) {
                 maneuverController.ClearState();
                 leadState.SetShooterForward(_shooter.transform.forward);
                 TransitionStates(AIPlaneState.LEADING);

@@ -297,13 +297,13 @@ public class PlaneManager : MonoBehaviour
 		_planeParams.turnSpeed = Mathf.Lerp (planeValues.aiTurnSpeedModBounds.x, planeValues.aiTurnSpeedModBounds.y, _difficulty) * Mathf.Lerp (planeValues.turnSpeedBounds.x, planeValues.turnSpeedBounds.y, statsLoader.data [modelStatIndex].turnSpeed);
 		_planeParams.startMoveSpeed = _planeParams.currentMoveSpeed = Mathf.Lerp (planeValues.moveSpeedBounds.x, planeValues.moveSpeedBounds.y, statsLoader.data [modelStatIndex].performance);
 
+		_params.aggressiveness = Mathf.Lerp (planeValues.aiAggressivenessBounds.x, planeValues.aiAggressivenessBounds.y, _difficulty) / planeValues.aiAggressivenessBounds.y;
 		if (_IsAce) {
 			_params.weaponDamage *= planeValues.aiAceWeaponDamage;
 			_params.baseHealth *= planeValues.aiAceBaseHealth;
 			_params.aggressiveness *= planeValues.aiAceAggressiveness;
 		}
 
-		_params.aggressiveness = Mathf.Lerp (planeValues.aiAggressivenessBounds.x, planeValues.aiAggressivenessBounds.y, _difficulty) / planeValues.aiAggressivenessBounds.y;
 		if (GameSettings.Instance.IsDifficultyModActive (DifficultyModType.Leadshot)) {
 			_params.aggressiveness *= proModeAggroMod;
 		}
