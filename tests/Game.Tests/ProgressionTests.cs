@@ -58,7 +58,7 @@ public class ProgressionTests : GameTest
     }
 
     [Fact]
-    public void WinningTheLastMissionOfASideUnlocksNothingBeyondIt()
+    public void WinningAMissionUnlocksOnlyALockedNextOne()
     {
         Play.Menu();
         LevelManager levels = LevelManager.Instance;
@@ -68,6 +68,12 @@ public class ProgressionTests : GameTest
         Assert.Equal(MissionState.LOCKED, levels.GetMissionState(25, true));
         Assert.False(SecurePlayerPrefs.HasKey("Level26G"));
         Assert.Equal(1, levels.HowManyLevelsPlayerCompleted());
+        // B1 won again after B2 was won: B2 stays finished
+        levels.SetMissionState(2, true, MissionState.FINISHED);
+        MenuActions.PickMission("B", 1);
+        levels.SetLevelCompleted();
+        Assert.Equal(MissionState.FINISHED, levels.GetMissionState(2, true));
+        Assert.Equal(3, levels.HowManyLevelsPlayerCompleted());
     }
 
     // ------------------------------------------------------------------ J11 pilot XP and level-ups

@@ -441,7 +441,7 @@ public class LevelManager : MonoBehaviour {
             MissionState.FINISHED);
 
         //If this isn't the last mission
-        if (missionNumToLoad < britishMissionStates.Length)
+        if (missionNumToLoad < britishMissionStates.Length && GetMissionState(missionNumToLoad + 1, GetIsBritishMission()) == MissionState.LOCKED)
         {
             //Set the next one to unlocked.
             SetMissionState(missionNumToLoad + 1, GetIsBritishMission(),
