@@ -30,7 +30,7 @@ public class CoreObjects
     public Button pauseButton, resumeButton, optionsButton, touchControlsTab, optionsBackButton, pauseMenuButton;
     public RectTransform joystickZone;
     public TutorialPopupController tutorialPopup;
-    public Button victoryContinueButton;
+    public Button victoryContinueButton, skipKillCamButton;
     public Button gameOverMenuButton;
     public UIResultScreenController resultScreen;
     public UINotificationController notification;
@@ -665,6 +665,11 @@ class CoreBuilder
         results.uIResultScreenTotal = total;
         results.animator = animator;
         result.resultScreen = results;
+
+        // Skip button of the kill cam (on the ClearGameplay canvas, up while the kill cam films)
+        Button skip = SceneKit.Press("SkipKillCamButton", clearGameplay.transform);
+        skip.onClick.AddListener(results.SkipKillCam);
+        result.skipKillCamButton = skip;
 
         // Level-up popup (shown after the XP count when the pilot levelled up)
         levelUpPanel = UI("LevelUp", t, new Vector2(960f, 540f), new Vector2(700f, 500f));

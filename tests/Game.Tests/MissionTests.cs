@@ -237,9 +237,9 @@ public class MissionTests : GameTest
         Assert.Same(escorts[1].gameObject, mission.GetLastEscortPlaneToHitWaypoint());
         Assert.Equal("ClearGameplay", UIManager.Instance.currentState);   // the kill cam films the last escort home
 
-        // J54: skipping the kill cam shows the results at once, time stopped, the main camera off
+        // J54: the skip button shows the results at once, time stopped, the main camera off
         UIResultScreenController results = CoreScene.Last.resultScreen;
-        results.SkipKillCam();
+        Assert.True(CoreScene.Last.skipKillCamButton.Click());
         Assert.Equal("Victory", UIManager.Instance.currentState);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(results.mainCamera.enabled);
