@@ -372,6 +372,9 @@ class CoreBuilder
             result.shootButton,
             HoldableButton(touchCanvas, "ReloadButton", new Vector2(1500f, 120f), PlayerInputButtonType.GAMEPLAY_RELOAD),
             HoldableButton(touchCanvas, "BulletTimeButton", new Vector2(1650f, 360f), PlayerInputButtonType.GAMEPLAY_BULLETTIME),
+            TouchArea("SquadLeftButton", new Vector2(100f, 600f), PlayerInputButtonType.GAMEPLAY_SQUAD_LEFT, swipe),
+            TouchArea("SquadRightButton", new Vector2(1820f, 600f), PlayerInputButtonType.GAMEPLAY_SQUAD_RIGHT, swipe),
+            TouchArea("PauseButton", new Vector2(1850f, 1020f), PlayerInputButtonType.GAMEPLAY_PAUSE, null),
         };
 
         // Tilt: the same buttons; steering from the accelerometer
@@ -417,6 +420,26 @@ class CoreBuilder
         go.AddComponent<Image>().sprite = SceneKit.BlankSprite();
         TouchInputHoldableButton button = go.AddComponent<TouchInputHoldableButton>();
         button.buttonType = _type;
+        return button;
+    }
+
+    /// <summary>
+    /// A held button of the touch canvas laid over a HUD button (wingman, pause): an invisible area that catches the
+    /// finger (UITouchableArea). On a squad area a swipe begun there and slid off goes on to the swipe controller.
+    /// </summary>
+    TouchInputHoldableButton TouchArea(string _name, Vector2 _position, PlayerInputButtonType _type, UISwipeController _swipe)
+    {
+        GameObject go = UI(_name, touchCanvas.transform, _position, new Vector2(120f, 120f));
+        go.AddComponent<UITouchableArea>();
+        TouchInputHoldableButton button = go.AddComponent<TouchInputHoldableButton>();
+        button.buttonType = _type;
+        if (_swipe != null)
+        {
+            UIPointerEventForwarder forwarder = go.AddComponent<UIPointerEventForwarder>();
+            forwarder.forwardDownEvents = true;
+            forwarder.pointerDownObject = _swipe.gameObject;
+            forwarder.pointerUpObject = _swipe.gameObject;
+        }
         return button;
     }
 
@@ -681,6 +704,10 @@ class CoreBuilder
         levelUp.planeUnlockedText = SceneKit.Label("Name", levelUp.planeUnlockedObject.transform);
         levelUp.planeUnlockedImage = SceneKit.Picture("Image", levelUp.planeUnlockedObject.transform);
         levelUp.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("Rank", levelUpPanel.transform);
+        // Sparkles (Play On Awake), run on real time while the results hold time still
+        GameObject sparkles = UI("Sparkles", levelUpPanel.transform, Vector2.zero, new Vector2(700f, 500f));
+        sparkles.AddComponent<ParticleSystem>().Play();
+        sparkles.AddComponent<ParticleUnscaledTimeFix>();
         levelUp.unlockPlaneDisplay = new UILevelUpScreenController.UnlockPlaneDisplay[(int)PlaneModelType.COUNT - 1];
         for (int i = 0; i < levelUp.unlockPlaneDisplay.Length; i++)
         {
@@ -690,8 +717,11 @@ class CoreBuilder
             plane.planeName = planeManager.planeTypeInfo[i].displayName;
             levelUp.unlockPlaneDisplay[i] = plane;
         }
+        // The outro's end event (DisableAfterAnimation) closes it
+        DisableAfterAnimation hide = levelUpPanel.AddComponent<DisableAfterAnimation>();
         Button close = SceneKit.Press("CloseButton", levelUpPanel.transform);
         close.onClick.AddListener(levelUp.RemoveLevelUpScreen);
+        close.onClick.AddListener(hide.SetObjectActive);
 
         experienceManager.levelUpObject = levelUpPanel;
         experienceManager.levelUpAnimation = levelUp.animator;

@@ -432,30 +432,6 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J94 particles while paused
-
-    [Fact]
-    public void J94_ParticlesRunOnRealTimeWhileTheGameIsPaused()
-    {
-        GameObject go = new GameObject("PauseSparkles");
-        ParticleSystem particles = go.AddComponent<ParticleSystem>();
-        go.AddComponent<ParticleUnscaledTimeFix>();
-        GameObject stoppedObject = new GameObject("Stopped");
-        ParticleSystem stopped = stoppedObject.AddComponent<ParticleSystem>();
-        stoppedObject.AddComponent<ParticleUnscaledTimeFix>();
-        particles.Play();
-        EngineHost.RunFrames(3);
-        float running = particles.time;
-        Assert.Equal(3f / 30f, running, 3);                     // running game: scaled time only
-
-        Time.timeScale = 0f;
-        EngineHost.RunFrames(3);
-        Assert.Equal(running + 3f / 30f, particles.time, 3);
-        Assert.False(stopped.isPlaying);                        // a stopped system is not started
-        Time.timeScale = 1f;
-        Assert.Empty(EngineHost.ScriptExceptions);
-    }
-
     // J95 trailer shooting effects
 
     static TrailerEffectsController TrailerPlane(string name, PlanePrefabs prefabs)

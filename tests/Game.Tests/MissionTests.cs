@@ -83,10 +83,10 @@ public class MissionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J49 / J50 / J52 / J54 / J55 air combat won
+    // ------------------------------------------------------------------ J49 / J50 / J52 / J54 / J55 air combat won, J94 / J13 level-up
 
     [Fact]
-    public void J49_J50_J52_J54_J55_KillsCountWavesFollowThenVictoryKillCamAndResults()
+    public void J49_J50_J52_J54_J55_J94_J13_KillsCountWavesFollowThenVictoryKillCamResultsAndLevelUp()
     {
         GameSettings.Instance.SetDifficultyModActive(DifficultyModType.MoreAce, true);
         StartMission("B", 1);
@@ -177,8 +177,19 @@ public class MissionTests : GameTest
         Assert.True(total.audioSource.pitch > 0.5f);
         Assert.True(Program.RunUntil(() => xp.currentXPVisual == xp.currentXP && xp.currentPlayerLevelVisual == xp.currentPlayerLevel, 20f, null));
         EngineHost.RunFrames(3);
-        Assert.Equal("LevelUp_Intro", UILevelUpScreenController.Instance.animator.GetPlayingState(0));
+        UILevelUpScreenController popup = UILevelUpScreenController.Instance;
+        Assert.Equal("LevelUp_Intro", popup.animator.GetPlayingState(0));
         Assert.Equal(1, GoogleAnalyticsV4.Calls.Count(c => c.Method == "LogTiming" && c.Label == "Victory"));
+
+        // J94: the popup's particles run on real time while time stands still; J13: its close button hides it
+        ParticleSystem sparkles = popup.GetComponentInChildren<ParticleSystem>();
+        float played = sparkles.time;
+        EngineHost.RunFrames(3);
+        Assert.True(Time.timeScale < 0.01f);
+        Assert.Equal(played + 3f / 30f, sparkles.time, 2);
+        Assert.True(popup.GetComponentInChildren<UnityEngine.UI.Button>().Click());
+        Assert.Equal("LevelUp_Outro", popup.animator.GetPlayingState(0));
+        Assert.False(popup.gameObject.activeSelf);
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 

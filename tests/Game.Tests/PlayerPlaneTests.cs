@@ -197,6 +197,22 @@ public class PlayerPlaneTests : GameTest
         Frames(2);
         Assert.Equal(S.IDLE, shoot.GetButtonState());
         Assert.False(Inputs.IsButtonHeld(B.GAMEPLAY_SHOOT));
+
+        // Squad and pause held on the touch canvas; a swipe begun on a squad area (slid off it) still dodges
+        TouchInputHoldableButton[] held = Impl<TouchInputImplementation>().buttonControllers;
+        TouchInputHoldableButton squad = System.Array.Find(held, b => b.buttonType == B.GAMEPLAY_SQUAD_LEFT);
+        UIPointerEventForwarder forwarder = squad.GetComponent<UIPointerEventForwarder>();
+        squad.OnPointerDown(At(100f, 600f));
+        forwarder.OnPointerDown(At(100f, 600f));
+        Frames(3);
+        Assert.True(Inputs.IsButtonHeld(B.GAMEPLAY_SQUAD_LEFT));
+        forwarder.OnPointerExit(At(300f, 600f));
+        squad.OnPointerUp(At(300f, 600f));
+        forwarder.OnPointerUp(At(300f, 600f));
+        Assert.True(Inputs.IsButtonDown(B.GAMEPLAY_DODGE_RIGHT));
+        System.Array.Find(held, b => b.buttonType == B.GAMEPLAY_PAUSE).OnPointerDown(At(1850f, 1020f));
+        Frames(3);
+        Assert.True(GameManager.Instance.IsGamePaused());
     }
 
     [Fact]
