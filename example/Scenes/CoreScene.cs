@@ -506,6 +506,9 @@ class CoreBuilder
         maneuversView.barImage = SceneKit.Picture("Bar", maneuvers.transform);
         maneuversView.planeIconImage = SceneKit.Picture("PlaneIcon", maneuvers.transform);
         maneuversView.planeManeuverController = playerManeuvers;
+        FillRateNumToText maneuversPercent = maneuvers.AddComponent<FillRateNumToText>();
+        maneuversPercent.fillImage = maneuversView.barImage;
+        maneuversPercent.textDisplay = SceneKit.Label("Percent", maneuvers.transform);
 
         GameObject speedLines = UI("SpeedLines", t, ScreenSize * 0.5f, ScreenSize);
         SpeedLinesControllerView speedView = speedLines.AddComponent<SpeedLinesControllerView>();

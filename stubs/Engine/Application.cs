@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Application. isEditor is host-settable (false by default: the editor-only debug paths
-// stay off); isPlaying is always true. persistentDataPath is EngineHost.SaveFolder. OpenURL opens nothing: it
+// Stand-in for UnityEngine.Application. isEditor and isPlaying are host-settable (false and true by default: the
+// editor-only debug paths and edit mode stay off). persistentDataPath is EngineHost.SaveFolder. OpenURL opens nothing: it
 // records the URL in LastOpenedURL (host-readable) and prints it. CanStreamedLevelBeLoaded is true for a scene
 // registered with EngineHost.RegisterScene.
 using System;
@@ -10,7 +10,7 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isEditor { get; set; }
-        public static bool isPlaying => true;
+        public static bool isPlaying { get; set; } = true;
         public static string version { get; } = "1.0";
         public static string bundleIdentifier { get; } = "com.example.aceswings";
 

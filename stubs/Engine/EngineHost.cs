@@ -127,7 +127,7 @@ namespace UnityEngine
 
         /// <summary>Forgets every object (including DontDestroyOnLoad ones; no messages run), loaded and registered
         /// scenes, coroutines and trigger state; resets time (timeScale 1, GameTime and RealTime 0), Input, Screen
-        /// (1920x1080), Application.isEditor (false); drops the PlayerPrefs cache; clears ScriptExceptions; invokes
+        /// (1920x1080), Application.isEditor (false) and isPlaying (true); drops the PlayerPrefs cache; clears ScriptExceptions; invokes
         /// ResetHooks.</summary>
         public static void ResetWorld()
         {
@@ -142,6 +142,7 @@ namespace UnityEngine
             Screen.width = 1920;
             Screen.height = 1080;
             Application.isEditor = false;
+            Application.isPlaying = true;
             Application.LastOpenedURL = null;
             PlayerPrefs.DropCache();
             ScriptExceptions.Clear();

@@ -69,10 +69,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J86 gauges
+    // J86 gauges, J102 fill as percent
 
     [Fact]
-    public void J86_GaugesShowHealthAmmoReloadCooldownAndSpeedLines()
+    public void J86_J102_GaugesShowHealthAmmoReloadCooldownAndSpeedLines()
     {
         Play.Mission("B", 1);
         HealthControllerView health = Find<HealthControllerView>();
@@ -118,6 +118,8 @@ public class HudAndEffectsTests : GameTest
         Program.RunFrames(3);
         Assert.True(maneuvers.planeIconImage.enabled);
         Assert.Equal(planeManeuvers.GetCoolDownDurationAsPercent(), maneuvers.barImage.fillAmount, 3);
+        Assert.InRange(maneuvers.barImage.fillAmount, 0.01f, 0.99f);   // J102: its label shows the fill as percent
+        Assert.Equal(Mathf.RoundToInt(maneuvers.barImage.fillAmount * 100f) + "%", maneuvers.GetComponentInChildren<Text>().text);
 
         // Speed lines above 0.6 throttle
         UIThrottleController throttle = Find<UIThrottleController>();

@@ -379,7 +379,9 @@ public class TutorialAndToolsTests : GameTest
         MissionTypeController mission = UnityEngine.Object.FindObjectOfType<MissionTypeController>();
         GameObject first = mission.escortTargets[0], second = mission.escortTargets[1];
         second.name = "A"; // sorted by name: the second waypoint comes first
-        checks.SetEscortTarget();
+        Application.isEditor = true;   // edit mode: the checks' Update renames the escort targets in order
+        Application.isPlaying = false;
+        EngineHost.RunFrame();
         Assert.Equal(new[] { second, first }, mission.escortTargets);
         Assert.Equal("EscortTarget0", second.name);
         Assert.Equal("EscortTarget1", first.name);

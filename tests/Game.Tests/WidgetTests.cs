@@ -5,20 +5,6 @@ using Xunit;
 public class WidgetTests : GameTest
 {
     [Fact]
-    public void J102_FillIsShownAsPercent()
-    {
-        GameObject go = new GameObject("Fill");
-        Image image = new GameObject("Image").AddComponent<Image>();
-        Text text = new GameObject("Text").AddComponent<Text>();
-        FillRateNumToText fill = go.AddComponent<FillRateNumToText>();
-        fill.fillImage = image;
-        fill.textDisplay = text;
-        image.fillAmount = 0.374f;
-        EngineHost.RunFrame();
-        Assert.Equal("37%", text.text);
-    }
-
-    [Fact]
     public void J57_ControlsMoveToTheChosenSide()
     {
         UISetLocationOfObject location = new GameObject("Stick").AddComponent<UISetLocationOfObject>();
