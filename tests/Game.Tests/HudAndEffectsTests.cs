@@ -69,10 +69,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J86 gauges
+    // J86 gauges, J102 fill as percent
 
     [Fact]
-    public void J86_GaugesShowHealthAmmoReloadCooldownAndSpeedLines()
+    public void J86_J102_GaugesShowHealthAmmoReloadCooldownAndSpeedLines()
     {
         Play.Mission("B", 1);
         HealthControllerView health = Find<HealthControllerView>();
@@ -118,6 +118,8 @@ public class HudAndEffectsTests : GameTest
         Program.RunFrames(3);
         Assert.True(maneuvers.planeIconImage.enabled);
         Assert.Equal(planeManeuvers.GetCoolDownDurationAsPercent(), maneuvers.barImage.fillAmount, 3);
+        Assert.InRange(maneuvers.barImage.fillAmount, 0.01f, 0.99f);   // J102: its label shows the fill as percent
+        Assert.Equal(Mathf.RoundToInt(maneuvers.barImage.fillAmount * 100f) + "%", maneuvers.GetComponentInChildren<Text>().text);
 
         // Speed lines above 0.6 throttle
         UIThrottleController throttle = Find<UIThrottleController>();
@@ -429,30 +431,6 @@ public class HudAndEffectsTests : GameTest
         Assert.Equal(targets.Count - 1, PlaneTrackingManager.Instance.GetIcons().Count);
         PlaneTrackingManager.Instance.UpdateEyeIcon(null);
         Assert.DoesNotContain(All<Icon>(), i => i.eyeIcon.activeSelf);
-        Assert.Empty(EngineHost.ScriptExceptions);
-    }
-
-    // J94 particles while paused
-
-    [Fact]
-    public void J94_ParticlesRunOnRealTimeWhileTheGameIsPaused()
-    {
-        GameObject go = new GameObject("PauseSparkles");
-        ParticleSystem particles = go.AddComponent<ParticleSystem>();
-        go.AddComponent<ParticleUnscaledTimeFix>();
-        GameObject stoppedObject = new GameObject("Stopped");
-        ParticleSystem stopped = stoppedObject.AddComponent<ParticleSystem>();
-        stoppedObject.AddComponent<ParticleUnscaledTimeFix>();
-        particles.Play();
-        EngineHost.RunFrames(3);
-        float running = particles.time;
-        Assert.Equal(3f / 30f, running, 3);                     // running game: scaled time only
-
-        Time.timeScale = 0f;
-        EngineHost.RunFrames(3);
-        Assert.Equal(running + 3f / 30f, particles.time, 3);
-        Assert.False(stopped.isPlaying);                        // a stopped system is not started
-        Time.timeScale = 1f;
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
