@@ -2,7 +2,8 @@
 // that registers scenes, runs frames and resets the world. Not a Unity API.
 // One RunFrame: pending Starts; FixedUpdate 0..n times (scaled time is accumulated; each fixed step is followed by
 // the trigger checks, see Physics.cs); Update; coroutines; LateUpdate; EngineTick of engine components;
-// WaitForEndOfFrame coroutines; then the due Destroy calls take effect.
+// WaitForEndOfFrame coroutines; then the due Destroy calls take effect. While Application.isPlaying is false (edit
+// mode), FixedUpdate, Update and LateUpdate reach only [ExecuteInEditMode] scripts.
 // A script exception (in a message, coroutine or EngineTick) is printed and recorded in ScriptExceptions, and the
 // loop goes on, as Unity does.
 using System;

@@ -253,7 +253,8 @@ namespace UnityEngine
         internal static void CallAll(List<Component> list, Func<MessageSet, MethodInfo> pick)
         {
             foreach (Component c in list.ToArray())
-                if (ReceivesUpdates(c)) Send(c, pick(Messages(c.GetType())));
+                if (ReceivesUpdates(c) && (Application.isPlaying || c.GetType().IsDefined(typeof(ExecuteInEditMode), true)))
+                    Send(c, pick(Messages(c.GetType())));
         }
 
         internal static void TickAll(float dt, float udt)
