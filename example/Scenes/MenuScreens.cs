@@ -253,7 +253,7 @@ partial class MenuBuilder
         Button optionsButton = Btn("Options", go.transform, Open("Options"), () => options.SetStartCurrentState("Graphics"), sounds.PlayButtonPress);
         Translated("Label", optionsButton.transform, "options");
 
-        Button lootbox = Btn("LootBoxes", go.transform, Open("LootBox"), sounds.PlayButtonPress);
+        Button lootbox = Btn("LootBoxes", go.transform, Open("LootBox"), () => result.lootbox.Refresh(), () => result.lootbox.UpdateNoLootBoxMessage(), sounds.PlayButtonPress);
         lootbox.gameObject.AddComponent<UILootboxAvailable>().uIButtonSetVisualStatus = Status(lootbox.gameObject);
 
         Button pilot = Btn("Pilot", go.transform, Open("Pilot"), pilotUpgrade.RefreshAllPilotUpgradeButtons, sounds.PlayButtonPress);
@@ -402,6 +402,7 @@ partial class MenuBuilder
         Button locked = Btn("PlaneLocked", go.transform, hangar.OpenStoreForLockedPlane);
         hangar.planeNotUnlockedButton = locked.gameObject;
         hangar.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("LevelRequired", locked.transform);
+        Btn("NoAds", go.transform, hangar.OpenStoreForNoAds).gameObject.AddComponent<UIRemoveAdsButton>();
         Btn("Back", go.transform, Open("LevelSelect"));
 
         GameObject rotate = Node("RotateArea", go.transform);
@@ -583,7 +584,7 @@ partial class MenuBuilder
         store.purchaseCompleteFeedback = Label("PurchaseComplete", t, "Purchase complete").gameObject;
         store.purchaseCompleteFeedback.SetActive(false);
         store.purchaseCompleteAudio = Sound("PurchaseComplete", t);
-        Btn("Back", t, uiManager.GetComponent<UnbreakableButtonLinker>().ReturnToPreviousMenu);
+        Btn("Back", store.mainScrollRoot.transform, uiManager.GetComponent<UnbreakableButtonLinker>().ReturnToPreviousMenu);
     }
 
     /// <summary>A product card (IAPRequestController): labels, image, buy button, and stat bars for a plane.</summary>

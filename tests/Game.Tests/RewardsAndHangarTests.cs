@@ -65,6 +65,9 @@ public class RewardsAndHangarTests : GameTest
         menu.lootbox.AddLootBox(2);
         Assert.Equal(2, GameSettings.Instance.LootboxCount);
         Assert.True(IsNew(badge));
+        badge.GetComponent<Button>().Click();                        // the box screen shows them
+        Assert.Equal("2", menu.lootbox.lootBoxCountText.text);
+        Assert.False(menu.lootbox.noLootBoxAvailable.activeSelf);
         menu.lootbox.DecreaseLootBox();
         Assert.True(IsNew(badge));
         menu.lootbox.DecreaseLootBox();

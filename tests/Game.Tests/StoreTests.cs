@@ -188,12 +188,16 @@ public class StoreTests : GameTest
         Assert.True(store.germanRoot.activeSelf);
         Assert.Equal(2, store.uIButtonScrollThoughListGerman.index);
 
-        store.CloseCurrentMenu();
-        MenuActions.OpenMenu("PlaneSelect");
-        menu.hangar.OpenStoreForNoAds();
+        Button[] buttons = store.GetComponentsInChildren<Button>(true);
+        Button back = buttons.First(b => b.name == "Back");
+        Assert.False(back.Click());                                       // a grid page is left with its ClosePage first
+        buttons.First(b => b.name == "ClosePage").Click();
+        Assert.True(back.Click());
+        Assert.Equal("PlaneSelect", UIManager.Instance.currentState);
+        menu.hangar.GetComponentInChildren<UIRemoveAdsButton>().GetComponent<Button>().Click();
         Assert.Equal("Store", UIManager.Instance.currentState);
         Assert.Equal(0, store.uIButtonScrollThoughListMainMenu.index);
-        Assert.True(store.mainScrollRoot.activeSelf);
+        Assert.True(store.removeAdsButton.gameObject.activeInHierarchy);
 
         MenuActions.OpenMenu("Menu");
         Object.FindObjectOfType<UIRemoveAdsButton>().GetComponent<Button>().Click();
@@ -262,6 +266,7 @@ public class StoreTests : GameTest
 
         AdsManager.Instance.NoAdsPurchased();
         Assert.False(removeAds.activeSelf);
+        Assert.False(MenuScene.Last.hangar.GetComponentInChildren<UIRemoveAdsButton>(true).gameObject.activeSelf);
         Assert.True(AdsManager.Instance.HaveNoAdsBeenPurchased());
         SecurePlayerPrefs.GetInstance().Reload();
         Assert.Equal(1, SecurePlayerPrefs.GetInt("ads_removed"));
