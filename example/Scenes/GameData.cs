@@ -48,7 +48,7 @@ public static class GameData
         return infos;
     }
 
-    /// <summary>PlaneUnlockManager.planesToUnlock: every plane above level 1 at its PlaneStats level.</summary>
+    /// <summary>PlaneUnlockManager.planesToUnlock: every hangar plane above level 1 at its PlaneStats level.</summary>
     public static PlaneUnlockManager.PlaneToUnlock[] PlaneUnlocks()
     {
         System.Collections.Generic.List<PlaneUnlockManager.PlaneToUnlock> list = new System.Collections.Generic.List<PlaneUnlockManager.PlaneToUnlock>();
@@ -56,10 +56,11 @@ public static class GameData
         {
             for (int i = 0; i < Stats.data.Length; i++)
             {
-                if (Stats.data[i].levelToUnlock != level)
+                PlaneModelType type = (PlaneModelType)(i + 1);
+                if (Stats.data[i].levelToUnlock != level || Array.IndexOf(MenuBuilder.BritishHangar, type) < 0 && Array.IndexOf(MenuBuilder.GermanHangar, type) < 0)
                     continue;
                 PlaneUnlockManager.PlaneToUnlock unlock = new PlaneUnlockManager.PlaneToUnlock();
-                unlock.planeModelType = (PlaneModelType)(i + 1);
+                unlock.planeModelType = type;
                 unlock.LevelToUnlockPlane = level;
                 list.Add(unlock);
             }

@@ -8,12 +8,12 @@ using UnityEngine;
 partial class MenuBuilder
 {
     // Planes the player can fly, by side, in hangar order (the store sells the others of these).
-    static readonly PlaneModelType[] BritishHangar =
+    internal static readonly PlaneModelType[] BritishHangar =
     {
         PlaneModelType.SOPWITH_STRUTTER, PlaneModelType.SOPWITH_PUP, PlaneModelType.NIEUPORT_17,
         PlaneModelType.SOPWITH_TRIPLANE, PlaneModelType.BRISTOL
     };
-    static readonly PlaneModelType[] GermanHangar =
+    internal static readonly PlaneModelType[] GermanHangar =
     {
         PlaneModelType.FOKKER_III, PlaneModelType.HALBERSTADT_D_II, PlaneModelType.ALBATROS_I,
         PlaneModelType.ALBATROS_II, PlaneModelType.ALBATROS_III

@@ -97,9 +97,8 @@ public class ProgressionTests : GameTest
         Assert.Equal(10, GameSettings.Instance.TotalSkillPoints);
         Assert.Equal(2, System.Linq.Enumerable.Count(GoogleAnalyticsV4.Calls, c => c.Action == "Level Up"));
 
-        // Each level-up unlocked the plane of its level (Airco DH.2 at 2, Sopwith Pup at 3)
+        // Each level-up unlocked a plane of its level (none at 2, Sopwith Pup at 3)
         PlaneUnlockManager unlocks = PlaneUnlockManager.Instance;
-        Assert.True(unlocks.IsPlaneJustUnlock(PlaneModelType.AIRCO_DE_HAVILLAND));
         Assert.True(unlocks.IsPlaneJustUnlock(PlaneModelType.SOPWITH_PUP));
         Assert.Equal(PlaneModelType.SOPWITH_PUP, unlocks.GetCachePlaneThatWasUnlocked());
         Assert.Empty(EngineHost.ScriptExceptions);
@@ -212,8 +211,8 @@ public class ProgressionTests : GameTest
         PlaneUnlockManager unlocks = PlaneUnlockManager.Instance;
         Assert.True(unlocks.IsPlaneUnlocked(PlaneModelType.SOPWITH_STRUTTER));   // starting planes on a new save
         Assert.True(unlocks.IsPlaneUnlocked(PlaneModelType.FOKKER_III));
-        Assert.True(unlocks.IsPlaneTotallyLocked(PlaneModelType.AIRCO_DE_HAVILLAND));
-        Assert.Equal(2, unlocks.GetLevelRequiredForPlane(PlaneModelType.AIRCO_DE_HAVILLAND));
+        Assert.True(unlocks.IsPlaneTotallyLocked(PlaneModelType.SOPWITH_PUP));
+        Assert.Equal(3, unlocks.GetLevelRequiredForPlane(PlaneModelType.SOPWITH_PUP));
         Assert.Equal(0, unlocks.GetLevelRequiredForPlane(PlaneModelType.SOPWITH_STRUTTER)); // not in the list
 
         Assert.False(unlocks.CheckIfShouldUnlockPlane());                       // level 1: nothing due
@@ -221,12 +220,11 @@ public class ProgressionTests : GameTest
 
         ExperienceManager.Instance.currentPlayerLevel = 3;                       // two planes due at once:
         Assert.True(unlocks.CheckIfShouldUnlockPlane());                        // only the first one per check
-        Assert.True(unlocks.IsPlaneJustUnlock(PlaneModelType.AIRCO_DE_HAVILLAND));
-        Assert.True(unlocks.IsPlaneTotallyLocked(PlaneModelType.SOPWITH_PUP));
-        Assert.Equal("AIRCO_DE_HAVILLAND", PlayerPrefs.GetString("LastBPlaneUsed"));
-        Assert.True(unlocks.CheckIfShouldUnlockPlane());
-        Assert.Equal(PlaneModelType.SOPWITH_PUP, unlocks.GetCachePlaneThatWasUnlocked());
+        Assert.True(unlocks.IsPlaneJustUnlock(PlaneModelType.SOPWITH_PUP));
+        Assert.True(unlocks.IsPlaneTotallyLocked(PlaneModelType.HALBERSTADT_D_II));
+        Assert.Equal("SOPWITH_PUP", PlayerPrefs.GetString("LastBPlaneUsed"));
         Assert.True(unlocks.CheckIfShouldUnlockPlane());                        // the German level-3 plane
+        Assert.Equal(PlaneModelType.HALBERSTADT_D_II, unlocks.GetCachePlaneThatWasUnlocked());
         Assert.Equal("HALBERSTADT_D_II", PlayerPrefs.GetString("LastGPlaneUsed"));
         Assert.False(unlocks.CheckIfShouldUnlockPlane());
         Assert.Equal(PlaneModelType.NONE, unlocks.GetCachePlaneThatWasUnlocked());
@@ -237,7 +235,7 @@ public class ProgressionTests : GameTest
         Assert.Equal(PlaneModelType.SOPWITH_PUP, MenuScene.Last.hangar.GetCurrentPlane());
         Assert.True(unlocks.IsPlaneUnlocked(PlaneModelType.SOPWITH_PUP));
         Assert.Equal("UnlockNewPlane", MenuScene.Last.hangar.uIAnimator.GetPlayingState(1));
-        Assert.True(unlocks.IsPlaneJustUnlock(PlaneModelType.AIRCO_DE_HAVILLAND));
+        Assert.True(unlocks.IsPlaneJustUnlock(PlaneModelType.HALBERSTADT_D_II));
     }
 
     // ------------------------------------------------------------------ J16 spend skill points, respec

@@ -286,6 +286,7 @@ public class RewardsAndHangarTests : GameTest
         Play.Menu();
         UIPlaneDisplayController hangar = MenuScene.Last.hangar;
         PlayerPrefs.SetString("LastGPlaneUsed", "ALBATROS_I");
+        ExperienceManager.Instance.PlayerLevelUp();                  // level 2 unlocks no plane the hangars lack
 
         Hangar("G");
         Assert.Equal("PlaneSelect", UIManager.Instance.currentState);
@@ -300,6 +301,7 @@ public class RewardsAndHangarTests : GameTest
         MenuActions.OpenMenu("LevelSelect");
         Hangar("B");
         Assert.Equal(PlaneModelType.SOPWITH_STRUTTER, hangar.GetCurrentPlane());
+        Assert.True(hangar.startButton.activeSelf);
         Assert.True(hangar.britishPlanes[0].modelToDisplayInStore.activeSelf && !hangar.germanPlanes[0].modelToDisplayInStore.activeSelf);
         Assert.Equal(hangar.planeAnchors[0].localPosition, hangar.cameraParent.localPosition);
         Assert.Empty(EngineHost.ScriptExceptions);
