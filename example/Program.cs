@@ -111,7 +111,11 @@ public static class Program
         RunFrames(5);
         Console.WriteLine("Player: starts the mission from the hangar");
         levelBeforeMission = GameSettings.Instance.CurrentPlayerLevel;
-        MenuActions.StartMission();
+        if (!MenuActions.StartMission())
+        {
+            Console.WriteLine("The hangar shows a plane the player doesn't own: no Start button");
+            return false;
+        }
 
         if (!RunUntil(() => MissionManager.Instance != null && MissionManager.Instance.GetCenterOfPlayArea() != null && !IsLoading(), StepTimeCap, "the mission"))
             return false;

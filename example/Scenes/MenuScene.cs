@@ -65,10 +65,13 @@ public static class MenuActions
         button.button.onClick.Invoke();
     }
 
-    /// <summary>The hangar's start button: the loading screen closes, then the core and mission scenes load.</summary>
-    public static void StartMission()
+    /// <summary>
+    /// Taps the hangar's start button: the loading screen closes, then the core and mission scenes load. Hidden on a
+    /// plane the player doesn't own, it refuses the tap (false).
+    /// </summary>
+    public static bool StartMission()
     {
-        LevelManager.Instance.StartLoadingScreen("newMission");
+        return Scene().hangar.startButton.GetComponent<Button>().Click();
     }
 
     /// <summary>The hangar's arrows, steps times (negative: left). Shows and selects the plane flown in the mission.</summary>

@@ -322,6 +322,8 @@ public class RewardsAndHangarTests : GameTest
         Assert.Equal("skin_sopwith_pup_1", SkinOn(hangar.britishPlanes[1].modelToDisplayInStore));
         Assert.False(hangar.startButton.activeSelf);                  // not owned: the locked button
         Assert.True(hangar.planeNotUnlockedButton.activeSelf);
+        MenuActions.StartMission();                                   // the hidden Start refuses the tap
+        Assert.False(MenuScene.Last.loadingScreen.gameObject.activeSelf);
         Assert.Equal(hangar.planeAnchors[1].localPosition, hangar.cameraParent.localPosition);
         EngineHost.RunFrames(30);
         Assert.True(hangar.uIPlaneStatsDisplay.All(s => s.imageBar.fillAmount > 0f));

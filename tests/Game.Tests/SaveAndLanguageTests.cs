@@ -115,6 +115,7 @@ public class SaveAndLanguageTests : GameTest
     [Fact]
     public void J4_ThePlaneShownInTheHangarIsFlownInTheMission()
     {
+        SecurePlayerPrefs.SetInt("BRISTOL", 1);     // owned: the hangar's Start button shows
         Play.Menu();
         MenuActions.PickMission("G", 1);
         EngineHost.RunFrames(2);
