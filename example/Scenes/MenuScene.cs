@@ -121,7 +121,7 @@ public static class MenuActions
 
     /// <summary>
     /// Taps the loot box in the loot-box menu (opened first); when a box opens, runs the opening animation's events
-    /// (flash, prize shown, rarity, duplicate XP), which the engine stand-in does not fire by itself.
+    /// (flash shown, prize shown, rarity, duplicate XP, flash hidden), which the engine stand-in does not fire by itself.
     /// </summary>
     public static void OpenLootBox()
     {
@@ -132,10 +132,13 @@ public static class MenuActions
         menu.lootbox.TappedLootBox();
         if (GameSettings.Instance.LootboxOpenedCount == opened)
             return;
+        UISetCanvasActiveFromAnimation flash = menu.lootboxEvents.FlashAnimator.GetComponent<UISetCanvasActiveFromAnimation>();
         menu.lootboxEvents.DisplayScreenFlash();
+        flash.SetCanvasEnabled();
         menu.lootboxEvents.DisplayPrizeResult();
         menu.lootboxEvents.DisplayRareity();
         menu.lootboxEvents.DisplayIsDuplicate();
+        flash.SetCanvasDisabled();
     }
 
     static MenuObjects Scene()

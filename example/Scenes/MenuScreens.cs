@@ -130,6 +130,8 @@ partial class MenuBuilder
         UIPlaneCustomizeGrid grid = go.AddComponent<UIPlaneCustomizeGrid>();
         grid.customizeButtonPool = customizePool;
         grid.CustomizationGrid = Node("Content", go.transform);
+        grid.CustomizationGrid.AddComponent<GridLayoutGroup>().cellSize = new Vector2(200f, 200f);
+        grid.CustomizationGrid.AddComponent<UISnapScrollRect>(); // a released drag settles on the nearest cell
         grid.typeOfReward = type;
         grid.isCustomPrePlane = perPlane;
 
@@ -475,6 +477,11 @@ partial class MenuBuilder
         Btn("BuyMore", t, box.OpenStoreToBuyALootBoxes);
 
         GameObject flash = Node("Flash", t);
+        // The white flash clip's first and last events show and hide the white screen
+        UISetCanvasActiveFromAnimation white = flash.AddComponent<UISetCanvasActiveFromAnimation>();
+        white.target = Pic("White", flash.transform).gameObject;
+        white.target.SetActive(false);
+        white.disableObjectAfterAnimation = true;
         UILootboxAnimationEvent events = chest.AddComponent<UILootboxAnimationEvent>();
         events.uILootboxController = box;
         events.FlashAnimator = Anim(flash);

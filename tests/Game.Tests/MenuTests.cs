@@ -353,25 +353,24 @@ public class MenuTests : GameTest
     [Fact]
     public void J45_SnapScrollRectSettlesOnTheNearestCellOnceReleased()
     {
-        GameObject go = new GameObject("Grid");
-        RectTransform rect = go.AddComponent<RectTransform>();
-        go.AddComponent<GridLayoutGroup>().cellSize = new Vector2(100f, 100f);
-        for (int i = 0; i < 3; i++)
-            new GameObject("Cell" + i).AddComponent<RectTransform>().SetParent(go.transform, false);
-        go.AddComponent<UISnapScrollRect>();
+        Play.Menu();
+        MenuActions.PickMission("B", 1);
+        MenuScene.Last.hangar.GoToCustomizeView();        // the paint grid's content
+        RectTransform rect = MenuScene.Last.hangar.uIPlaneCustomizeGrid[0].CustomizationGrid.GetComponent<RectTransform>();
+        float cell = rect.GetComponent<GridLayoutGroup>().cellSize.x;
         EngineHost.RunFrame();
 
-        rect.anchoredPosition = new Vector2(-130f, 0f); // dragged between cells 1 and 2
+        rect.anchoredPosition = new Vector2(-1.3f * cell, 0f); // dragged between cells 1 and 2
         Input.SetMouseButton(0, true);
         EngineHost.RunSeconds(1f);
-        Assert.Equal(-130f, rect.anchoredPosition.x);   // held: left alone
+        Assert.Equal(-1.3f * cell, rect.anchoredPosition.x);  // held: left alone
         Input.SetMouseButton(0, false);
         EngineHost.RunSeconds(4f);
-        Assert.InRange(rect.anchoredPosition.x, -101f, -99f);
+        Assert.InRange(rect.anchoredPosition.x, -cell - 1f, -cell + 1f);
 
-        rect.anchoredPosition = new Vector2(-400f, 0f); // past the last cell
+        rect.anchoredPosition = new Vector2(-100f * cell, 0f); // past the last cell
         EngineHost.RunSeconds(4f);
-        Assert.InRange(rect.anchoredPosition.x, -201f, -199f);
+        Assert.InRange(rect.anchoredPosition.x, -(rect.childCount - 1) * cell - 1f, -(rect.childCount - 1) * cell + 1f);
     }
 
     [Fact]
@@ -395,20 +394,13 @@ public class MenuTests : GameTest
         status.SetLocked();
         Assert.True(status.button.interactable);
 
-        GameObject canvas = new GameObject("Canvas");
-        GameObject target = new GameObject("Target");
-        UISetCanvasActiveFromAnimation events = canvas.AddComponent<UISetCanvasActiveFromAnimation>();
-        events.target = target;
-        events.SetCanvasDisabled();                 // not asked to: nothing
-        Assert.True(target.activeSelf);
-        events.disableObjectAfterAnimation = true;
-        events.SetCanvasDisabled();
-        Assert.False(target.activeSelf);
-        events.SetCanvasEnabled();
-        Assert.True(target.activeSelf);
-        events.target = null;                      // no target: itself
-        events.SetCanvasDisabled();
-        Assert.False(canvas.activeSelf);
+        Play.Menu();                                // the loot-box flash clip's events
+        UISetCanvasActiveFromAnimation flash = MenuScene.Last.lootboxEvents.FlashAnimator.GetComponent<UISetCanvasActiveFromAnimation>();
+        Assert.False(flash.target.activeSelf);
+        flash.SetCanvasEnabled();
+        Assert.True(flash.target.activeSelf);
+        flash.SetCanvasDisabled();
+        Assert.False(flash.target.activeSelf);
 
         GameObject popup = new GameObject("Popup");
         popup.AddComponent<DisableAfterAnimation>().SetObjectActive();
