@@ -451,7 +451,7 @@ public static class Program
         {
             Console.WriteLine("[tutorial] \"" + popup.tutorialTextObject.text.Replace("\n", " ") + "\" - the player taps it away");
             popup.SetIntroFinished();
-            UnityEngine.UI.Button tap = popup.GetComponent<UnityEngine.UI.Button>();
+            UnityEngine.UI.Button tap = popup.GetComponentInChildren<UnityEngine.UI.Button>();
             if (tap != null)
                 tap.Click();
             else

@@ -844,8 +844,8 @@ partial class MenuBuilder
         popup.tutorialTextObject = Label("Text", go.transform);
         popup.TutorialParent = layer.GetComponent<RectTransform>();
         popup.ArrowList = new[] { Pic("ArrowUp", go.transform), Pic("ArrowDown", go.transform), Pic("ArrowLeft", go.transform), Pic("ArrowRight", go.transform) };
-        // Closing plays the outro, whose end event lets the next tip come
-        Btn("Close", go.transform, popup.ClosePopup, popup.allowNextTutorialToPlay);
+        // Closing plays the outro (once the intro has played), whose end event lets the next tip come
+        Btn("Close", go.transform, popup.ClosePopup);
         manager.popup = popup;
         result.tutorialPopup = popup;
     }

@@ -119,6 +119,7 @@ public class TutorialAndToolsTests : GameTest
 
         popup.SetIntroFinished();
         Btn(popup, "Close").Click();
+        popup.allowNextTutorialToPlay(); // the outro's end
         EngineHost.RunFrames(60);
         Assert.False(popup.gameObject.activeSelf);
         Assert.False(tips.Highlighter.gameObject.activeSelf);
@@ -133,26 +134,28 @@ public class TutorialAndToolsTests : GameTest
     [Fact]
     public void J98_AScreenQueuesItsTipsOnceEnoughMissionsAreDone()
     {
-        GameSettings.Instance.LootboxCount = 2; // the main menu's tips: loot boxes (has some) and pilot points (has none)
+        GameSettings.Instance.LootboxCount = 2; // the main menu's tips: loot boxes and pilot points
+        GameSettings.Instance.CurrentSkillPoints = 5;
         SecurePlayerPrefs.SetInt("Level1B", (int)MissionState.FINISHED);
         MenuObjects menu = MainMenu();
         TutorialPopupController popup = menu.tutorialPopup;
+        Action close = () => { popup.SetIntroFinished(); Btn(popup, "Close").Click(); popup.allowNextTutorialToPlay(); EngineHost.RunFrames(2); };
         RunUntil(() => popup.gameObject.activeSelf);
-        Assert.Equal("You have a loot box! Open it to win new rewards.", popup.tutorialTextObject.text);
-        popup.SetIntroFinished();
-        Btn(popup, "Close").Click();
+        Btn(popup, "Close").Click();               // during the intro: the tip stays
         EngineHost.RunFrames(2);
-        Assert.False(popup.gameObject.activeSelf); // no pilot-points tip
+        Assert.Equal("You have a loot box! Open it to win new rewards.", popup.tutorialTextObject.text);
+        close();                                   // the intro's and outro's end events round the tap
+        Assert.Equal("Open the pilot screen to improve your skills.", popup.tutorialTextObject.text);
+        close();
+        Assert.False(popup.gameObject.activeSelf);
 
         TutorialActivatior later = ScreenWithTip(TutorialIdentifier.SelectPlane, 2); // one mission done, two needed
         ScreenWithTip(TutorialIdentifier.Customize, 1);
         EngineHost.RunFrames(2);
         Assert.Equal("Customise your plane with the rewards you have won.", popup.tutorialTextObject.text);
-        popup.SetIntroFinished();
-        Btn(popup, "Close").Click();
-        EngineHost.RunFrames(2);
+        close();
         Assert.False(popup.gameObject.activeSelf);
-        Assert.Equal((int)(TutorialIdentifier.OpenLootboxMenu | TutorialIdentifier.Customize), PlayerPrefs.GetInt("seenTutorials"));
+        Assert.Equal((int)(TutorialIdentifier.OpenLootboxMenu | TutorialIdentifier.OpenPilotScreen | TutorialIdentifier.Customize), PlayerPrefs.GetInt("seenTutorials"));
 
         later.ActiaveTutorials(); // called by hand, it queues regardless
         EngineHost.RunFrame();
@@ -219,6 +222,7 @@ public class TutorialAndToolsTests : GameTest
         EngineHost.RunFrame();
         menu.tutorialPopup.SetIntroFinished();
         Btn(menu.tutorialPopup, "Close").Click();
+        menu.tutorialPopup.allowNextTutorialToPlay(); // the outro's end
         tips.ShowTutorial(TutorialIdentifier.SelectPlane);
         EngineHost.RunFrame();
         Assert.False(menu.tutorialPopup.gameObject.activeSelf);
