@@ -585,6 +585,8 @@ class CoreBuilder
         controls.sensitivitySlider = UI("Sensitivity", page.transform, new Vector2(0f, 200f), new Vector2(400f, 40f)).AddComponent<Slider>();
         controls.horizontalInvertToggle = UI("InvertHorizontal", page.transform, new Vector2(-300f, 100f), new Vector2(60f, 60f)).AddComponent<Toggle>();
         controls.verticalInvertToggle = UI("InvertVertical", page.transform, new Vector2(-200f, 100f), new Vector2(60f, 60f)).AddComponent<Toggle>();
+        controls.horizontalInvertToggle.onValueChanged.AddListener(controls.PlayerInvertSound);
+        controls.verticalInvertToggle.onValueChanged.AddListener(controls.PlayerInvertSound);
         controls.controlSchemeToggle = UI("SimulatorControls", page.transform, new Vector2(-100f, 100f), new Vector2(60f, 60f)).AddComponent<Toggle>();
         controls.contextFixedJoystick = UI("FixedJoystick", page.transform, new Vector2(0f, 100f), new Vector2(60f, 60f)).AddComponent<Toggle>();
         controls.contextFixedJoystick.onValueChanged.AddListener(controls.OnFixedJoystickToggle);

@@ -707,6 +707,8 @@ partial class MenuBuilder
         controls.contextJoystickResetSpeed = Node("JoystickResetSpeed", c).AddComponent<Slider>();
         controls.horizontalInvertToggle = Node("InvertHorizontal", c).AddComponent<Toggle>();
         controls.verticalInvertToggle = Node("InvertVertical", c).AddComponent<Toggle>();
+        controls.horizontalInvertToggle.onValueChanged.AddListener(controls.PlayerInvertSound);
+        controls.verticalInvertToggle.onValueChanged.AddListener(controls.PlayerInvertSound);
         controls.controlSchemeToggle = Node("SimulatorControls", c).AddComponent<Toggle>();
         controls.contextFixedJoystick = Node("FixedJoystick", c).AddComponent<Toggle>();
         controls.contextFixedJoystick.onValueChanged.AddListener(controls.OnFixedJoystickToggle);

@@ -473,6 +473,7 @@ public class MenuTests : GameTest
         page.sensitivitySlider.value = 0.8f;
         page.contextJoystickResetSpeed.value = 0.2f;
         page.verticalInvertToggle.isOn = true;
+        Assert.True(page.audioSource.isPlaying);                 // an inversion toggle clicks
         page.controlSchemeToggle.isOn = true;
         page.contextFixedJoystick.isOn = true;
         Assert.Equal(0.8f, GameSettings.Instance.ControlSensitivity);
@@ -496,6 +497,8 @@ public class MenuTests : GameTest
         UIControlsPageController inGame = Object.FindObjectOfType<UIControlsPageController>();
         inGame.sensitivitySlider.value = 0.3f;
         inGame.contextFixedJoystick.isOn = false;
+        inGame.horizontalInvertToggle.isOn = true;
+        Assert.True(inGame.audioSource.isPlaying);
         Assert.Equal(new Vector2(0.8f, 0.8f), joystick.sensitivity); // not before Back
         core.optionsBackButton.Click();
         Assert.Equal(new Vector2(0.3f, 0.3f), joystick.sensitivity);
