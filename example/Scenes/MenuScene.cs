@@ -65,10 +65,13 @@ public static class MenuActions
         button.button.onClick.Invoke();
     }
 
-    /// <summary>The hangar's start button: the loading screen closes, then the core and mission scenes load.</summary>
-    public static void StartMission()
+    /// <summary>
+    /// Taps the hangar's start button: the loading screen closes, then the core and mission scenes load. Hidden on a
+    /// plane the player doesn't own, it refuses the tap (false).
+    /// </summary>
+    public static bool StartMission()
     {
-        LevelManager.Instance.StartLoadingScreen("newMission");
+        return Scene().hangar.startButton.GetComponent<Button>().Click();
     }
 
     /// <summary>The hangar's arrows, steps times (negative: left). Shows and selects the plane flown in the mission.</summary>
@@ -118,7 +121,7 @@ public static class MenuActions
 
     /// <summary>
     /// Taps the loot box in the loot-box menu (opened first); when a box opens, runs the opening animation's events
-    /// (flash, prize shown, rarity, duplicate XP), which the engine stand-in does not fire by itself.
+    /// (flash shown, prize shown, rarity, duplicate XP, flash hidden), which the engine stand-in does not fire by itself.
     /// </summary>
     public static void OpenLootBox()
     {
@@ -129,10 +132,13 @@ public static class MenuActions
         menu.lootbox.TappedLootBox();
         if (GameSettings.Instance.LootboxOpenedCount == opened)
             return;
+        UISetCanvasActiveFromAnimation flash = menu.lootboxEvents.FlashAnimator.GetComponent<UISetCanvasActiveFromAnimation>();
         menu.lootboxEvents.DisplayScreenFlash();
+        flash.SetCanvasEnabled();
         menu.lootboxEvents.DisplayPrizeResult();
         menu.lootboxEvents.DisplayRareity();
         menu.lootboxEvents.DisplayIsDuplicate();
+        flash.SetCanvasDisabled();
     }
 
     static MenuObjects Scene()

@@ -130,6 +130,8 @@ partial class MenuBuilder
         UIPlaneCustomizeGrid grid = go.AddComponent<UIPlaneCustomizeGrid>();
         grid.customizeButtonPool = customizePool;
         grid.CustomizationGrid = Node("Content", go.transform);
+        grid.CustomizationGrid.AddComponent<GridLayoutGroup>().cellSize = new Vector2(200f, 200f);
+        grid.CustomizationGrid.AddComponent<UISnapScrollRect>(); // a released drag settles on the nearest cell
         grid.typeOfReward = type;
         grid.isCustomPrePlane = perPlane;
 
@@ -253,7 +255,7 @@ partial class MenuBuilder
         Button optionsButton = Btn("Options", go.transform, Open("Options"), () => options.SetStartCurrentState("Graphics"), sounds.PlayButtonPress);
         Translated("Label", optionsButton.transform, "options");
 
-        Button lootbox = Btn("LootBoxes", go.transform, Open("LootBox"), sounds.PlayButtonPress);
+        Button lootbox = Btn("LootBoxes", go.transform, Open("LootBox"), () => result.lootbox.Refresh(), () => result.lootbox.UpdateNoLootBoxMessage(), sounds.PlayButtonPress);
         lootbox.gameObject.AddComponent<UILootboxAvailable>().uIButtonSetVisualStatus = Status(lootbox.gameObject);
 
         Button pilot = Btn("Pilot", go.transform, Open("Pilot"), pilotUpgrade.RefreshAllPilotUpgradeButtons, sounds.PlayButtonPress);
@@ -402,6 +404,7 @@ partial class MenuBuilder
         Button locked = Btn("PlaneLocked", go.transform, hangar.OpenStoreForLockedPlane);
         hangar.planeNotUnlockedButton = locked.gameObject;
         hangar.uIPilotUpgradeLevelDisplayIcon = SceneKit.RankIcon("LevelRequired", locked.transform);
+        Btn("NoAds", go.transform, hangar.OpenStoreForNoAds).gameObject.AddComponent<UIRemoveAdsButton>();
         Btn("Back", go.transform, Open("LevelSelect"));
 
         GameObject rotate = Node("RotateArea", go.transform);
@@ -474,6 +477,11 @@ partial class MenuBuilder
         Btn("BuyMore", t, box.OpenStoreToBuyALootBoxes);
 
         GameObject flash = Node("Flash", t);
+        // The white flash clip's first and last events show and hide the white screen
+        UISetCanvasActiveFromAnimation white = flash.AddComponent<UISetCanvasActiveFromAnimation>();
+        white.target = Pic("White", flash.transform).gameObject;
+        white.target.SetActive(false);
+        white.disableObjectAfterAnimation = true;
         UILootboxAnimationEvent events = chest.AddComponent<UILootboxAnimationEvent>();
         events.uILootboxController = box;
         events.FlashAnimator = Anim(flash);
@@ -583,7 +591,7 @@ partial class MenuBuilder
         store.purchaseCompleteFeedback = Label("PurchaseComplete", t, "Purchase complete").gameObject;
         store.purchaseCompleteFeedback.SetActive(false);
         store.purchaseCompleteAudio = Sound("PurchaseComplete", t);
-        Btn("Back", t, uiManager.GetComponent<UnbreakableButtonLinker>().ReturnToPreviousMenu);
+        Btn("Back", store.mainScrollRoot.transform, uiManager.GetComponent<UnbreakableButtonLinker>().ReturnToPreviousMenu);
     }
 
     /// <summary>A product card (IAPRequestController): labels, image, buy button, and stat bars for a plane.</summary>
@@ -699,6 +707,8 @@ partial class MenuBuilder
         controls.contextJoystickResetSpeed = Node("JoystickResetSpeed", c).AddComponent<Slider>();
         controls.horizontalInvertToggle = Node("InvertHorizontal", c).AddComponent<Toggle>();
         controls.verticalInvertToggle = Node("InvertVertical", c).AddComponent<Toggle>();
+        controls.horizontalInvertToggle.onValueChanged.AddListener(controls.PlayerInvertSound);
+        controls.verticalInvertToggle.onValueChanged.AddListener(controls.PlayerInvertSound);
         controls.controlSchemeToggle = Node("SimulatorControls", c).AddComponent<Toggle>();
         controls.contextFixedJoystick = Node("FixedJoystick", c).AddComponent<Toggle>();
         controls.contextFixedJoystick.onValueChanged.AddListener(controls.OnFixedJoystickToggle);
@@ -836,8 +846,8 @@ partial class MenuBuilder
         popup.tutorialTextObject = Label("Text", go.transform);
         popup.TutorialParent = layer.GetComponent<RectTransform>();
         popup.ArrowList = new[] { Pic("ArrowUp", go.transform), Pic("ArrowDown", go.transform), Pic("ArrowLeft", go.transform), Pic("ArrowRight", go.transform) };
-        // Closing plays the outro, whose end event lets the next tip come
-        Btn("Close", go.transform, popup.ClosePopup, popup.allowNextTutorialToPlay);
+        // Closing plays the outro (once the intro has played), whose end event lets the next tip come
+        Btn("Close", go.transform, popup.ClosePopup);
         manager.popup = popup;
         result.tutorialPopup = popup;
     }

@@ -65,6 +65,9 @@ public class RewardsAndHangarTests : GameTest
         menu.lootbox.AddLootBox(2);
         Assert.Equal(2, GameSettings.Instance.LootboxCount);
         Assert.True(IsNew(badge));
+        badge.GetComponent<Button>().Click();                        // the box screen shows them
+        Assert.Equal("2", menu.lootbox.lootBoxCountText.text);
+        Assert.False(menu.lootbox.noLootBoxAvailable.activeSelf);
         menu.lootbox.DecreaseLootBox();
         Assert.True(IsNew(badge));
         menu.lootbox.DecreaseLootBox();
@@ -283,6 +286,7 @@ public class RewardsAndHangarTests : GameTest
         Play.Menu();
         UIPlaneDisplayController hangar = MenuScene.Last.hangar;
         PlayerPrefs.SetString("LastGPlaneUsed", "ALBATROS_I");
+        ExperienceManager.Instance.PlayerLevelUp();                  // level 2 unlocks no plane the hangars lack
 
         Hangar("G");
         Assert.Equal("PlaneSelect", UIManager.Instance.currentState);
@@ -297,6 +301,7 @@ public class RewardsAndHangarTests : GameTest
         MenuActions.OpenMenu("LevelSelect");
         Hangar("B");
         Assert.Equal(PlaneModelType.SOPWITH_STRUTTER, hangar.GetCurrentPlane());
+        Assert.True(hangar.startButton.activeSelf);
         Assert.True(hangar.britishPlanes[0].modelToDisplayInStore.activeSelf && !hangar.germanPlanes[0].modelToDisplayInStore.activeSelf);
         Assert.Equal(hangar.planeAnchors[0].localPosition, hangar.cameraParent.localPosition);
         Assert.Empty(EngineHost.ScriptExceptions);
@@ -317,6 +322,8 @@ public class RewardsAndHangarTests : GameTest
         Assert.Equal("skin_sopwith_pup_1", SkinOn(hangar.britishPlanes[1].modelToDisplayInStore));
         Assert.False(hangar.startButton.activeSelf);                  // not owned: the locked button
         Assert.True(hangar.planeNotUnlockedButton.activeSelf);
+        MenuActions.StartMission();                                   // the hidden Start refuses the tap
+        Assert.False(MenuScene.Last.loadingScreen.gameObject.activeSelf);
         Assert.Equal(hangar.planeAnchors[1].localPosition, hangar.cameraParent.localPosition);
         EngineHost.RunFrames(30);
         Assert.True(hangar.uIPlaneStatsDisplay.All(s => s.imageBar.fillAmount > 0f));
