@@ -299,7 +299,7 @@ public static class Program
             {
                 Console.WriteLine("[level-up popup] loot boxes " + levelUp.lootBoxRewardText.text + ", skill points " + levelUp.skillRewardText.text
                     + (levelUp.planeUnlockedObject.activeSelf ? ", plane unlocked: " + levelUp.planeUnlockedText.text : "") + " - the player closes it");
-                levelUp.RemoveLevelUpScreen();
+                core.levelUpCloseButton.Click();
             }
         }
         // The player reads the screen (and taps away the tips it shows)

@@ -30,7 +30,7 @@ public class CoreObjects
     public Button pauseButton, resumeButton, optionsButton, touchControlsTab, optionsBackButton, pauseMenuButton;
     public RectTransform joystickZone;
     public TutorialPopupController tutorialPopup;
-    public Button victoryContinueButton, skipKillCamButton;
+    public Button victoryContinueButton, skipKillCamButton, levelUpCloseButton;
     public Button gameOverMenuButton;
     public UIResultScreenController resultScreen;
     public UINotificationController notification;
@@ -727,6 +727,7 @@ class CoreBuilder
         Button close = SceneKit.Press("CloseButton", levelUpPanel.transform);
         close.onClick.AddListener(levelUp.RemoveLevelUpScreen);
         close.onClick.AddListener(hide.SetObjectActive);
+        result.levelUpCloseButton = close;
 
         experienceManager.levelUpObject = levelUpPanel;
         experienceManager.levelUpAnimation = levelUp.animator;
