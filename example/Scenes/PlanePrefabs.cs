@@ -107,7 +107,9 @@ public class PlanePrefabs
         avoid.AddComponent<SphereCollider>().radius = 20f;
         model.avoidanceController = avoid.AddComponent<PlaneAvoidanceVolumeController>();
 
-        GameObject shot = Child("ShotCollider", go.transform, Vector3.zero);
+        // The shot colliders in a holder of their own at the prop, which PlaneLeadingController moves ahead (Leadshot mod)
+        Transform shotHolder = Child("BulletColliders", go.transform, new Vector3(0f, 0f, 3f)).transform;
+        GameObject shot = Child("ShotCollider", shotHolder, new Vector3(0f, 0f, -3f));
         shot.AddComponent<SphereCollider>().radius = 4f;
         model.shootingControllers = new[] { shot.AddComponent<PlaneShootingCollisionController>() };
 

@@ -83,6 +83,31 @@ public class MissionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
+    [Fact]
+    public void J47_J67_J74_WithLeadshotAnEnemysHitCollidersLeadItAndKeepTheirSizeOnReload()
+    {
+        GameSettings.Instance.SetDifficultyModActive(DifficultyModType.Leadshot, true);   // tapped on the Difficulty page
+        StartMission("B", 1);
+        AIPlaneEntity enemy = PlaneManager.Instance.GetActivePlanesOfType(AIPlaneType.ENEMY)[0];
+        PlaneModelLoader loader = enemy.GetComponent<PlaneModelLoader>();
+        PlaneModel model = loader.lastObjectLoaded.GetComponent<PlaneModel>();
+        Transform shot = model.shootingControllers[0].transform, prop = model.propObjectTarget[0];
+        EngineHost.RunFrames(30);
+        // The model stays on its plane; the hit collider sits ahead of the prop by the plane's velocity over the bullet's flight (speed 400)
+        Assert.True(Vector3.Distance(loader.displayParent.position, model.transform.position) < 0.01f);
+        float flight = Vector3.Distance(prop.position, PlaneManager.Instance.GetPlayerPlane().transform.position) / 400f;
+        Vector3 lead = enemy.GetComponent<VelocityController>().GetCurrentVelocity() * flight;
+        Assert.InRange(lead.magnitude, 5f, 100f);
+        Assert.True(Vector3.Distance(prop.position + lead, shot.parent.position) < 0.5f);
+        // J47: the pooled model loaded again keeps the sticky-aim and hit colliders at x1.4 and x1.6
+        PlaneModelType type = loader.planeModel;
+        loader.UnloadModel();
+        loader.LoadModel(type, true, true);
+        Assert.Same(model.gameObject, loader.lastObjectLoaded);
+        Assert.Equal(Vector3.one * 1.4f, model.stickyAimCollider.transform.localScale);
+        Assert.Equal(Vector3.one * 1.6f, shot.localScale);
+    }
+
     // ------------------------------------------------------------------ J49 / J50 / J52 / J54 / J55 air combat won
 
     [Fact]

@@ -227,13 +227,13 @@ public class PlaneModelLoader : MonoBehaviour
                 leadController.bulletSpeedInv = 1.0f / planeEffectsController.bulletTrailPrefab.GetComponent<BulletTrailController>().speed;
 
                 model.stickyAimCollider.transform.SetParent(leadController.colliderTransform);
-                model.stickyAimCollider.transform.localScale *= 1.4f;
+                model.stickyAimCollider.transform.localScale = Vector3.one * 1.4f;
 
                 for (int i = 0; i < model.shootingControllers.Length; i++)
                 {
                     model.shootingControllers[i].leadController = leadController;
                     model.shootingControllers[i].gameObject.layer = aiController.planeType == AIPlaneType.ENEMY ? 26 : 24;
-                    model.shootingControllers[i].transform.localScale *= 1.6f;
+                    model.shootingControllers[i].transform.localScale = Vector3.one * 1.6f;
                 }
 
                 planeEffectsController.disableOnDeath = new GameObject[1];
