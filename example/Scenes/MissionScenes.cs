@@ -61,7 +61,8 @@ public static class MissionScenes
         m.Ally(0, PlaneModelType.HALBERSTADT_D_II, AIDifficulty.LEVEL_3, new Vector3(40f, Altitude, -310f), 0f);
         m.Ally(0, PlaneModelType.ALBATROS_II, AIDifficulty.LEVEL_3, new Vector3(0f, Altitude + 15f, -340f), 0f);
         m.Enemy(0, PlaneModelType.SOPWITH_PUP, AIDifficulty.LEVEL_1, new Vector3(-60f, Altitude + 20f, 300f), 180f);
-        m.Enemy(0, PlaneModelType.SOPWITH_STRUTTER, AIDifficulty.LEVEL_1, new Vector3(0f, Altitude, 350f), 180f);
+        DevPlane leader = m.Enemy(0, PlaneModelType.SOPWITH_STRUTTER, AIDifficulty.LEVEL_1, new Vector3(0f, Altitude, 350f), 180f);
+        leader.wingManPlanes = new[] { m.Marker(AIPlaneType.ENEMY, PlaneModelType.SOPWITH_PUP, AIDifficulty.LEVEL_1, new Vector3(18f, Altitude, 362f), 180f, false).gameObject };
         m.Enemy(0, PlaneModelType.NIEUPORT_17, AIDifficulty.LEVEL_1, new Vector3(60f, Altitude - 20f, 300f), 180f);
         m.Enemy(1, PlaneModelType.SOPWITH_TRIPLANE, AIDifficulty.LEVEL_2, new Vector3(350f, Altitude + 50f, 250f), 225f);
         m.Enemy(1, PlaneModelType.BRISTOL, AIDifficulty.LEVEL_2, new Vector3(-350f, Altitude + 50f, 250f), 135f);
@@ -152,7 +153,7 @@ public static class MissionScenes
             return plane;
         }
 
-        /// <summary>A DevPlane marker; markers of checkpoint waves sit under an inactive object, out of MissionManager's sight.</summary>
+        /// <summary>A DevPlane marker; markers of checkpoint waves and wingmen sit under an inactive object, out of MissionManager's sight.</summary>
         public DevPlane Marker(AIPlaneType _type, PlaneModelType _model, AIDifficulty _difficulty, Vector3 _position, float _yaw, bool _inWaves)
         {
             GameObject go = SceneKit.Obj("DevPlane " + _type + " " + _model, _inWaves ? markers : hiddenMarkers);

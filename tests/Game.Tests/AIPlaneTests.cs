@@ -342,6 +342,21 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
+    [Fact]
+    public void J48_J81_AMarkersWingmanFliesOnItsLeadersSlot()
+    {
+        Play.Mission("G", 1);
+        DevPlane marker = MissionManager.Instance.devPlanes.Single(m => m.wingManPlanes.Length > 0);
+        AIPlaneEntity leader = marker.GetPlaneItHasSpawned().GetComponent<AIPlaneEntity>();
+        AIPlaneEntity wingman = marker.wingManPlanes[0].GetComponent<DevPlane>().GetPlaneItHasSpawned().GetComponent<AIPlaneEntity>();
+        PlaneWingmanAreaController slot = leader.GetComponent<PlaneFormationController>().wingmanControllers[0];
+        Assert.Same(wingman, slot.GetWingman());
+        Assert.Equal(AIPlaneState.WINGMANING, wingman.GetAIPlaneState());
+        RunFor(2f, () => { });
+        Assert.True(Vector3.Distance(wingman.transform.position, slot.transform.position) < 5f);
+        Assert.Empty(EngineHost.ScriptExceptions);
+    }
+
     // ------------------------------------------------------------------ J82 escort planes
 
     [Fact]

@@ -202,7 +202,7 @@ public class AISightController : MonoBehaviour {
 
             PlaneFormationController controller = closestTarget.target.GetComponent<PlaneFormationController>();
 
-            if (controller != null) {
+            if (controller != null && closestTarget.ai == null) {
 
                 if (ignorePlayer) { return; }
 

@@ -41,7 +41,10 @@ public class PlaneWingmanAreaController : MonoBehaviour
         targetWingman = activeWingman = aIPlaneEntity;
         aIPlaneEntity.MakeWingman(this.transform, movementController, this);
         targetButton.SwitchState(WingmanButtonState.DISPERSE);
-        cameraFollowController.SetWingManActive(true);
+        if (movementController.GetComponent<PlayerInputController>() != null)
+        {
+            cameraFollowController.SetWingManActive(true);
+        }
     }
 
     public void OnTriggerEnter(Collider _collider)
