@@ -110,11 +110,15 @@ public static class MissionScenes
             Vector3[] cloudPositions = { new Vector3(-200f, 20f, 100f), new Vector3(250f, -30f, -50f), new Vector3(50f, 40f, 400f) };
             for (int i = 0; i < cloudPositions.Length; i++)
             {
+                // A cloud group: a volume holding the collider (layer 30), and the model with its LODGroup beside it
                 GameObject cloud = SceneKit.Obj("Cloud" + i, clouds.transform);
-                cloud.layer = 30;
                 cloud.transform.position = _centre + cloudPositions[i];
-                cloud.AddComponent<SphereCollider>().radius = 45f;
-                cloud.AddComponent<MeshRenderer>().sharedMaterial = SceneKit.BlankMaterial();
+                GameObject collider = SceneKit.Obj("Collider", SceneKit.Obj("Volume", cloud.transform).transform);
+                collider.layer = 30;
+                collider.AddComponent<SphereCollider>().radius = 45f;
+                GameObject model = SceneKit.Obj("Model", cloud.transform);
+                model.AddComponent<LODGroup>();
+                model.AddComponent<MeshRenderer>().sharedMaterial = SceneKit.BlankMaterial();
             }
         }
 

@@ -293,9 +293,7 @@ public class AIPlaneTests : GameTest
         // A wreck that touches something else keeps falling; on the terrain it explodes and goes back to the pool
         AIPlaneEntity wreck = wrecks[0];
         float height = wreck.transform.position.y;
-        GameObject cloud = new GameObject("Cloud");
-        cloud.layer = 30;
-        wreck.GroundCrashHandler(cloud, 1f);
+        wreck.GroundCrashHandler(GameObject.Find("Cloud0").GetComponentInChildren<SphereCollider>().gameObject, 1f);
         EngineHost.RunFrames(3);
         Assert.True(wreck.gameObject.activeSelf);
         Assert.True(wreck.transform.position.y < height);

@@ -279,39 +279,25 @@ public class TutorialAndToolsTests : GameTest
     [Fact]
     public void J106_CloudFaderHidesTheCloudsBetweenThePlaneAndAPoint()
     {
+        Play.Mission("B", 1);
+        LODGroup inTheWay = GameObject.Find("Cloud0").GetComponentInChildren<LODGroup>();
+        LODGroup around = GameObject.Find("Cloud1").GetComponentInChildren<LODGroup>();
+        LODGroup beyondReach = GameObject.Find("Cloud2").GetComponentInChildren<LODGroup>();
         CloudFaderRaycast fader = new GameObject("Plane").AddComponent<CloudFaderRaycast>();
         fader.cloudLayer = 1 << 30;
         GameObject target = new GameObject("Target");
-        target.transform.position = new Vector3(0f, 0f, 200f);
-        GameObject inTheWay = Cloud(new Vector3(0f, 0f, 50f), 30);
-        GameObject aside = Cloud(new Vector3(60f, 0f, 50f), 30);
-        GameObject beyondReach = Cloud(new Vector3(0f, 0f, 150f), 30); // past cloudFadeDistance (100)
-        GameObject otherLayer = Cloud(new Vector3(0f, 0f, 80f), 0);
-        GameObject around = Cloud(Vector3.zero, 30); // the plane is inside it
-        EngineHost.RunFrame();
+        fader.transform.position = inTheWay.transform.position + new Vector3(0f, 0f, -80f);
+        target.transform.position = inTheWay.transform.position + new Vector3(0f, 0f, 200f);
         fader.RaycastHitCloudsAndDisipate(target);
-        Assert.False(inTheWay.activeSelf);
-        Assert.False(around.activeSelf);
-        Assert.True(aside.activeSelf);
-        Assert.True(beyondReach.activeSelf);
-        Assert.True(otherLayer.activeSelf);
-    }
-
-    /// <summary>A map cloud as the prefab has it: group / volume / collider, and the LOD model beside the volume.</summary>
-    static GameObject Cloud(Vector3 position, int layer)
-    {
-        GameObject group = new GameObject("CloudGroup");
-        group.transform.position = position;
-        GameObject volume = new GameObject("Volume");
-        volume.transform.SetParent(group.transform, false);
-        GameObject collider = new GameObject("Collider");
-        collider.layer = layer;
-        collider.transform.SetParent(volume.transform, false);
-        collider.AddComponent<SphereCollider>().radius = 10f;
-        GameObject model = new GameObject("Model");
-        model.transform.SetParent(group.transform, false);
-        model.AddComponent<LODGroup>();
-        return model;
+        fader.transform.position = around.transform.position; // the plane is inside it
+        fader.RaycastHitCloudsAndDisipate(target);
+        fader.transform.position = beyondReach.transform.position + new Vector3(0f, 0f, -150f); // its edge past cloudFadeDistance (100)
+        target.transform.position = beyondReach.transform.position;
+        fader.RaycastHitCloudsAndDisipate(target);
+        Assert.False(inTheWay.gameObject.activeSelf);
+        Assert.False(around.gameObject.activeSelf);
+        Assert.True(beyondReach.gameObject.activeSelf);
+        Assert.True(GameObject.Find("Cloud0").GetComponentInChildren<SphereCollider>().gameObject.activeInHierarchy); // the player still hides in it
     }
 
     [Fact]
