@@ -107,7 +107,9 @@ public class PlanePrefabs
         avoid.AddComponent<SphereCollider>().radius = 20f;
         model.avoidanceController = avoid.AddComponent<PlaneAvoidanceVolumeController>();
 
-        GameObject shot = Child("ShotCollider", go.transform, Vector3.zero);
+        // The shot colliders in a holder of their own at the prop, which PlaneLeadingController moves ahead (Leadshot mod)
+        Transform shotHolder = Child("BulletColliders", go.transform, new Vector3(0f, 0f, 3f)).transform;
+        GameObject shot = Child("ShotCollider", shotHolder, new Vector3(0f, 0f, -3f));
         shot.AddComponent<SphereCollider>().radius = 4f;
         model.shootingControllers = new[] { shot.AddComponent<PlaneShootingCollisionController>() };
 
@@ -239,6 +241,23 @@ public class PlanePrefabs
         go.AddComponent<AISightController>();
         go.AddComponent<AICollisionAvoidanceController>();
         go.AddComponent<PlaneLeadingController>();
+
+        // Wingman slots left and right behind the plane, as the player's, where a marker's wingmen fly (no trigger
+        // volume: no one groups up with an AI; the slot's button is never on screen)
+        PlaneFormationController formation = go.AddComponent<PlaneFormationController>();
+        formation.wingmanControllers = new PlaneWingmanAreaController[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject area = Child(i == 0 ? "WingmanAreaLeft" : "WingmanAreaRight", go.transform, new Vector3(i == 0 ? -18f : 18f, 0f, -12f));
+            UIWingmanButton button = area.AddComponent<UIWingmanButton>();
+            button.button = SceneKit.Press("Button", area.transform);
+            button.groupUpIcon = Child("GroupUpIcon", button.button.transform, Vector3.zero);
+            button.disperseIcon = Child("DisperseIcon", button.button.transform, Vector3.zero);
+            button.playerManeuvers = go.GetComponent<PlaneManeuverController>();
+            formation.wingmanControllers[i] = area.AddComponent<PlaneWingmanAreaController>();
+            formation.wingmanControllers[i].movementController = go.GetComponent<PlaneMovementController>();
+            formation.wingmanControllers[i].targetButton = button;
+        }
         return go;
     }
 

@@ -299,9 +299,7 @@ public class AIPlaneTests : GameTest
         // A wreck that touches something else keeps falling; on the terrain it explodes and goes back to the pool
         AIPlaneEntity wreck = wrecks[0];
         float height = wreck.transform.position.y;
-        GameObject cloud = new GameObject("Cloud");
-        cloud.layer = 30;
-        wreck.GroundCrashHandler(cloud, 1f);
+        wreck.GroundCrashHandler(GameObject.Find("Cloud0").GetComponentInChildren<SphereCollider>().gameObject, 1f);
         EngineHost.RunFrames(3);
         Assert.True(wreck.gameObject.activeSelf);
         Assert.True(wreck.transform.position.y < height);
@@ -345,6 +343,21 @@ public class AIPlaneTests : GameTest
         slot.ToggleWingman(); // "disperse"
         Assert.Null(slot.GetWingman());
         Assert.Equal(AIPlaneState.FOLLOWING, pup.GetAIPlaneState());
+        Assert.Empty(EngineHost.ScriptExceptions);
+    }
+
+    [Fact]
+    public void J48_J81_AMarkersWingmanFliesOnItsLeadersSlot()
+    {
+        Play.Mission("G", 1);
+        DevPlane marker = MissionManager.Instance.devPlanes.Single(m => m.wingManPlanes.Length > 0);
+        AIPlaneEntity leader = marker.GetPlaneItHasSpawned().GetComponent<AIPlaneEntity>();
+        AIPlaneEntity wingman = marker.wingManPlanes[0].GetComponent<DevPlane>().GetPlaneItHasSpawned().GetComponent<AIPlaneEntity>();
+        PlaneWingmanAreaController slot = leader.GetComponent<PlaneFormationController>().wingmanControllers[0];
+        Assert.Same(wingman, slot.GetWingman());
+        Assert.Equal(AIPlaneState.WINGMANING, wingman.GetAIPlaneState());
+        RunFor(2f, () => { });
+        Assert.True(Vector3.Distance(wingman.transform.position, slot.transform.position) < 5f);
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
