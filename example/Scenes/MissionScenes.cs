@@ -56,13 +56,13 @@ public static class MissionScenes
     public static void BuildG1()
     {
         Mission m = new Mission("MissionG1", MissionType.AIR_COMBAT, new Vector3(0f, Altitude, 0f), 700f, 450f);
-        m.Player(new Vector3(0f, Altitude, -300f), 0f);
-        m.Ally(0, PlaneModelType.ALBATROS_I, AIDifficulty.LEVEL_3, new Vector3(-40f, Altitude, -310f), 0f);
+        DevPlane player = m.Player(new Vector3(0f, Altitude, -300f), 0f);
+        // The player's wingman, spawned with the player on his left slot
+        player.wingManPlanes = new[] { m.Marker(AIPlaneType.ALLY, PlaneModelType.ALBATROS_I, AIDifficulty.LEVEL_3, new Vector3(-18f, Altitude, -312f), 0f, false).gameObject };
         m.Ally(0, PlaneModelType.HALBERSTADT_D_II, AIDifficulty.LEVEL_3, new Vector3(40f, Altitude, -310f), 0f);
         m.Ally(0, PlaneModelType.ALBATROS_II, AIDifficulty.LEVEL_3, new Vector3(0f, Altitude + 15f, -340f), 0f);
         m.Enemy(0, PlaneModelType.SOPWITH_PUP, AIDifficulty.LEVEL_1, new Vector3(-60f, Altitude + 20f, 300f), 180f);
-        DevPlane leader = m.Enemy(0, PlaneModelType.SOPWITH_STRUTTER, AIDifficulty.LEVEL_1, new Vector3(0f, Altitude, 350f), 180f);
-        leader.wingManPlanes = new[] { m.Marker(AIPlaneType.ENEMY, PlaneModelType.SOPWITH_PUP, AIDifficulty.LEVEL_1, new Vector3(18f, Altitude, 362f), 180f, false).gameObject };
+        m.Enemy(0, PlaneModelType.SOPWITH_STRUTTER, AIDifficulty.LEVEL_1, new Vector3(0f, Altitude, 350f), 180f);
         m.Enemy(0, PlaneModelType.NIEUPORT_17, AIDifficulty.LEVEL_1, new Vector3(60f, Altitude - 20f, 300f), 180f);
         m.Enemy(1, PlaneModelType.SOPWITH_TRIPLANE, AIDifficulty.LEVEL_2, new Vector3(350f, Altitude + 50f, 250f), 225f);
         m.Enemy(1, PlaneModelType.BRISTOL, AIDifficulty.LEVEL_2, new Vector3(-350f, Altitude + 50f, 250f), 135f);
@@ -129,11 +129,12 @@ public static class MissionScenes
             return go;
         }
 
-        public void Player(Vector3 _position, float _yaw)
+        public DevPlane Player(Vector3 _position, float _yaw)
         {
             DevPlane plane = Marker(AIPlaneType.ALLY, PlaneModelType.NONE, AIDifficulty.LEVEL_1, _position, _yaw, true);
             plane.gameObject.name = "DevPlane Player";
             plane.isPlayer = true;
+            return plane;
         }
 
         public DevPlane Ally(int _wave, PlaneModelType _model, AIDifficulty _difficulty, Vector3 _position, float _yaw)

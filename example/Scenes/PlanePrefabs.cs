@@ -241,23 +241,6 @@ public class PlanePrefabs
         go.AddComponent<AISightController>();
         go.AddComponent<AICollisionAvoidanceController>();
         go.AddComponent<PlaneLeadingController>();
-
-        // Wingman slots left and right behind the plane, as the player's, where a marker's wingmen fly (no trigger
-        // volume: no one groups up with an AI; the slot's button is never on screen)
-        PlaneFormationController formation = go.AddComponent<PlaneFormationController>();
-        formation.wingmanControllers = new PlaneWingmanAreaController[2];
-        for (int i = 0; i < 2; i++)
-        {
-            GameObject area = Child(i == 0 ? "WingmanAreaLeft" : "WingmanAreaRight", go.transform, new Vector3(i == 0 ? -18f : 18f, 0f, -12f));
-            UIWingmanButton button = area.AddComponent<UIWingmanButton>();
-            button.button = SceneKit.Press("Button", area.transform);
-            button.groupUpIcon = Child("GroupUpIcon", button.button.transform, Vector3.zero);
-            button.disperseIcon = Child("DisperseIcon", button.button.transform, Vector3.zero);
-            button.playerManeuvers = go.GetComponent<PlaneManeuverController>();
-            formation.wingmanControllers[i] = area.AddComponent<PlaneWingmanAreaController>();
-            formation.wingmanControllers[i].movementController = go.GetComponent<PlaneMovementController>();
-            formation.wingmanControllers[i].targetButton = button;
-        }
         return go;
     }
 

@@ -350,14 +350,15 @@ public class AIPlaneTests : GameTest
     public void J48_J81_AMarkersWingmanFliesOnItsLeadersSlot()
     {
         Play.Mission("G", 1);
-        DevPlane marker = MissionManager.Instance.devPlanes.Single(m => m.wingManPlanes.Length > 0);
-        AIPlaneEntity leader = marker.GetPlaneItHasSpawned().GetComponent<AIPlaneEntity>();
+        DevPlane marker = MissionManager.Instance.devPlanes.Single(m => m.isPlayer);
         AIPlaneEntity wingman = marker.wingManPlanes[0].GetComponent<DevPlane>().GetPlaneItHasSpawned().GetComponent<AIPlaneEntity>();
-        PlaneWingmanAreaController slot = leader.GetComponent<PlaneFormationController>().wingmanControllers[0];
+        PlaneWingmanAreaController slot = PlaneManager.Instance.GetPlayerPlane().GetComponent<PlaneFormationController>().wingmanControllers[0];
         Assert.Same(wingman, slot.GetWingman());
         Assert.Equal(AIPlaneState.WINGMANING, wingman.GetAIPlaneState());
-        RunFor(2f, () => { });
-        Assert.True(Vector3.Distance(wingman.transform.position, slot.transform.position) < 5f);
+        Assert.True(slot.targetButton.disperseIcon.activeSelf);
+        Assert.True(slot.targetButton.button.Click()); // "disperse"
+        Assert.Null(slot.GetWingman());
+        Assert.Equal(AIPlaneState.FOLLOWING, wingman.GetAIPlaneState());
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 

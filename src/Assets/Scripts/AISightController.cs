@@ -202,7 +202,7 @@ public class AISightController : MonoBehaviour {
 
             PlaneFormationController controller = closestTarget.target.GetComponent<PlaneFormationController>();
 
-            if (controller != null && closestTarget.ai == null) {
+            if (controller != null) {
 
                 if (ignorePlayer) { return; }
 

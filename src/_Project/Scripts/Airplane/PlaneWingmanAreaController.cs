@@ -41,10 +41,7 @@ public class PlaneWingmanAreaController : MonoBehaviour
         targetWingman = activeWingman = aIPlaneEntity;
         aIPlaneEntity.MakeWingman(this.transform, movementController, this);
         targetButton.SwitchState(WingmanButtonState.DISPERSE);
-        if (movementController.GetComponent<PlayerInputController>() != null)
-        {
-            cameraFollowController.SetWingManActive(true);
-        }
+        cameraFollowController.SetWingManActive(true);
     }
 
     public void OnTriggerEnter(Collider _collider)
