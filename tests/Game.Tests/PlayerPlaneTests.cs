@@ -336,6 +336,14 @@ public class PlayerPlaneTests : GameTest
         Input.SetAxis("joystick_axis_8", -0.7f);
         Frames(1);
         Assert.Equal(0.7f, AxisX);   // its direction kept too
+
+        // A dodge pair recorded on the squad axis frees both of its directions
+        Input.SetAxis("joystick_axis_8", 0f);
+        Inputs.RecordButtonPress(B.GAMEPLAY_DODGE_UP);
+        Input.SetAxis("joystick_axis_5", -1f);
+        Frames(1);
+        Assert.Equal("joystick_axis_5", Inputs.GetButtonBindingName(B.GAMEPLAY_DODGE_DOWN));
+        Assert.NotEqual("joystick_axis_5", Inputs.GetButtonBindingName(B.GAMEPLAY_SQUAD_RIGHT));
     }
 
     [Fact]

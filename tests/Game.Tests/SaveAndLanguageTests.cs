@@ -17,6 +17,7 @@ public class SaveAndLanguageTests : GameTest
         SecurePlayerPrefs.SetFloat("volume", 0.25f);
         SecurePlayerPrefs.SetString("DailyRewardsUnlockDay", "Monday, 2 June 2025");
         SecurePlayerPrefs.SetInt("Level3B", 1); // overwritten, not added twice
+        SecurePlayerPrefs.SetString("pilot|name", "Biggles|Bigglesworth"); // the record separator inside both
         SecurePlayerPrefs.Save();
 
         string file = Path.Combine(saveFolder, "secureprefs.dat");
@@ -30,6 +31,7 @@ public class SaveAndLanguageTests : GameTest
         Assert.Equal(1, SecurePlayerPrefs.GetInt("Level3B"));
         Assert.Equal(0.25f, SecurePlayerPrefs.GetFloat("volume"));
         Assert.Equal("Monday, 2 June 2025", SecurePlayerPrefs.GetString("DailyRewardsUnlockDay"));
+        Assert.Equal("Biggles|Bigglesworth", SecurePlayerPrefs.GetString("pilot|name"));
         Assert.True(SecurePlayerPrefs.HasKey("volume"));
 
         // A key never set reads as the type's default, and HasKey says so

@@ -321,6 +321,11 @@ public class TutorialAndToolsTests : GameTest
         Assert.Equal(second, back.data[0].name);
         Assert.Equal("Test Plane", back.data[count - 1].name);
         Assert.Equal(9, back.data[count - 1].levelToUnlock);
+        byte[] bytes = new byte[0]; // saved into an array: it then holds just the XML, which loads back
+        back.Save(ref bytes);
+        Assert.Equal(9, PlaneStatsXmlLoader.Load(bytes).data[count - 1].levelToUnlock);
+        new PlaneValues { reloadDuration = 2f }.Save(ref bytes);
+        Assert.Equal(2f, PlaneValues.Load(bytes).reloadDuration);
         PlaneStatsXmlLoader single = new PlaneStatsXmlLoader();
         single.RemovePlaneAtIndex(0); // the last plane stays
         Assert.Single(single.data);

@@ -194,15 +194,15 @@ public class SecurePlayerPrefs {
 		
 		foreach(KeyValuePair<string, string> entry in stringValues)
 		{
-			data += "s|" + entry.Key + "|" + entry.Value + "|";
+			data += "s|" + Uri.EscapeDataString(entry.Key) + "|" + Uri.EscapeDataString(entry.Value ?? string.Empty) + "|";
 		}
 		foreach(KeyValuePair<string, float> entry in floatValues)
 		{
-			data += "f|" + entry.Key + "|" + entry.Value + "|";
+			data += "f|" + Uri.EscapeDataString(entry.Key) + "|" + entry.Value + "|";
 		}
 		foreach(KeyValuePair<string, int> entry in intValues)
 		{
-			data += "i|" + entry.Key + "|" + entry.Value + "|";
+			data += "i|" + Uri.EscapeDataString(entry.Key) + "|" + entry.Value + "|";
 		}
 
 		fileWriter.SaveFile(data);
@@ -237,8 +237,8 @@ public class SecurePlayerPrefs {
 			for(int index = 0; index < (parts.Length-3); index+=3)
 			{
 				string type  = parts[index];
-				string key   = parts[index+1];
-				string value = parts[index+2];
+				string key   = Uri.UnescapeDataString(parts[index+1]);
+				string value = Uri.UnescapeDataString(parts[index+2]);
 				
 				if(type == "s")
 				{

@@ -17,13 +17,14 @@ public class PlaneStatsXmlLoader
         data[0] = new PlaneStats();
     }
 
-    public void Save(byte[] _path)
+    public void Save(ref byte[] _path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(PlaneStatsXmlLoader));
 
-        using (MemoryStream stream = new MemoryStream(_path))
+        using (MemoryStream stream = new MemoryStream())
         {
             serializer.Serialize(stream, this);
+            _path = stream.ToArray();
         }
     }
 

@@ -64,13 +64,14 @@ public class PlaneValues
     public float aiAceBaseHealth;
     public float aiAceAggressiveness;
 
-    public void Save(byte[] _path)
+    public void Save(ref byte[] _path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(PlaneValues));
 
-        using (MemoryStream stream = new MemoryStream(_path))
+        using (MemoryStream stream = new MemoryStream())
         {
             serializer.Serialize(stream, this);
+            _path = stream.ToArray();
         }
     }
 

@@ -77,6 +77,8 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 			else if ( joyAxisName != string.Empty )
 			{
 				float axisDirection = Input.GetAxis( joyAxisName );
+				bool bothDirections = recordingButton == PlayerInputButtonType.GAMEPLAY_DODGE_LEFT || recordingButton == PlayerInputButtonType.GAMEPLAY_DODGE_UP ||
+									  recordingButton == PlayerInputButtonType.GAMEPLAY_SQUAD_LEFT || recordingButton == PlayerInputButtonType.GAMEPLAY_PREV_ARROW;
 
 				for ( int i = 0; i < controlBindings.Length; i++ )
 				{
@@ -84,7 +86,8 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 					{
 						if ( controlBindings[i].axisName == joyAxisName )
 						{
-							if ( ( controlBindings[i].isNegative && axisDirection < 0.0f ) ||
+							if ( bothDirections ||
+								 ( controlBindings[i].isNegative && axisDirection < 0.0f ) ||
 								 ( !controlBindings[i].isNegative && axisDirection > 0.0f ) ) 
 							{
 								controlBindings[i] = new ControllerControlBinding( KeyCode.None, controlBindings[i].prefsName );
@@ -99,7 +102,8 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 					{
 						if ( axisBindings[i].axisName == joyAxisName )
 						{
-							if ( ( axisBindings[i].isNegative && axisDirection < 0.0f ) ||
+							if ( bothDirections ||
+								 ( axisBindings[i].isNegative && axisDirection < 0.0f ) ||
 								 ( !axisBindings[i].isNegative && axisDirection > 0.0f ) ) 
 							{
 								axisBindings[i] = new ControllerControlBinding( KeyCode.None, axisBindings[i].prefsName );
@@ -284,7 +288,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 
 			for ( int i = 0; i < axisBindings.Length; i++ )
 			{
-				axisStates[i] = Input.GetAxis( axisBindings[i].axisName );
+				axisStates[i] = string.IsNullOrEmpty( axisBindings[i].axisName ) ? 0.0f : Input.GetAxis( axisBindings[i].axisName );
 
 				if ( axisBindings[i].isNegative )
 				{
@@ -510,7 +514,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 		{
 			int bindingIndex = ( (int)controlBindings[ (int)_button ].buttonCode ) - ( (int)KeyCode.JoystickButton0 );
 
-			bindingString = string.Empty + bindingIndex;
+			bindingString = controlBindings[ (int)_button ].buttonCode == KeyCode.None ? base.GetButtonBinding( _button ) : string.Empty + bindingIndex;
 		}
 		else
 		{
