@@ -349,6 +349,16 @@ public class ProgressionTests : GameTest
         Assert.Equal(1, GameSettings.Instance.LootboxCount);
         Assert.Equal(DateTime.Now.ToLongDateString(), SecurePlayerPrefs.GetString("DailyRewardsUnlockDay"));
         Assert.Equal("Menu", UIManager.Instance.currentState); // the window was shown and closed
+
+        SetLastDailyReward(DateTime.Now.AddDays(-1), 6);  // the last day's start closes before the loading screen goes
+        EngineHost.ResetWorld();
+        Scenes.RegisterAll();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.MenuIndex);
+        EngineHost.RunFrames(1);
+        EngineHost.ResetWorld();
+        Play.Menu();                                      // started again: day 7's 3 boxes, then the streak restarts
+        Assert.Equal(0, SecurePlayerPrefs.GetInt("currentDailyRewardCount"));
+        Assert.Equal(1 + 3, GameSettings.Instance.LootboxCount);
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 

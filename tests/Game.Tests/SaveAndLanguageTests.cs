@@ -167,7 +167,7 @@ public class SaveAndLanguageTests : GameTest
             + "<Translation><key>half</key><languageStrings><string>English only</string></languageStrings></Translation>"
             + "</Translations></LanguageData>");
         LanguageScriptController texts = language.gameObject.AddComponent<LanguageScriptController>();
-        texts.translationKeys = new[] { "kills", "half" };
+        texts.translationKeys = new[] { "kills", "half", "gone" };
         EngineHost.RunFrames(1);
 
         Assert.Equal("3 kills in 12 s", texts.GetTextFormatted("kills", new[] { "3", "12" }));
@@ -176,6 +176,7 @@ public class SaveAndLanguageTests : GameTest
         GameSettings.Instance.ActiveLanguage = LanguageType.FRENCH;
         Assert.Equal("3 victoires en 12 s", texts.GetTextFormatted("kills", new[] { "3", "12" }));
         Assert.Equal(string.Empty, texts.GetText("half"));            // a missing language is padded empty
+        Assert.Equal("NO TRANSLATION", texts.GetTextFormatted("gone", new[] { "3" })); // listed, not in the file
     }
 
     // ------------------------------------------------------------------ J6 player switches language

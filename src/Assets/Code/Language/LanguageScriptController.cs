@@ -24,7 +24,7 @@ public class LanguageScriptController : MonoBehaviour
 		{
 			if(translationKeys[i] == _keyName)
 			{
-				retVal = languageManager.GetTranslation(translationKeys[i]);
+				retVal = languageManager.GetTranslation(translationKeys[i]) ?? retVal;
 				break;
 			}
 		}

@@ -32,7 +32,11 @@ public class AdsManager : MonoBehaviour
 	
 	void Start()
 	{
+		#if UNITY_IOS
+		Advertisement.Initialize(iOSID);
+		#else
 		Advertisement.Initialize(androidID);
+		#endif
 
 		//determine the state of the buyNoAds button
 		uIRemoveAdsButton = FindObjectsOfType<UIRemoveAdsButton>();

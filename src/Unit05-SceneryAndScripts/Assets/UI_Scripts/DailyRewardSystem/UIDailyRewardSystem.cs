@@ -157,7 +157,6 @@ public class UIDailyRewardSystem : MonoBehaviour
         currentDailyRewardDay++;
         currentDayRefrence = currentDailyRewardDay;
         giveReward = true;
-        savePlayerPrefs();
     }
 
     private void ResetRewardDayAndCheckDay()
@@ -182,6 +181,7 @@ public class UIDailyRewardSystem : MonoBehaviour
         {
             UILootboxController.Instance.AddLootBox(todaysReward.value);
         }
+        savePlayerPrefs();
 
         if(currentDayRefrence == rewardList.Count)
         {
