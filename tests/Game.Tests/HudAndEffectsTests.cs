@@ -65,7 +65,7 @@ public class HudAndEffectsTests : GameTest
         Program.RunFrames(2);
         Assert.Equal("2", view.enemyCount.text);
         Assert.Equal("3", view.allyCount.text);
-        Assert.Equal("HUD_NewEnemy", view.animator.GetPlayingState(0));
+        Assert.Equal("HUD_NewEnemyAndAlly", view.animator.GetPlayingState(0)); // the wave's pulse: a loss plays none
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 

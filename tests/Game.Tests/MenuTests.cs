@@ -283,10 +283,10 @@ public class MenuTests : GameTest
 
         UIDifficultyModsPageController sticky = Find<UIDifficultyModsPageController>("Options", "DifficultyPage");
         Assert.True(GameSettings.Instance.StickyAimEnabled);
-        Assert.Equal(sticky.optionOffColour, sticky.stickyAimButtonImage.color);
+        Assert.Equal(sticky.optionOnColour, sticky.stickyAimButtonImage.color);
         Tap("Options", "StickyAim");
         Assert.False(GameSettings.Instance.StickyAimEnabled);
-        Assert.Equal(sticky.optionOnColour, sticky.stickyAimButtonImage.color);
+        Assert.Equal(sticky.optionOffColour, sticky.stickyAimButtonImage.color);
         Tap("Options", "StickyAim");
         Assert.True(GameSettings.Instance.StickyAimEnabled);
     }

@@ -25,7 +25,7 @@ public class LanguageDictionary
 	private void LoadDictionary()
 	{
 		LanguageXMLLoader translationsData = null;
-			translationsData = LanguageXMLLoader.Load(fileData.bytes);
+			translationsData = fileData != null ? LanguageXMLLoader.Load(fileData.bytes) : new LanguageXMLLoader();
 			translations = new Dictionary<string, string[]>();
 			
 			for(int i = 0; i < translationsData.translations.Length; ++i)

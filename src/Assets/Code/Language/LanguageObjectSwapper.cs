@@ -10,6 +10,12 @@ public class LanguageObjectSwapper : MonoBehaviour, ILanguageEventHandler
 		LanguageManager.Instance.AddLanguageEventHandler(this);
 	}
 	
+	void OnDestroy()
+	{
+		if(LanguageManager.Instance != null)
+			LanguageManager.Instance.RemoveLanguageEventHandler(this);
+	}
+	
 	public void OnLanguageUpdated(LanguageType _language)
 	{
 		for(int i = 0; i < englishObjects.Length; ++i)

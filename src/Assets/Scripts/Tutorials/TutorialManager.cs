@@ -172,7 +172,7 @@ public class TutorialManager : MonoBehaviour {
     public void removeTutorial(TutorialIdentifier _tutorialToRemove)
     {
         TutorialIdentifier removeTut = TutorialRefrenceDictionary[_tutorialToRemove].removeTutorial;
-        for (int i = 0; i < tutorialsToWaitForRealtime.Count; i++)
+        for (int i = tutorialsToWaitForRealtime.Count - 1; i >= 0; i--)
         {
             if (tutorialsToWaitForRealtime[i].tutorialIdentifier == removeTut)
             {
@@ -181,7 +181,7 @@ public class TutorialManager : MonoBehaviour {
             }
         }
 
-        for (int i = 0; i < tutorialsToActivate.Count; i++)
+        for (int i = tutorialsToActivate.Count - 1; i >= 0; i--)
         {
             if (tutorialsToActivate[i].tutorialIdentifier == removeTut)
             {

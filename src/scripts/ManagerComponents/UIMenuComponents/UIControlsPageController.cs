@@ -138,6 +138,7 @@ public class UIControlsPageController : MonoBehaviour
 		if (PlayerPrefs.GetInt("HasCompletedTutorial") == 0)
 		{
 			GameSettings.Instance.ControlSensitivity = 0.3f;
+			sensitivitySlider.value = GameSettings.Instance.ControlSensitivity;
 		}
 		PlayerPrefs.SetString("InputType", PlayerInputType.TOUCH.ToString());
 		PlayerInputManager.Instance.SetActiveImplementation(PlayerInputType.TOUCH);
@@ -154,6 +155,7 @@ public class UIControlsPageController : MonoBehaviour
 		if (!PlayerPrefs.HasKey("InputType"))
 		{
 			GameSettings.Instance.ControlSensitivity = 0.7f;
+			sensitivitySlider.value = GameSettings.Instance.ControlSensitivity;
 		}
 		PlayerPrefs.SetString("InputType", PlayerInputType.TILT.ToString());
 		PlayerInputManager.Instance.SetActiveImplementation(PlayerInputType.TILT);

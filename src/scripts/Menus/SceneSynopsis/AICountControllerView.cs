@@ -42,7 +42,7 @@ public class AICountControllerView : MonoBehaviour
 		int currentEnemyCount = planeManager.GetActivePlanesOfTypeCount(AIPlaneType.ENEMY);
 		if (enemyCountLocal != currentEnemyCount)
 		{
-			enemyHasIncreased = true;
+			enemyHasIncreased |= currentEnemyCount > enemyCountLocal;
 			enemyCountLocal = currentEnemyCount;
 			enemyCount.text = enemyCountLocal.ToString();
 		}
@@ -50,7 +50,7 @@ public class AICountControllerView : MonoBehaviour
 		int currentAllyCount = planeManager.GetActivePlanesOfTypeCount(AIPlaneType.ALLY);
 		if (allyCountLocal != currentAllyCount)
 		{
-			allyHasIncreased = true;
+			allyHasIncreased |= currentAllyCount > allyCountLocal;
 			allyCountLocal = currentAllyCount;
 			allyCount.text = allyCountLocal.ToString();
 		}

@@ -13,7 +13,7 @@ public class UIDifficultyModsPageController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        stickyAimButtonImage.color = (GameSettings.Instance.StickyAimEnabled ? optionOffColour : optionOnColour);
+        stickyAimButtonImage.color = (GameSettings.Instance.StickyAimEnabled ? optionOnColour : optionOffColour);
         stickyAimButton.onClick.AddListener(ToggleStickyAim);
     }
 
@@ -26,6 +26,6 @@ public class UIDifficultyModsPageController : MonoBehaviour
     public void ToggleStickyAim()
     {
         GameSettings.Instance.StickyAimEnabled = !GameSettings.Instance.StickyAimEnabled;
-        stickyAimButtonImage.color = (GameSettings.Instance.StickyAimEnabled ? optionOffColour : optionOnColour);
+        stickyAimButtonImage.color = (GameSettings.Instance.StickyAimEnabled ? optionOnColour : optionOffColour);
     }
 }

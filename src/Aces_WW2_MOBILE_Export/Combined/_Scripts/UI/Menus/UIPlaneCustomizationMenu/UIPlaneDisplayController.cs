@@ -110,8 +110,10 @@ public class UIPlaneDisplayController : MonoBehaviour
 			}
 		}
 
-		for (int i = 0; i < germanPlanes.Length; i++) {
+		for (int i = 0; i < britishPlanes.Length; i++) {
 			britishPlanes [i].modelToDisplayInStore.SetActive (true);
+		}
+		for (int i = 0; i < germanPlanes.Length; i++) {
 			germanPlanes [i].modelToDisplayInStore.SetActive (false);
 		}
 
@@ -134,14 +136,16 @@ public class UIPlaneDisplayController : MonoBehaviour
 		uIDisplayMissionName.DisplayName ();
 
 		PlaneModelType lastGPlaneUsed = (PlaneModelType)System.Enum.Parse (typeof(PlaneModelType), PlayerPrefs.GetString ("LastGPlaneUsed"));
-		for (int i = 0; i < britishPlanes.Length; i++) {
+		for (int i = 0; i < germanPlanes.Length; i++) {
 			if (germanPlanes [i].planeModelType == lastGPlaneUsed) {
 				index = i;
 			}
 		}
 
-		for (int i = 0; i < britishPlanes.Length; i++) {
+		for (int i = 0; i < germanPlanes.Length; i++) {
 			germanPlanes [i].modelToDisplayInStore.SetActive (true);
+		}
+		for (int i = 0; i < britishPlanes.Length; i++) {
 			britishPlanes [i].modelToDisplayInStore.SetActive (false);
 		}
 
