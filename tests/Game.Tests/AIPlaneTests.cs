@@ -285,9 +285,9 @@ public class AIPlaneTests : GameTest
         Transform eye = Camera.main.transform;
         RunFor(0.3f, () =>
         {
-            for (int i = 0; i < all.Count; i++) // the wrecks fall behind the camera
+            for (int i = 0; i < all.Count; i++) // the wrecks fall behind the camera, headed level away from it
                 if (all[i].gameObject.activeSelf)
-                    Put(all[i].gameObject, eye.position - eye.forward * 200f + new Vector3(i * 30f, 0f, 0f), -eye.forward);
+                    Put(all[i].gameObject, eye.position - eye.forward * 200f + new Vector3(i * 30f, 0f, 0f), new Vector3(-eye.forward.x, 0f, -eye.forward.z));
         });
         List<AIPlaneEntity> wrecks = all.Where(ai => ai.GetAIPlaneState() == AIPlaneState.CRASHING).ToList();
         Assert.Equal(5, wrecks.Count); // the sixth went up in an air explosion and back to the pool (maybe already reused by wave 2)

@@ -218,6 +218,19 @@ public class MissionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
+    [Fact]
+    public void J46_J48_WavesMayStartAfterWaveZero()
+    {
+        PlayerPrefs.SetInt("seenTutorials", -1);
+        Scenes.RegisterAll();   // British mission 1 with only the player in wave 0
+        EngineHost.RegisterScene(2, "MissionB1", () => { MissionScenes.BuildB1(); foreach (DevPlane m in UnityEngine.Object.FindObjectsOfType<DevPlane>()) m.waveNum += m.isPlayer ? 0 : 1; });
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.MenuIndex);
+        Assert.True(Program.LoadMission("B", 1));
+        EngineHost.RunFrames(2);
+        Assert.Equal(3, PlaneManager.Instance.GetActivePlanesOfTypeCount(AIPlaneType.ENEMY));
+        Assert.Empty(EngineHost.ScriptExceptions);
+    }
+
     // ------------------------------------------------------------------ J51 escort, J54 skipped kill cam
 
     [Fact]
@@ -258,6 +271,9 @@ public class MissionTests : GameTest
         Assert.True(waypoints[1].VisualObject.activeSelf);
         Assert.False(escorts[0].IsInEscortStandby() || escorts[1].IsInEscortStandby());
         Assert.Equal(2, mission.GetEscortPlanesRemaining());
+        int icons = UnityEngine.Object.FindObjectsOfType<TrackPlaneOnScreenIcon>().Length;
+        waypoints[0].SetVisualActive(false);   // hidden again: the arrow it gave back stays with its new owner
+        Assert.Equal(icons, UnityEngine.Object.FindObjectsOfType<TrackPlaneOnScreenIcon>().Length);
         EngineHost.RunFrames(2);
         Assert.False(mission.GetMissionComplete());
 
@@ -299,6 +315,12 @@ public class MissionTests : GameTest
         MissionManager mission = MissionManager.Instance;
         AIPlaneEntity[] escorts = planes.GetAllEscortPlanes().ToArray();
         GameObject first = mission.GetCurrentWayPointObject();
+
+        // One shot down in the frame it reaches the waypoint doesn't wait there: the other is still awaited
+        Kill(escorts[1]);
+        mission.OnEscortPlaneReachedWaypoint(escorts[1]);
+        EngineHost.RunFrames(2);
+        Assert.Same(first, mission.GetCurrentWayPointObject());
 
         // One waits at the waypoint, the other is shot down: the survivor is enough to go on
         mission.OnEscortPlaneReachedWaypoint(escorts[0]);

@@ -375,6 +375,11 @@ public class TutorialAndToolsTests : GameTest
         Assert.Equal(new[] { second, first }, mission.escortTargets);
         Assert.Equal("EscortTarget0", second.name);
         Assert.Equal("EscortTarget1", first.name);
+        GameObject[] more = new GameObject[9];   // eleven targets: "EscortTarget10" stays after "EscortTarget2"
+        for (int i = 0; i < more.Length; i++)
+            (more[i] = new GameObject("EscortTarget" + (i + 2))).AddComponent<EscortTargetController>();
+        EngineHost.RunFrame();
+        Assert.Equal(more, System.Linq.Enumerable.Skip(mission.escortTargets, 2));
     }
 
     [Fact]

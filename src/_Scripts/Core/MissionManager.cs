@@ -253,7 +253,7 @@ public class MissionManager : MonoBehaviour
     private void SpawnWaveOfPlanes(int WaveToSpawn)
     {
         if (WaveToSpawn >= 0
-            && WaveToSpawn < AIWavesDevPlanes.Count)
+            && AIWavesDevPlanes.ContainsKey(WaveToSpawn))
         {
             //Reset the time since last spawn when we actually spawn a wave. 
             timeSinceLastSpawn = 0;
@@ -360,11 +360,11 @@ public class MissionManager : MonoBehaviour
     /// </summary>
     private void SetupPlayerPlane(GameObject devPlane, GameObject GameplayPlane)
     {
-        //Record camera offset
-        Vector3 CameraOffset = mainCameraController.transform.position -
-            GameplayPlane.transform.position;
+        //Record camera offset (in the camera's own space)
+        Vector3 CameraOffset = Quaternion.Inverse(mainCameraController.transform.rotation) *
+            (mainCameraController.transform.position - GameplayPlane.transform.position);
         //Record camera rotation
-        Quaternion CameraRotationOffset = Quaternion.Inverse(mainCameraController.transform.rotation) * GameplayPlane.transform.rotation;
+        Quaternion CameraRotationOffset = Quaternion.Inverse(GameplayPlane.transform.rotation) * mainCameraController.transform.rotation;
         //Adjust main plane
         GameplayPlane.transform.position = devPlane.transform.position;
         GameplayPlane.transform.rotation = Quaternion

@@ -183,8 +183,12 @@ public class MissionCreationManager : MonoBehaviour {
     public void SetEscortTarget()
     {
         MissionTypeController controller = FindObjectOfType<MissionTypeController>();
+        if (controller == null)
+        {
+            return;
+        }
         EscortTargetController[] targets = FindObjectsOfType<EscortTargetController>();
-        var sortedResult = (from go in targets orderby(go.name) select go).ToList();
+        var sortedResult = (from go in targets orderby(System.Text.RegularExpressions.Regex.Replace(go.name, @"\d+", m => m.Value.PadLeft(10, '0'))) select go).ToList();
         controller.escortTargets = new GameObject[sortedResult.Count];
         for (int i = 0; i < controller.escortTargets.Length; i++)
         {

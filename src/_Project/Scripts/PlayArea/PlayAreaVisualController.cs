@@ -83,7 +83,7 @@ public class PlayAreaVisualController : MonoBehaviour
 
     private void SnapToTransparent()
     {
-        targetColor = new Color(0.0f, 0.0f, 0.0f, 0.0f);
+        currentColor = targetColor = new Color(0.0f, 0.0f, 0.0f, 0.0f);
         meshRenderer.material.SetColor("_TintColor", targetColor);
     }
 }

@@ -40,6 +40,7 @@ public class EscortTargetController : MonoBehaviour
 		}
 		if (this.currentTargetArrow != null) {
 			this.currentTargetArrow.GetComponent<PooledObject>().ReturnToPool();
+			this.currentTargetArrow = null;
 		}
 		if (_IsActive) {
 			this.currentTargetArrow = this.objectPool.GetRandomObject();

@@ -114,6 +114,18 @@ public class EscortMissionController : MissionController
         if (_ai.isEscortPlane)
         {
             deadEscortPlaneCount++;
+            //a plane shot down while waiting at a waypoint no longer waits there
+            if (_ai.IsInEscortStandby())
+            {
+                if (currentWaypoint >= waypoints.Length - 1)
+                {
+                    escapedEscortPlaneCount--;
+                }
+                else
+                {
+                    standbyEscortPlaneCount--;
+                }
+            }
             escortPlanes.Remove(_ai);
             hasAnAllyBeenLost = true;
             if (CheckForWaypointSuccess())
