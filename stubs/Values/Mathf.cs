@@ -25,6 +25,14 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
+        /// <summary>Shortest signed difference from current to target, in degrees (-180..180].</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = (target - current) % 360f;
+            if (d < 0f) d += 360f;
+            return d > 180f ? d - 360f : d;
+        }
+
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;

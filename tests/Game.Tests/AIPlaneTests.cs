@@ -28,6 +28,11 @@ public class AIPlaneTests : GameTest
         _plane.transform.rotation = Quaternion.LookRotation(_forward, Vector3.up);
     }
 
+    static float RightWingUp(Transform _t)
+    {
+        return (_t.rotation * new Vector3(1f, 0f, 0f)).y;
+    }
+
     static void Hit(AIPlaneEntity _ai, int _damage, GameObject _shooter)
     {
         _ai.GetComponent<HealthController>().Damage(_damage, _shooter, _ai.transform.position, Vector3.up, 0f, false, false);
@@ -194,6 +199,10 @@ public class AIPlaneTests : GameTest
         float angleAfter = Vector3.Angle(fokker.transform.forward, pup.transform.position - fokker.transform.position);
         Assert.True(angleAfter < angleBefore - turnSpeed * (EngineHost.GameTime - startTime) * 0.5f, angleBefore + " -> " + angleAfter);
         Assert.Equal(AIPlaneState.FOLLOWING, fokker.GetAIPlaneState());
+        Assert.True(RightWingUp(fokker.GetComponent<PlaneMovementController>().rollTransform) > 0f); // it faces -z: banked into the left turn
+        target = fokker.transform.position + fokker.transform.rotation * new Vector3(120f, 0f, 0f); // now on its right: it banks right
+        RunFor(1f, hold);
+        Assert.True(RightWingUp(fokker.GetComponent<PlaneMovementController>().rollTransform) < 0f);
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
@@ -263,6 +272,9 @@ public class AIPlaneTests : GameTest
         float angleBefore = Vector3.Angle(fokker.transform.forward, area.position - fokker.transform.position);
         RunFor(1f, () => { });
         Assert.True(Vector3.Angle(fokker.transform.forward, area.position - fokker.transform.position) < angleBefore - 10f);
+        Put(fokker.gameObject, area.position + new Vector3(600f, 0f, 0f), -Vector3.forward); // the centre on its right: it banks right
+        EngineHost.RunFrames(2);
+        Assert.True(RightWingUp(fokker.transform) < 0f);
 
         Put(fokker.gameObject, area.position + new Vector3(100f, 0f, 0f), new Vector3(-1f, 0f, 0f));
         EngineHost.RunFrames(2);
@@ -396,6 +408,14 @@ public class AIPlaneTests : GameTest
         Program.RunFrames(3);
         Assert.All(escorts, ai => Assert.False(ai.IsInEscortStandby()));
         Assert.Equal(Vector3.Lerp(first.position, second.position, 0.5f), area.position);
+        Put(escorts[0].gameObject, second.position + new Vector3(0f, 0f, -20f), Vector3.forward);
+        Program.RunFrames(3);
+        Assert.True(escorts[0].IsInEscortStandby());
+        GameObject ground = new GameObject("Ground");
+        ground.layer = LayerMask.NameToLayer("Terrain");
+        escorts[0].GroundCrashHandler(ground, 1f); // the waiting one hits the ground: no longer counted
+        Program.RunFrames(2);
+        Assert.Equal(1, PlaneManager.Instance.GetActivePlanesOfTypeCountEscort());
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 

@@ -277,6 +277,16 @@ public class HudAndEffectsTests : GameTest
         Assert.True(ChildOf(engine, "DeathFire") != null || ChildOf(engine, "DeathDebris") != null);
         Assert.Contains(effects.deathAnimator.GetPlayingState(0), new[] { "Death_Spin", "Death_Flip" });
 
+        // Shot down in bullet time, a plane with no death effects nor death rolls set still dies and smokes
+        AIPlaneEntity plain = Planes(AIPlaneType.ENEMY).First(ai => ai.IsAlive());
+        plain.GetComponent<PlaneEffectsController>().deathEffects = new GameObject[0];
+        plain.GetComponent<PlaneEffectsController>().deathAnimations = new DeathAnimationData[0];
+        TimeManager.Instance.ModBulletTimeCharge(1f);
+        TimeManager.Instance.SetBulletTime(true);
+        Kill(plain);
+        TimeManager.Instance.SetBulletTime(false);
+        Assert.True(ChildOf(Anchor(plain.gameObject, "EngineAnchor"), "DeadEngineSmoke").activeSelf);
+
         // The player's damage textures follow the damage (capped at 0.9)
         PlaneEffectsController playerEffects = Player.GetComponent<PlaneEffectsController>();
         Material damaged = playerEffects.damageMaterials[0];

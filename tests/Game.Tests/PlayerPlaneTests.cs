@@ -362,11 +362,21 @@ public class PlayerPlaneTests : GameTest
         Assert.True(maneuvers.IsPerforming());
 
         Assert.True(Program.RunUntil(() => !movement.IsRolling(), 10f, null));
+        ChooseInput(c => { c.controlSchemeToggle.isOn = true; return c.touchInput.optionsButton; });   // pro scheme
+        Assert.True(Program.RunUntil(() => !maneuvers.GetIsCoolingDown(), 30f, null));
+        swipe.OnPointerDown(At(900f, 500f));
+        swipe.OnPointerUp(At(1200f, 500f));
+        Frames(4);
+        Assert.True(Vector3.Dot(Player.transform.rotation * new Vector3(1f, 0f, 0f), Vector3.up) < 0f);   // rolls right too
+        Assert.True(Program.RunUntil(() => !movement.IsRolling(), 10f, null));
         Hurt(Health, 1000, null);
         float height = Player.transform.position.y;
         Frames(60);
         Assert.False(movement.enabled);   // crashing: the controller flies it down
         Assert.True(Player.transform.position.y < height);
+        Player.GetComponent<PlayerInputController>().ResetPlayer();
+        Frames(2);
+        Assert.True(movement.enabled);   // flies on input again
     }
 
     [Fact]

@@ -332,7 +332,7 @@ public class AIPlaneEntity : MonoBehaviour {
             //get the difference in rotation from Quaternion.identity (the error between the new rotation and when we started)
             Quaternion error = Quaternion.Inverse(rotBefore) * transform.rotation;
 
-            if (error.x > 0 || error.y > 0 || error.z > 0) {
+            if (error.x != 0 || error.y != 0 || error.z != 0) {
                 //store the rotation in a local axis + value
                 float angle = 0.0f;
                 Vector3 axis = Vector3.zero;
@@ -699,9 +699,11 @@ public class AIPlaneEntity : MonoBehaviour {
             GetComponent<PooledObject>().ReturnToPool();
             effectsController.ReclaimEffects();
             effectsController.ResetAllEffects();
+            if (state == AIPlaneState.CRASHING) {
+                deadAICount--;
+            }
             state = AIPlaneState.NONE;
             activeAIState = null;
-            deadAICount--;
 
             isLoaded = false;
         }

@@ -191,6 +191,9 @@ public class PlaneManager : MonoBehaviour
 		else if (activeEscortPlanes != null && activeEscortPlanes.Contains (_plane)) {
 			activeEscortPlanes.Remove (_plane);
 		}
+		else if (standbyEscortPlanes != null && standbyEscortPlanes.Contains (_plane)) {
+			standbyEscortPlanes.Remove (_plane);
+		}
 	}
 
 	public List<AIPlaneEntity> GetActivePlanesOfType (AIPlaneType _type)
@@ -300,7 +303,7 @@ public class PlaneManager : MonoBehaviour
 		_params.aggressiveness = Mathf.Lerp (planeValues.aiAggressivenessBounds.x, planeValues.aiAggressivenessBounds.y, _difficulty) / planeValues.aiAggressivenessBounds.y;
 		if (_IsAce) {
 			_params.weaponDamage *= planeValues.aiAceWeaponDamage;
-			_params.baseHealth *= planeValues.aiAceBaseHealth;
+			_params.currentHealth = _params.baseHealth *= planeValues.aiAceBaseHealth;
 			_params.aggressiveness *= planeValues.aiAceAggressiveness;
 		}
 

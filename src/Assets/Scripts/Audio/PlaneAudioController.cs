@@ -66,7 +66,7 @@ public class PlaneAudioController : MonoBehaviour {
 	
 	public void PlayShootSound() {
 		if (this.shootSources.Length > 0) {
-			int nPick = 0;
+			int nPick = Random.Range(0, this.shootSources.Length);
 			this.shootSources[nPick].pitch = Random.Range(this.shootSourcePitchRange.x, this.shootSourcePitchRange.y);
 			if (this.shootSources[nPick].enabled)
 				this.shootSources[nPick].Play();

@@ -531,7 +531,7 @@ public class PlaneEffectsController : VehicleEffectsControllerBase
         PlayAirCrashEffect();
 
         //if the bullettime system is active we play death effects and animations, otherwise it is based on a probability system defined in the inspector
-        if (timeManager.IsInBulletTime() || (Random.Range(0f, 1f) <= chanceOfDeathEffect && deathEffects.Length > 0))
+        if ((timeManager.IsInBulletTime() || Random.Range(0f, 1f) <= chanceOfDeathEffect) && deathEffects.Length > 0)
         {
             //death particle effect
             int i = Random.Range(0, deathEffects.Length);
@@ -543,7 +543,7 @@ public class PlaneEffectsController : VehicleEffectsControllerBase
         }
 
 
-        if (timeManager.IsInBulletTime() || (Random.Range(0f, 1f) <= chanceOfDeathAnimation && deathAnimations.Length > 0 && deathAnimator != null))
+        if ((timeManager.IsInBulletTime() || Random.Range(0f, 1f) <= chanceOfDeathAnimation) && deathAnimations.Length > 0 && deathAnimator != null)
         {
             //death rotation animation
             int randomRotationAnim = Random.Range(0, deathAnimations.Length);

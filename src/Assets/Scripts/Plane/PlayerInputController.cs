@@ -103,6 +103,8 @@ public class PlayerInputController : MonoBehaviour
 		planeShooting.ResetWeapons();
 		cameraController.ResetCameraMode();
 		inputManager = PlayerInputManager.Instance; 
+		isCrashing = false;
+		planeMovement.enabled = true;
 	}
 
 	void CopyRectTransform(RectTransform _from, ref RectTransform _to)
@@ -161,7 +163,7 @@ public class PlayerInputController : MonoBehaviour
 		}
 		else if (isKillCam)
 		{
-			killCamRotationDelta += Mathf.Abs(transform.eulerAngles.y - prevRotation);
+			killCamRotationDelta += Mathf.Abs(Mathf.DeltaAngle(prevRotation, transform.eulerAngles.y));
 			prevRotation = transform.eulerAngles.y;
 
 			if (killCamRotationDelta >= 90.0f)

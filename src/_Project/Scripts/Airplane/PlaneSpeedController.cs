@@ -56,7 +56,7 @@ public class PlaneSpeedController : MonoBehaviour
         {
             speedVal += (1.0f - (speedMod * 2.0f)) * (parms.minMoveSpeed - parms.startMoveSpeed);
         }
-        parms.currentMoveSpeed = preventPitchMod ? parms.startMoveSpeed : speedVal * pitchAdjust;
+        parms.currentMoveSpeed = preventPitchMod ? speedVal : speedVal * pitchAdjust;
         movementController.SetPlaneParameters(parms);
 	}
 }

@@ -197,6 +197,7 @@ public class PlaneMovementController : MonoBehaviour
             {
                 roll = rollSpeed * (Time.deltaTime * bulletTimeDelta);
                 rollAngle += roll;
+                roll *= rollDirection;
                 if (rollAngle >= rollTargetAngle)
                 {
                     isRolling = false;

@@ -30,7 +30,7 @@ public class AIOutOfBoundsState : AIStateBase
 			float currentRoll = _planeParams.turnSpeed * 4f * _parameters.aggressiveness * _deltaTime;
 
 			Quaternion lookAtRotation = Quaternion.LookRotation(this.aiCenter.position - _position, _myTransform.up);
-			float zRotation = Mathf.Max ( Mathf.Min( lookAtRotation.eulerAngles.y / currentRoll, 1f), -1f) * this.movementController.maxZRotation;
+			float zRotation = Mathf.Max ( Mathf.Min( Mathf.DeltaAngle(lookAtRotation.eulerAngles.y, _rotation.eulerAngles.y) / currentRoll, 1f), -1f) * this.movementController.maxZRotation;
 			lookAtRotation *= Quaternion.Euler( 0f, 0f, zRotation);
 
 			_rotation = Quaternion.RotateTowards(_rotation, lookAtRotation, currentRoll);
