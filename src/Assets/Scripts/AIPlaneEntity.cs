@@ -239,7 +239,7 @@ public class AIPlaneEntity : MonoBehaviour {
         }
 
         //start all states
-        leadState = new AILeadTargetState(pathPool, movementController);
+        if (leadState == null) { leadState = new AILeadTargetState(pathPool, movementController); }
         leadState.SetPathScaleBounds(parameters.pathScaleBounds.x, parameters.pathScaleBounds.y);
         followState = new AIFollowTargetState(movementController);
         sightController.followState = followState;

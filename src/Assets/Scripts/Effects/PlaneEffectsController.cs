@@ -180,6 +180,7 @@ public class PlaneEffectsController : VehicleEffectsControllerBase
         if ((levelManager.isInMenu() || defaultEngineParticles == null) && defaultEngineParticlesPrefab != null)
         {
             //normal engine particles
+            if (defaultEngineParticles != null) { Destroy(defaultEngineParticles); }
             defaultEngineParticles = Instantiate(defaultEngineParticlesPrefab) as GameObject;
             defaultEngineParticles.transform.SetParent(this.transform);
             defaultEngineParticles.transform.localPosition = Vector3.zero;
@@ -188,6 +189,7 @@ public class PlaneEffectsController : VehicleEffectsControllerBase
 
         if ((levelManager.isInMenu() || cloudBurstParticles == null) && cloudBurstPrefab != null)
         {
+            if (cloudBurstParticles != null) { Destroy(cloudBurstParticles.gameObject); }
             cloudBurstParticles = (Instantiate(cloudBurstPrefab) as GameObject).GetComponent<ParticleSystem>();
             cloudBurstParticles.GetComponent<ParticleBurstSetMaterial>().Setup();
             cloudBurstParticles.transform.SetParent(this.transform);

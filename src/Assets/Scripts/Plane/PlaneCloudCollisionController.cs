@@ -5,6 +5,7 @@ public class PlaneCloudCollisionController : MonoBehaviour {
 	public bool isWingCollider;							// This is to denote whether or not we are testing this on the wing collider as opposed to the tail collider
 	private bool isHiddenInCloud;						// Whether or not we collided with a cloud last frame
 	private bool isHiddenInCloudChanged;				// This is whether or not the plane should be showing the hidden surfaces or not
+	private int cloudsInside;							// How many (overlapping) clouds we are in
 	
 	// Use this for initialization
 	void Start () {
@@ -26,12 +27,13 @@ public class PlaneCloudCollisionController : MonoBehaviour {
 	
 	void OnTriggerExit(Collider _collider) {
 		if (_collider.gameObject.layer == 30) {
-			this.isHiddenInCloud = false;
+			this.isHiddenInCloud = --this.cloudsInside > 0;
 		}
 	}
 	
 	void OnTriggerEnter(Collider _collider) {
 		if (_collider.gameObject.layer == 30) {
+			this.cloudsInside++;
 			this.isHiddenInCloud = true;
 		}
 	}
