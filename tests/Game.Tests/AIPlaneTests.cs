@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Issue 12: AI planes: loading, sight, chase, shooting, evading, bounds, crash, wingman, escort (J74–J84).</summary>
+/// <summary>AI planes: loading, sight, chase, shooting, evading, bounds, crash, wingman, escort.</summary>
 public class AIPlaneTests : GameTest
 {
     static List<AIPlaneEntity> Planes(AIPlaneType _type)
@@ -62,10 +62,10 @@ public class AIPlaneTests : GameTest
         Assert.Equal(1f, Time.timeScale);
     }
 
-    // ------------------------------------------------------------------ J74 loading and reset
+    // ------------------------------------------------------------------ loading and reset
 
     [Fact]
-    public void J74_PooledAIPlanesLoadTheirParametersAndResetThem()
+    public void PooledAIPlanesLoadTheirParametersAndResetThem()
     {
         GameSettings.Instance.SetDifficultyModActive(DifficultyModType.MoreAce, true);
         Mission("MissionB1");
@@ -122,10 +122,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J75 sight
+    // ------------------------------------------------------------------ sight
 
     [Fact]
-    public void J75_SightRemembersTargetsForAWhileChoosesTheClosestAndIgnoresAHiddenPlayer()
+    public void SightRemembersTargetsForAWhileChoosesTheClosestAndIgnoresAHiddenPlayer()
     {
         Mission("MissionB1");
         AIPlaneEntity fokker = Enemy(PlaneModelType.FOKKER_III);
@@ -167,10 +167,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J76 chase
+    // ------------------------------------------------------------------ chase
 
     [Fact]
-    public void J76_AnAIFollowsItsTargetTurningAtItsTurnSpeed()
+    public void AnAIFollowsItsTargetTurningAtItsTurnSpeed()
     {
         Mission("MissionB1");
         AIPlaneEntity fokker = Enemy(PlaneModelType.FOKKER_III);
@@ -206,10 +206,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J77 shooting
+    // ------------------------------------------------------------------ shooting
 
     [Fact]
-    public void J77_AnAIShootsOnlyInRangeAndInsideItsCone()
+    public void AnAIShootsOnlyInRangeAndInsideItsCone()
     {
         Mission("MissionB1");
         AIPlaneEntity fokker = Enemy(PlaneModelType.FOKKER_III); // LEVEL_1: 60 m, 5 degrees
@@ -233,10 +233,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J78 evading
+    // ------------------------------------------------------------------ evading
 
     [Fact]
-    public void J78_AHitAIWithLowHealthFliesAPathThenFollowsAgain()
+    public void AHitAIWithLowHealthFliesAPathThenFollowsAgain()
     {
         Mission("MissionB1");
         AIPlaneEntity fokker = Enemy(PlaneModelType.FOKKER_III);
@@ -257,10 +257,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J79 bounds
+    // ------------------------------------------------------------------ bounds
 
     [Fact]
-    public void J79_AnAIOutsideItsAreaTurnsBackThenResumes()
+    public void AnAIOutsideItsAreaTurnsBackThenResumes()
     {
         Mission("MissionB1");
         AIPlaneEntity fokker = Enemy(PlaneModelType.FOKKER_III);
@@ -282,10 +282,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J80 crash and despawn
+    // ------------------------------------------------------------------ crash and despawn
 
     [Fact]
-    public void J80_ShotDownAIsCrashAndTheDeadAILimitAndGroundReturnThemToThePool()
+    public void ShotDownAIsCrashAndTheDeadAILimitAndGroundReturnThemToThePool()
     {
         Mission("MissionB1");
         GameObject player = PlaneManager.Instance.GetPlayerPlane();
@@ -323,10 +323,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J81 wingman
+    // ------------------------------------------------------------------ wingman
 
     [Fact]
-    public void J81_AnAllyInAPlayersSlotHoldsFormationUntilReleased()
+    public void AnAllyInAPlayersSlotHoldsFormationUntilReleased()
     {
         Mission("MissionB1");
         GameObject player = PlaneManager.Instance.GetPlayerPlane();
@@ -359,7 +359,7 @@ public class AIPlaneTests : GameTest
     }
 
     [Fact]
-    public void J48_J81_AMarkersWingmanFliesOnItsLeadersSlot()
+    public void AMarkersWingmanFliesOnItsLeadersSlot()
     {
         Play.Mission("G", 1);
         DevPlane marker = MissionManager.Instance.devPlanes.Single(m => m.isPlayer);
@@ -374,10 +374,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J82 escort planes
+    // ------------------------------------------------------------------ escort planes
 
     [Fact]
-    public void J82_EscortPlanesFlyToTheWaypointAndWaitThereInvincible()
+    public void EscortPlanesFlyToTheWaypointAndWaitThereInvincible()
     {
         Mission("MissionB2");
         List<AIPlaneEntity> escorts = new List<AIPlaneEntity>(PlaneManager.Instance.GetAllEscortPlanes());
@@ -419,10 +419,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J83 obstacle volume
+    // ------------------------------------------------------------------ obstacle volume
 
     [Fact]
-    public void J83_AnObstacleInTheAvoidanceVolumeTurnsThePlaneAway()
+    public void AnObstacleInTheAvoidanceVolumeTurnsThePlaneAway()
     {
         Mission("MissionB1");
         AIPlaneEntity fokker = Enemy(PlaneModelType.FOKKER_III);
@@ -450,10 +450,10 @@ public class AIPlaneTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J84 bullet time
+    // ------------------------------------------------------------------ bullet time
 
     [Fact]
-    public void J84_BulletTimeSlowsAIPlanesAndStopsTheirShots()
+    public void BulletTimeSlowsAIPlanesAndStopsTheirShots()
     {
         Mission("MissionB1");
         AIPlaneEntity fokker = Enemy(PlaneModelType.FOKKER_III);

@@ -7,7 +7,7 @@ using Xunit;
 using Icon = TrackPlaneOnScreenIcon;
 using Kind = TrackPlaneOnScreenIcon.SpriteType;
 
-/// <summary>Issue 13: HUD counters and gauges, crosshair, banner, tracking icons, plane effects and sounds (J85–J96).</summary>
+/// <summary>HUD counters and gauges, crosshair, banner, tracking icons, plane effects and sounds.</summary>
 public class HudAndEffectsTests : GameTest
 {
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
@@ -47,10 +47,10 @@ public class HudAndEffectsTests : GameTest
         ai.transform.rotation = Player.transform.rotation;
     }
 
-    // J85 plane counters
+    // Plane counters
 
     [Fact]
-    public void J85_CountersFollowTheMissionAndHideTheEscortCounterInAirCombat()
+    public void CountersFollowTheMissionAndHideTheEscortCounterInAirCombat()
     {
         Play.Mission("B", 1);
         AICountControllerView view = Find<AICountControllerView>();
@@ -69,10 +69,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J86 gauges, J102 fill as percent
+    // Gauges, fill as percent
 
     [Fact]
-    public void J86_J102_GaugesShowHealthAmmoReloadCooldownAndSpeedLines()
+    public void GaugesShowHealthAmmoReloadCooldownAndSpeedLines()
     {
         Play.Mission("B", 1);
         HealthControllerView health = Find<HealthControllerView>();
@@ -118,7 +118,7 @@ public class HudAndEffectsTests : GameTest
         Program.RunFrames(3);
         Assert.True(maneuvers.planeIconImage.enabled);
         Assert.Equal(planeManeuvers.GetCoolDownDurationAsPercent(), maneuvers.barImage.fillAmount, 3);
-        Assert.InRange(maneuvers.barImage.fillAmount, 0.01f, 0.99f);   // J102: its label shows the fill as percent
+        Assert.InRange(maneuvers.barImage.fillAmount, 0.01f, 0.99f);   // its label shows the fill as percent
         Assert.Equal(Mathf.RoundToInt(maneuvers.barImage.fillAmount * 100f) + "%", maneuvers.GetComponentInChildren<Text>().text);
 
         // Speed lines above 0.6 throttle
@@ -136,10 +136,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J87 crosshair and sticky aim
+    // Crosshair and sticky aim
 
     [Fact]
-    public void J87_CrosshairSitsAtTheAimPointLocksOnAnEnemyAndHidesDuringManeuvers()
+    public void CrosshairSitsAtTheAimPointLocksOnAnEnemyAndHidesDuringManeuvers()
     {
         Play.Mission("B", 1);
         CrosshairController crosshair = Find<CrosshairController>();
@@ -180,10 +180,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J88 mission banner
+    // Mission banner
 
     [Fact]
-    public void J88_BannerShowsTheTranslatedTextAndHidesAtTheEndOfItsClip()
+    public void BannerShowsTheTranslatedTextAndHidesAtTheEndOfItsClip()
     {
         Play.Mission("B", 1);
         UINotificationController banner = CoreScene.Last.notification;
@@ -204,10 +204,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J90 plane effects attached and reset
+    // Plane effects attached and reset
 
     [Fact]
-    public void J90_EffectsSitOnTheModelPilotsWearTheirSideAndAResetReturnsPooledEffectsOnce()
+    public void EffectsSitOnTheModelPilotsWearTheirSideAndAResetReturnsPooledEffectsOnce()
     {
         Play.Mission("B", 1);
         Program.RunFrames(2);
@@ -249,10 +249,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J91 damage and death effects
+    // Damage and death effects
 
     [Fact]
-    public void J91_SmokeFromHalfDamageDamageTexturesDeathSmokeExplosionAndDeathRoll()
+    public void SmokeFromHalfDamageDamageTexturesDeathSmokeExplosionAndDeathRoll()
     {
         Play.Mission("B", 1);
         AIPlaneEntity enemy = Planes(AIPlaneType.ENEMY)[0];
@@ -303,10 +303,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J92 shot and hit visuals
+    // Shot and hit visuals
 
     [Fact]
-    public void J92_MuzzleFlashTracerFliesAndReturnsCriticalHitAndDelayedSparks()
+    public void MuzzleFlashTracerFliesAndReturnsCriticalHitAndDelayedSparks()
     {
         Play.Mission("B", 1);
         PlaneEffectsController effects = Player.GetComponent<PlaneEffectsController>();
@@ -346,10 +346,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J93 plane sounds
+    // Plane sounds
 
     [Fact]
-    public void J93_EngineFollowsNoseAndThrottleAndEventsPlayTheirSounds()
+    public void EngineFollowsNoseAndThrottleAndEventsPlayTheirSounds()
     {
         Play.Mission("B", 1);
         PlaneAudioController audio = Player.GetComponent<PlaneAudioController>();
@@ -382,13 +382,13 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J89 tracking icons
+    // Tracking icons
 
     static Icon IconOf(GameObject target) => All<Icon>()
         .FirstOrDefault(i => i.iconImage.enabled && Field(i, "target") as GameObject == target);
 
     [Fact]
-    public void J89_EachPlaneAndTheWaypointHaveAnIconOfTheirKindAndTheEyeFollowsTheTrackedOne()
+    public void EachPlaneAndTheWaypointHaveAnIconOfTheirKindAndTheEyeFollowsTheTrackedOne()
     {
         SecurePlayerPrefs.SetInt("Level1B", (int)MissionState.FINISHED);
         SecurePlayerPrefs.SetInt("Level2B", (int)MissionState.UNLOCKED);
@@ -444,7 +444,7 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J95 trailer shooting effects
+    // Trailer shooting effects
 
     static TrailerEffectsController TrailerPlane(string name, PlanePrefabs prefabs)
     {
@@ -459,7 +459,7 @@ public class HudAndEffectsTests : GameTest
     }
 
     [Fact]
-    public void J95_TrailerTriggersStartAndStopTheShootingEffects()
+    public void TrailerTriggersStartAndStopTheShootingEffects()
     {
         PlanePrefabs prefabs = PlanePrefabs.Build();
         TrailerEffectsTrigger trigger = new GameObject("TrailerTimeline").AddComponent<TrailerEffectsTrigger>();
@@ -492,10 +492,10 @@ public class HudAndEffectsTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J96 control-surface noise
+    // Control-surface noise
 
     [Fact]
-    public void J96_ControlSurfaceNoiseDoesNothingWithoutAnAnimator()
+    public void ControlSurfaceNoiseDoesNothingWithoutAnAnimator()
     {
         GameObject plane = new GameObject("Plane");
         PlaneAnimationController noise = plane.AddComponent<PlaneAnimationController>();

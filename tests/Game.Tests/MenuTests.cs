@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 9: menus, options, loading screen, widgets (J30–J33, J38–J43, J45).</summary>
+/// <summary>Menus, options, loading screen, widgets.</summary>
 public class MenuTests : GameTest
 {
     // helpers
@@ -53,10 +53,10 @@ public class MenuTests : GameTest
 
     static bool IsSelected(UIButtonSetVisualStatus status) => status.isSelectedImage.gameObject.activeSelf;
 
-    // J30 main menu
+    // Main menu
 
     [Fact]
-    public void J30_ComicIntroPlaysOnceThenThePlainMenu()
+    public void ComicIntroPlaysOnceThenThePlainMenu()
     {
         MenuObjects menu = Menu();
         Animator mainMenu = menu.uiManager.menus.First(m => m.name == "Menu").introAnimator;
@@ -71,10 +71,10 @@ public class MenuTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J31 small menu items
+    // Small menu items
 
     [Fact]
-    public void J31_SoundsLinkBackVersionAndCameraField()
+    public void SoundsLinkBackVersionAndCameraField()
     {
         MenuObjects menu = Menu();
         AudioUIManager sounds = menu.uiManager.GetComponent<AudioUIManager>();
@@ -98,7 +98,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J31_SquareScreenGetsTheSquareFieldOfView()
+    public void SquareScreenGetsTheSquareFieldOfView()
     {
         Screen.width = 1024;
         Screen.height = 768;
@@ -106,7 +106,7 @@ public class MenuTests : GameTest
         Assert.InRange(Camera.main.fieldOfView, 64.5f, 65f); // 4:3 is 1.333, just past the square end (1.33)
     }
 
-    // J32 / J33 level select
+    // Level select
 
     /// <summary>Missions 1–5 of both sides finished, 6 unlocked, the rest locked.</summary>
     static void SaveFirstPageFinished()
@@ -119,7 +119,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J32_PagesOfButtonsSnapToTheHighestUnlockedPageAndWarnOnLockedOnes()
+    public void PagesOfButtonsSnapToTheHighestUnlockedPageAndWarnOnLockedOnes()
     {
         SaveFirstPageFinished();
         MenuObjects menu = Menu();
@@ -159,7 +159,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J32_EndArrowsLockAtTheFirstAndLastPage()
+    public void EndArrowsLockAtTheFirstAndLastPage()
     {
         MenuObjects menu = Menu();
         Tap("Menu", "Play");
@@ -176,7 +176,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J33_PickingAMissionSetsSideHangarAndTitles()
+    public void PickingAMissionSetsSideHangarAndTitles()
     {
         SaveFirstPageFinished();
         MenuObjects menu = Menu();
@@ -213,12 +213,12 @@ public class MenuTests : GameTest
         Assert.Equal("British Mission #2", menu.loadingScreen.missionNameLabel.text);
     }
 
-    // J38 / J40 / J42 options
+    // Options
 
     static UIOptionMenuController Options() => UIManager.Instance.menus.First(m => m.name == "Options").menuObject.GetComponent<UIOptionMenuController>();
 
     [Fact]
-    public void J38_OptionTabsSwitchPagesWithTheirTransitions()
+    public void OptionTabsSwitchPagesWithTheirTransitions()
     {
         Menu();
         Tap("Menu", "Options");
@@ -255,7 +255,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J40_DifficultyModsAddUpAndStickyAimToggles()
+    public void DifficultyModsAddUpAndStickyAimToggles()
     {
         Menu();
         Tap("Menu", "Options");
@@ -292,7 +292,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J42_CreditsAreHeldButNothingBuildsThem()
+    public void CreditsAreHeldButNothingBuildsThem()
     {
         Menu();
         Tap("Menu", "Options");
@@ -303,7 +303,7 @@ public class MenuTests : GameTest
         Assert.Equal(0, credits.ElementParent.transform.childCount);
     }
 
-    // J45 widgets
+    // Widgets
 
     static UIButtonSetVisualStatus Arrow(string name)
     {
@@ -316,7 +316,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J45_ListScrollsBySnapsToPagesAndLocksItsEnds()
+    public void ListScrollsBySnapsToPagesAndLocksItsEnds()
     {
         GameObject go = new GameObject("List");
         go.SetActive(false);
@@ -351,7 +351,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J45_SnapScrollRectSettlesOnTheNearestCellOnceReleased()
+    public void SnapScrollRectSettlesOnTheNearestCellOnceReleased()
     {
         Play.Menu();
         MenuActions.PickMission("B", 1);
@@ -374,7 +374,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J45_ButtonLooksAndAnimationEventHelpers()
+    public void ButtonLooksAndAnimationEventHelpers()
     {
         UIButtonSetVisualStatus status = Arrow("Item");
         status.newItemImage = new GameObject("New").AddComponent<Image>();
@@ -407,7 +407,7 @@ public class MenuTests : GameTest
         Assert.False(popup.activeSelf);
     }
 
-    // J43 loading screen
+    // Loading screen
 
     static void RunUntilLoaded(string firstScene, string secondScene = null)
     {
@@ -416,7 +416,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J43_LoadingScreenTakesTheGameToMissionsAndBackToTheMenu()
+    public void LoadingScreenTakesTheGameToMissionsAndBackToTheMenu()
     {
         SaveFirstPageFinished(); // ten missions finished: the between-levels ad always comes
         MenuObjects menu = Menu();
@@ -457,10 +457,10 @@ public class MenuTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J39 control settings
+    // Control settings
 
     [Fact]
-    public void J39_ControlSettingsAreSavedAndTheMissionTakesThem()
+    public void ControlSettingsAreSavedAndTheMissionTakesThem()
     {
         Menu();
         Tap("Menu", "Options");
@@ -507,7 +507,7 @@ public class MenuTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // J41 gamepad navigation
+    // Gamepad navigation
 
     static void Stick(float vertical)
     {
@@ -524,7 +524,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J41_StickMovesThePauseMenuSelectionAndConfirmPresses()
+    public void StickMovesThePauseMenuSelectionAndConfirmPresses()
     {
         Play.Mission("B", 1);
         CoreObjects core = CoreScene.Last;

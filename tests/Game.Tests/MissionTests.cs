@@ -4,13 +4,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 10: mission set-up, waves, air combat and escort rules, victory, results, game over, pause (J46–J56).</summary>
+/// <summary>Mission set-up, waves, air combat and escort rules, victory, results, game over, pause.</summary>
 public class MissionTests : GameTest
 {
-    // ------------------------------------------------------------------ J46 / J47 / J48 set-up, models, wave 0
+    // ------------------------------------------------------------------ set-up, models, wave 0
 
     [Fact]
-    public void J46_J47_J48_SetUpPlacesTheLoadedPlayerHidesTheMarkersAndSpawnsWaveZero()
+    public void SetUpPlacesTheLoadedPlayerHidesTheMarkersAndSpawnsWaveZero()
     {
         StartMission("B", 1);
         MissionManager mission = MissionManager.Instance;
@@ -19,7 +19,7 @@ public class MissionTests : GameTest
         Assert.Equal(MissionType.AIR_COMBAT, mission.GetMissionType());
         Assert.Equal(LanguageManager.Instance.GetTranslation("eliminate_enemy_planes"), CoreScene.Last.notification.label.text);
 
-        // J46: the player on its marker's line (flown a little since); markers hidden; wave 0 flying, wave 1 waiting
+        // The player on its marker's line (flown a little since); markers hidden; wave 0 flying, wave 1 waiting
         DevPlane[] markers = mission.devPlanes;
         Assert.Equal(9, markers.Length);
         DevPlane playerMarker = markers.Single(m => m.isPlayer);
@@ -29,7 +29,7 @@ public class MissionTests : GameTest
         foreach (DevPlane m in markers.Where(m => !m.isPlayer))
             Assert.Equal(m.waveNum == 0, m.GetPlaneItHasSpawned() != null);
 
-        // J47 player: the hangar's plane, parented, engine sound, guns on the player's layer, no sticky aim on itself
+        // Player: the hangar's plane, parented, engine sound, guns on the player's layer, no sticky aim on itself
         PlaneModelLoader loader = player.GetComponent<PlaneModelLoader>();
         PlaneModel model = loader.lastObjectLoaded.GetComponent<PlaneModel>();
         Assert.Equal(CachePlayerSelection.GetPlaneModelTypeSelection(), loader.planeModel);
@@ -40,7 +40,7 @@ public class MissionTests : GameTest
         Assert.False(model.stickyAimCollider.activeSelf);
         Assert.Same(model.shootingControllers[0].transform, planes.GetPlayerFollowTransform());
 
-        // J48 + J47 AI: marker's model, difficulty and side; enemies sticky-aimed on layer 26 and shoot at 24, allies the reverse
+        // AI: marker's model, difficulty and side; enemies sticky-aimed on layer 26 and shoot at 24, allies the reverse
         foreach (DevPlane m in markers.Where(m => m.waveNum == 0 && !m.isPlayer))
         {
             AIPlaneEntity ai = m.GetPlaneItHasSpawned().GetComponent<AIPlaneEntity>();
@@ -63,7 +63,7 @@ public class MissionTests : GameTest
         Assert.Equal("3", counts.enemyCount.text);
         Assert.Equal("3", counts.allyCount.text);
 
-        // J47 unload: the model goes back to its pool and is handed out again; a plane without a model type loads nothing
+        // Unload: the model goes back to its pool and is handed out again; a plane without a model type loads nothing
         AIPlaneEntity first = planes.GetActivePlanesOfType(AIPlaneType.ENEMY)[0];
         PlaneModelLoader firstLoader = first.GetComponent<PlaneModelLoader>();
         GameObject firstModel = firstLoader.lastObjectLoaded;
@@ -84,7 +84,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J47_J67_J74_WithLeadshotAnEnemysHitCollidersLeadItAndKeepTheirSizeOnReload()
+    public void WithLeadshotAnEnemysHitCollidersLeadItAndKeepTheirSizeOnReload()
     {
         GameSettings.Instance.SetDifficultyModActive(DifficultyModType.Leadshot, true);   // tapped on the Difficulty page
         StartMission("B", 1);
@@ -99,7 +99,7 @@ public class MissionTests : GameTest
         Vector3 lead = enemy.GetComponent<VelocityController>().GetCurrentVelocity() * flight;
         Assert.InRange(lead.magnitude, 5f, 100f);
         Assert.True(Vector3.Distance(prop.position + lead, shot.parent.position) < 0.5f);
-        // J47: the pooled model loaded again keeps the sticky-aim and hit colliders at x1.4 and x1.6
+        // The pooled model loaded again keeps the sticky-aim and hit colliders at x1.4 and x1.6
         PlaneModelType type = loader.planeModel;
         loader.UnloadModel();
         loader.LoadModel(type, true, true);
@@ -108,10 +108,10 @@ public class MissionTests : GameTest
         Assert.Equal(Vector3.one * 1.6f, shot.localScale);
     }
 
-    // ------------------------------------------------------------------ J49 / J50 / J52 / J54 / J55 air combat won, J94 / J13 level-up
+    // ------------------------------------------------------------------ air combat won, level-up
 
     [Fact]
-    public void J49_J50_J52_J54_J55_J94_J13_KillsCountWavesFollowThenVictoryKillCamResultsAndLevelUp()
+    public void KillsCountWavesFollowThenVictoryKillCamResultsAndLevelUp()
     {
         GameSettings.Instance.SetDifficultyModActive(DifficultyModType.MoreAce, true);
         StartMission("B", 1);
@@ -124,7 +124,7 @@ public class MissionTests : GameTest
         AIPlaneEntity[] wave0 = planes.GetActivePlanesOfType(AIPlaneType.ENEMY).ToArray();
         DevPlane[] wave1Markers = mission.devPlanes.Where(m => m.waveNum == 1).ToArray();
 
-        // J49: a dead plane leaves its list, the listeners hear it, the HUD count falls
+        // A dead plane leaves its list, the listeners hear it, the HUD count falls
         Kill(wave0[0]);
         EngineHost.RunFrames(2);
         Assert.Equal(new[] { wave0[0] }, heard);
@@ -137,7 +137,7 @@ public class MissionTests : GameTest
         Assert.Equal("2", counts.allyCount.text);
         Assert.Same(wave0[0].gameObject, planes.GetLastEnemyPlaneKilled());   // an ally is no enemy kill
 
-        // J50: one enemy left is above the threshold (0): no new wave; none left: wave 1, with its MoreAce ace
+        // One enemy left is above the threshold (0): no new wave; none left: wave 1, with its MoreAce ace
         Kill(wave0[1]);
         EngineHost.RunFrames(2);
         Assert.All(wave1Markers, m => Assert.Null(m.GetPlaneItHasSpawned()));
@@ -149,7 +149,7 @@ public class MissionTests : GameTest
         Assert.Equal("2", counts.enemyCount.text);
         Assert.False(mission.GetMissionComplete());
 
-        // J52: the last wave shot down in bullet time: victory ends bullet time and starts the end of level once
+        // The last wave shot down in bullet time: victory ends bullet time and starts the end of level once
         TimeManager.Instance.ModBulletTimeCharge(1f);
         TimeManager.Instance.SetBulletTime(true);
         Assert.True(TimeManager.Instance.IsInBulletTime());
@@ -161,7 +161,7 @@ public class MissionTests : GameTest
         Assert.True(mission.GetMissionComplete());
         Assert.False(TimeManager.Instance.IsInBulletTime());
         Assert.Equal(MissionState.FINISHED, LevelManager.Instance.GetMissionState(1, true));
-        // J54: HUD and controls off, music off, the open kill streak counted, the kill cam films the last kill first
+        // HUD and controls off, music off, the open kill streak counted, the kill cam films the last kill first
         Assert.Equal("ClearGameplay", UIManager.Instance.currentState);
         Assert.False(counts.gameObject.activeInHierarchy);
         Assert.False(CoreScene.Last.shootButton.gameObject.activeInHierarchy);
@@ -178,7 +178,7 @@ public class MissionTests : GameTest
         Assert.True(Program.RunUntil(() => UIManager.Instance.currentState == "Victory", 10f, null));
         Assert.Equal("Victory_Intro", CoreScene.Last.resultScreen.animator.GetPlayingState(0));
 
-        // J55: one row per award, no NoBulletTime (it was used), the MoreAce bonus on the total; the XP added and saved
+        // One row per award, no NoBulletTime (it was used), the MoreAce bonus on the total; the XP added and saved
         UIResultScreenTotal total = CoreScene.Last.resultScreen.uIResultScreenTotal;
         Assert.DoesNotContain(xp.xPAwardsEarnedInGame, a => a.xPAward.xPAwardType == ExperienceManager.XPAwardsType.NoBulletTime);
         Assert.Equal(xp.xPAwardsEarnedInGame.Count, total.GetComponentsInChildren<UIResultScreenAchievementIcon>(true).Length);
@@ -196,7 +196,7 @@ public class MissionTests : GameTest
         Assert.Equal(xp.xPAwardsEarnedInGame.Count, total.GetComponentsInChildren<UIResultScreenAchievementIcon>(true).Length);
         Assert.Equal(1, MissionStatsManager.Instance.GetTotalMissionsWon());
 
-        // J55 counter: runs up with a rising pitch, then the level-up popup
+        // The XP counter: runs up with a rising pitch, then the level-up popup
         CoreScene.Last.resultScreen.StartResultCounter();
         EngineHost.RunFrames(10);
         Assert.True(total.audioSource.pitch > 0.5f);
@@ -206,7 +206,7 @@ public class MissionTests : GameTest
         Assert.Equal("LevelUp_Intro", popup.animator.GetPlayingState(0));
         Assert.Equal(1, GoogleAnalyticsV4.Calls.Count(c => c.Method == "LogTiming" && c.Label == "Victory"));
 
-        // J94: the popup's particles run on real time while time stands still; J13: its close button hides it
+        // The popup's particles run on real time while time stands still; its close button hides it
         ParticleSystem sparkles = popup.GetComponentInChildren<ParticleSystem>();
         float played = sparkles.time;
         EngineHost.RunFrames(3);
@@ -219,7 +219,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J46_J48_WavesMayStartAfterWaveZero()
+    public void WavesMayStartAfterWaveZero()
     {
         PlayerPrefs.SetInt("seenTutorials", -1);
         Scenes.RegisterAll();   // British mission 1 with only the player in wave 0
@@ -231,10 +231,10 @@ public class MissionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J51 escort, J54 skipped kill cam
+    // ------------------------------------------------------------------ escort, skipped kill cam
 
     [Fact]
-    public void J51_J54_EscortsEarnTheirAwardsCallTheCheckpointWaveAndWinHomeThenTheKillCamIsSkipped()
+    public void EscortsEarnTheirAwardsCallTheCheckpointWaveAndWinHomeThenTheKillCamIsSkipped()
     {
         SecurePlayerPrefs.SetInt("Level1B", (int)MissionState.FINISHED);
         SecurePlayerPrefs.SetInt("Level2B", (int)MissionState.UNLOCKED);
@@ -289,7 +289,7 @@ public class MissionTests : GameTest
         Assert.Same(escorts[1].gameObject, mission.GetLastEscortPlaneToHitWaypoint());
         Assert.Equal("ClearGameplay", UIManager.Instance.currentState);   // the kill cam films the last escort home
 
-        // J54: the skip button shows the results at once, time stopped, the main camera off
+        // The skip button shows the results at once, time stopped, the main camera off
         UIResultScreenController results = CoreScene.Last.resultScreen;
         Assert.True(CoreScene.Last.skipKillCamButton.Click());
         Assert.Equal("Victory", UIManager.Instance.currentState);
@@ -305,7 +305,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J51_ALostEscortLetsTheOtherFlyOnAndLosingBothIsADefeat()
+    public void ALostEscortLetsTheOtherFlyOnAndLosingBothIsADefeat()
     {
         SecurePlayerPrefs.SetInt("Level1B", (int)MissionState.FINISHED);
         SecurePlayerPrefs.SetInt("Level2B", (int)MissionState.UNLOCKED);
@@ -342,17 +342,17 @@ public class MissionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J53 pause, J50 / J52 / J56 defeat
+    // ------------------------------------------------------------------ pause, defeat
 
     [Fact]
-    public void J53_J56_PauseFreezesAndResumesThenThePlayersDeathEndsInGameOver()
+    public void PauseFreezesAndResumesThenThePlayersDeathEndsInGameOver()
     {
         StartMission("G", 1);
         GameManager game = GameManager.Instance;
         MissionManager mission = MissionManager.Instance;
         GameObject player = PlaneManager.Instance.GetPlayerPlane();
 
-        // J53: the pause button shows the Pause menu and stops the plane; pressing pause again changes nothing
+        // The pause button shows the Pause menu and stops the plane; pressing pause again changes nothing
         CoreScene.Last.pauseButton.Click();
         Assert.True(game.IsGamePaused());
         Assert.Equal("Pause", UIManager.Instance.currentState);
@@ -373,7 +373,7 @@ public class MissionTests : GameTest
         game.TogglePause();
         Assert.Equal("HUD", UIManager.Instance.currentState);
 
-        // J50 / J52: the player's death is a defeat; J56: HUD off and the death cam first, the GameOver menu after 3 s
+        // The player's death is a defeat; HUD off and the death cam first, the GameOver menu after 3 s
         AIPlaneEntity enemy = PlaneManager.Instance.GetActivePlanesOfType(AIPlaneType.ENEMY)[0];
         HealthController health = player.GetComponent<HealthController>();
         health.Damage(10000, enemy.gameObject, player.transform.position, Vector3.up, 0f, true, false);

@@ -8,7 +8,7 @@ using B = PlayerInputButtonType;
 using P = PlayerInputType;
 using S = PlayerInputButtonState;
 
-/// <summary>Issue 11 (J57-J73): the player's plane in a mission of the example (British mission 1).</summary>
+/// <summary>The player's plane in a mission of the example (British mission 1).</summary>
 public class PlayerPlaneTests : GameTest
 {
     class InputListener : IInputMethodChangedListener
@@ -69,7 +69,7 @@ public class PlayerPlaneTests : GameTest
     static T Impl<T>() where T : Component { return Inputs.GetComponent<T>(); }
 
     [Fact]
-    public void J57_ChosenInputMethodIsActiveShownHeardAndSaved()
+    public void ChosenInputMethodIsActiveShownHeardAndSaved()
     {
         Play.Mission("B", 1);
         InputListener listener = new InputListener();
@@ -101,7 +101,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J58_JoystickGivesAxesWithDeadZoneAndSensitivity()
+    public void JoystickGivesAxesWithDeadZoneAndSensitivity()
     {
         Play.Mission("B", 1);
         UIJoystickController stick = Impl<TouchInputImplementation>().joystickController;
@@ -144,7 +144,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J59_TiltFromTheNeutralSetByTheFirstTouch()
+    public void TiltFromTheNeutralSetByTheFirstTouch()
     {
         Play.Mission("B", 1);
         ChooseInput(c => c.tiltInput.optionsButton);
@@ -173,7 +173,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J60_SwipesGiveDodgesAndButtonsAreHeldWhileTouched()
+    public void SwipesGiveDodgesAndButtonsAreHeldWhileTouched()
     {
         Play.Mission("B", 1);
         UISwipeController swipe = Impl<TouchInputImplementation>().swipeController;
@@ -223,7 +223,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J61_ThrottleSetsSpeedSnapsByQuartersAndDriftsToIdle()
+    public void ThrottleSetsSpeedSnapsByQuartersAndDriftsToIdle()
     {
         Play.Mission("B", 1);
         UIThrottleController throttle = Impl<TouchInputImplementation>().uIThrottleController;
@@ -257,7 +257,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J62_GamepadButtonsAxesThrottleAndLostPad()
+    public void GamepadButtonsAxesThrottleAndLostPad()
     {
         Input.SetJoystickNames("Gamepad");
         Play.Mission("B", 1);
@@ -296,7 +296,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J63_RecordedButtonsAndAxesReplaceBindingsAndAreSaved()
+    public void RecordedButtonsAndAxesReplaceBindingsAndAreSaved()
     {
         Input.SetJoystickNames("Gamepad");
         Play.Mission("B", 1);
@@ -347,7 +347,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J64_InputTurnsThePlaneShootsRollsAndTheDeadPlaneSpirals()
+    public void InputTurnsThePlaneShootsRollsAndTheDeadPlaneSpirals()
     {
         Play.Mission("B", 1);
         PlaneMovementController movement = Move;
@@ -388,7 +388,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J66_LoopFliesItsPathInvincibleThenCoolsDown()
+    public void LoopFliesItsPathInvincibleThenCoolsDown()
     {
         Play.Mission("B", 1);
         PlaneManeuverController maneuvers = Player.GetComponent<PlaneManeuverController>();
@@ -423,7 +423,7 @@ public class PlayerPlaneTests : GameTest
     static AIPlaneEntity FirstOf(AIPlaneType _type) { return PlaneManager.Instance.GetActivePlanesOfType(_type)[0]; }
 
     [Fact]
-    public void J65_StickTurnsAndBanksThePlaneAndMovesItBySpeed()
+    public void StickTurnsAndBanksThePlaneAndMovesItBySpeed()
     {
         Play.Mission("B", 1);
         PlaneMovementController movement = Move;
@@ -440,7 +440,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J67_ShotsUseAmmoReloadWhenEmptyAndHitThePlaneAhead()
+    public void ShotsUseAmmoReloadWhenEmptyAndHitThePlaneAhead()
     {
         PlayerPrefs.SetInt("seenTutorials", -1);        // every tip seen: no tip slows time while firing
         Play.Mission("B", 1);
@@ -472,7 +472,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J68_DamageTellsListenersInvincibilityIgnoresItRegenHealsZeroKills()
+    public void DamageTellsListenersInvincibilityIgnoresItRegenHealsZeroKills()
     {
         Play.Mission("B", 1);
         HealthController health = Health;
@@ -504,7 +504,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J69_RammingAnEnemyDoesCrashDamage()
+    public void RammingAnEnemyDoesCrashDamage()
     {
         Play.Mission("B", 1);
         HealthController health = Health;
@@ -519,7 +519,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J70_OutsideThePlayAreaAWarningCountsDownToDeath()
+    public void OutsideThePlayAreaAWarningCountsDownToDeath()
     {
         Play.Mission("B", 1);
         PlayerOutOfBoundsController bounds = Player.GetComponent<PlayerOutOfBoundsController>();
@@ -541,7 +541,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J71_InACloudTheEnemiesIgnoreThePlayer()
+    public void InACloudTheEnemiesIgnoreThePlayer()
     {
         Play.Mission("B", 1);
         GameObject cloud = GameObject.Find("Cloud0");
@@ -558,7 +558,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J72_AnAllyAlongsideGroupsUpAndDisperses()
+    public void AnAllyAlongsideGroupsUpAndDisperses()
     {
         Play.Mission("B", 1);
         PlaneFormationController formation = Player.GetComponent<PlaneFormationController>();
@@ -582,7 +582,7 @@ public class PlayerPlaneTests : GameTest
     }
 
     [Fact]
-    public void J73_FullChargeShowsTheButtonAndBulletTimeRunsOut()
+    public void FullChargeShowsTheButtonAndBulletTimeRunsOut()
     {
         Play.Mission("B", 1);
         UIBulletTimeView view = Object.FindObjectOfType<UIBulletTimeView>();

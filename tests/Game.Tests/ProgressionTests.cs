@@ -3,15 +3,15 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 6: campaign progress, XP, level-ups, plane unlocks, pilot skills, daily reward (J9–J18).</summary>
+/// <summary>Campaign progress, XP, level-ups, plane unlocks, pilot skills, daily reward.</summary>
 public class ProgressionTests : GameTest
 {
     const string SetUpFlag = "progress_new_save_set_up"; // GameSettings: new-save set-up done (all three bits)
 
-    // ------------------------------------------------------------------ J9 campaign progress loaded
+    // ------------------------------------------------------------------ campaign progress loaded
 
     [Fact]
-    public void J9_SavedMissionStatesAreLoadedAndRepaired()
+    public void SavedMissionStatesAreLoadedAndRepaired()
     {
         SecurePlayerPrefs.SetInt(SetUpFlag, 7);    // an old save: no new-save set-up runs
         SecurePlayerPrefs.SetInt("Level1B", (int)MissionState.FINISHED);
@@ -38,10 +38,10 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J10 won mission saved
+    // ------------------------------------------------------------------ won mission saved
 
     [Fact]
-    public void J10_AWonMissionIsFinishedAndTheNextOneUnlocked()
+    public void AWonMissionIsFinishedAndTheNextOneUnlocked()
     {
         Play.Mission("B", 1);
         KillEnemiesUntilTheMissionEnds();
@@ -76,10 +76,10 @@ public class ProgressionTests : GameTest
         Assert.Equal(3, levels.HowManyLevelsPlayerCompleted());
     }
 
-    // ------------------------------------------------------------------ J11 pilot XP and level-ups
+    // ------------------------------------------------------------------ pilot XP and level-ups
 
     [Fact]
-    public void J11_XPCarriesOverLevelsAndEachLevelUpRewards()
+    public void XPCarriesOverLevelsAndEachLevelUpRewards()
     {
         Play.Menu();
         ExperienceManager xp = ExperienceManager.Instance;
@@ -110,10 +110,10 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J12 XP awards in a mission
+    // ------------------------------------------------------------------ XP awards in a mission
 
     [Fact]
-    public void J12_KillsEarnXPByDifficultyAndAStreakAddsAMultiKill()
+    public void KillsEarnXPByDifficultyAndAStreakAddsAMultiKill()
     {
         PlayerPrefs.SetInt("seenTutorials", -1);        // a player who has seen every tip: time runs on
         Play.Mission("B", 1);
@@ -149,10 +149,10 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J13 level-up popup
+    // ------------------------------------------------------------------ level-up popup
 
     [Fact]
-    public void J13_LevelUpPopupShowsTheRewardsOnceAndCloses()
+    public void LevelUpPopupShowsTheRewardsOnceAndCloses()
     {
         Play.Menu();
         UILevelUpScreenController popup = UILevelUpScreenController.Instance;
@@ -182,10 +182,10 @@ public class ProgressionTests : GameTest
         Assert.Equal("LevelUp_Outro", popup.animator.GetPlayingState(0));
     }
 
-    // ------------------------------------------------------------------ J14 pilot level display
+    // ------------------------------------------------------------------ pilot level display
 
     [Fact]
-    public void J14_PilotLevelRankAndXPBarFollowTheLevel()
+    public void PilotLevelRankAndXPBarFollowTheLevel()
     {
         Play.Menu();
         ExperienceManager xp = ExperienceManager.Instance;
@@ -208,10 +208,10 @@ public class ProgressionTests : GameTest
         Assert.Equal(20f / required, bar.PlayerLevelProgressBar.fillAmount, 4);
     }
 
-    // ------------------------------------------------------------------ J15 planes unlock by pilot level
+    // ------------------------------------------------------------------ planes unlock by pilot level
 
     [Fact]
-    public void J15_PlanesUnlockAtTheirPilotLevel()
+    public void PlanesUnlockAtTheirPilotLevel()
     {
         Play.Menu();
         PlaneUnlockManager unlocks = PlaneUnlockManager.Instance;
@@ -244,10 +244,10 @@ public class ProgressionTests : GameTest
         Assert.True(unlocks.IsPlaneJustUnlock(PlaneModelType.HALBERSTADT_D_II));
     }
 
-    // ------------------------------------------------------------------ J16 spend skill points, respec
+    // ------------------------------------------------------------------ spend skill points, respec
 
     [Fact]
-    public void J16_SkillPointsAreSpentOnUpgradesAndGivenBackByRespec()
+    public void SkillPointsAreSpentOnUpgradesAndGivenBackByRespec()
     {
         Play.Menu();
         ExperienceManager.Instance.IncreaseXP(50);     // level 2: 5 points
@@ -308,10 +308,10 @@ public class ProgressionTests : GameTest
         Assert.False(UnityEngine.Object.FindObjectOfType<UIPilotUpgradeSkillPointsDisplay>().imageToHide.enabled); // nothing affordable
     }
 
-    // ------------------------------------------------------------------ J17 pilot skills take effect
+    // ------------------------------------------------------------------ pilot skills take effect
 
     [Fact]
-    public void J17_PilotSkillsShapeThePlayersPlane()
+    public void PilotSkillsShapeThePlayersPlane()
     {
         GameSettings.Instance.SetPilotSkillLevel(PilotSkillType.CLIP_SIZE, 5);       // of 5
         GameSettings.Instance.SetPilotSkillLevel(PilotSkillType.WEAPON_SPEED, 0);
@@ -338,10 +338,10 @@ public class ProgressionTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J18 daily login reward
+    // ------------------------------------------------------------------ daily login reward
 
     [Fact]
-    public void J18_NextDayLoginGivesTheDaysRewardAfterLoading()
+    public void NextDayLoginGivesTheDaysRewardAfterLoading()
     {
         SetLastDailyReward(DateTime.Now.AddDays(-1), 1);  // day 1 claimed yesterday; day 2 is a loot box
         Play.Menu();

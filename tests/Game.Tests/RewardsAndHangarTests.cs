@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 7: loot boxes, cosmetics, the hangar and customisation (J19–J23, J34–J37).</summary>
+/// <summary>Loot boxes, cosmetics, the hangar and customisation.</summary>
 public class RewardsAndHangarTests : GameTest
 {
     // ------------------------------------------------------------------ helpers
@@ -51,10 +51,10 @@ public class RewardsAndHangarTests : GameTest
         return MenuScene.Last.hangar;
     }
 
-    // ------------------------------------------------------------------ J19 loot box count and badges
+    // ------------------------------------------------------------------ loot box count and badges
 
     [Fact]
-    public void J19_LootBoxCountIsSavedAndTheBadgeIsNewWhileBoxesAreLeft()
+    public void LootBoxCountIsSavedAndTheBadgeIsNewWhileBoxesAreLeft()
     {
         Play.Menu();
         MenuObjects menu = MenuScene.Last;
@@ -79,10 +79,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J20 open a loot box
+    // ------------------------------------------------------------------ open a loot box
 
     [Fact]
-    public void J20_BoxesOneAndTwoGiveTheStartingPlanesSkinsThenARandomItem()
+    public void BoxesOneAndTwoGiveTheStartingPlanesSkinsThenARandomItem()
     {
         Play.Menu();
         UILootboxController box = MenuScene.Last.lootbox;
@@ -124,10 +124,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J21 prize window
+    // ------------------------------------------------------------------ prize window
 
     [Fact]
-    public void J21_ADuplicateGivesItsXPWithTheBarAndTheLevelUpPopup()
+    public void ADuplicateGivesItsXPWithTheBarAndTheLevelUpPopup()
     {
         Play.Menu();
         UILootboxController box = MenuScene.Last.lootbox;
@@ -174,7 +174,7 @@ public class RewardsAndHangarTests : GameTest
     }
 
     [Fact]
-    public void J21_EquipEquipsThePrizeAndReturnsToTheBoxes()
+    public void EquipEquipsThePrizeAndReturnsToTheBoxes()
     {
         Play.Menu();
         UILootboxController box = MenuScene.Last.lootbox;
@@ -195,10 +195,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J22 reward lists and equip
+    // ------------------------------------------------------------------ reward lists and equip
 
     [Fact]
-    public void J22_GridsShowEachItemsStatusAndAClickOnAnOwnedItemEquipsIt()
+    public void GridsShowEachItemsStatusAndAClickOnAnOwnedItemEquipsIt()
     {
         Play.Menu();
         Own("crosshairs", "NONE", "crosshair_2", RewardManager.UnlockStatus.isNew);
@@ -235,10 +235,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J23 equipped cosmetics shown
+    // ------------------------------------------------------------------ equipped cosmetics shown
 
     [Fact]
-    public void J23_TheEquippedPilotIconIsOnThePortraits()
+    public void TheEquippedPilotIconIsOnThePortraits()
     {
         Play.Menu();
         UIPilotUpgradeIconApply[] portraits = Object.FindObjectsOfType<UIPilotUpgradeIconApply>();
@@ -257,7 +257,7 @@ public class RewardsAndHangarTests : GameTest
     }
 
     [Fact]
-    public void J23_InAMissionThePlayerWearsTheEquippedSkinAndCrosshairAndAIPlanesACommonSkin()
+    public void InAMissionThePlayerWearsTheEquippedSkinAndCrosshairAndAIPlanesACommonSkin()
     {
         Own("skins", "SOPWITH_STRUTTER", "skin_sopwith_strutter_2", RewardManager.UnlockStatus.notNew);
         SecurePlayerPrefs.SetString("reward_equipped_skins_SOPWITH_STRUTTER", "skin_sopwith_strutter_2");
@@ -278,10 +278,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Equal("skin_" + enemySkin.planeType.ToString().ToLowerInvariant() + "_1", SkinOn(enemySkin.gameObject));
     }
 
-    // ------------------------------------------------------------------ J34 hangar shows a side's planes
+    // ------------------------------------------------------------------ hangar shows a side's planes
 
     [Fact]
-    public void J34_ChoosingASideShowsItsPlanesAtTheLastOneUsed()
+    public void ChoosingASideShowsItsPlanesAtTheLastOneUsed()
     {
         Play.Menu();
         UIPlaneDisplayController hangar = MenuScene.Last.hangar;
@@ -307,10 +307,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J35 browse planes
+    // ------------------------------------------------------------------ browse planes
 
     [Fact]
-    public void J35_ArrowsWrapSaveThePlaneAndShowWhetherItCanBeFlown()
+    public void ArrowsWrapSaveThePlaneAndShowWhetherItCanBeFlown()
     {
         Play.Menu();
         UIPlaneDisplayController hangar = Hangar("B");
@@ -349,10 +349,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J36 orbit the hangar camera
+    // ------------------------------------------------------------------ orbit the hangar camera
 
     [Fact]
-    public void J36_DraggingOrbitsTheCameraRoundThePlaneAndReleasingStopsIt()
+    public void DraggingOrbitsTheCameraRoundThePlaneAndReleasingStopsIt()
     {
         Play.Menu();
         UIPlaneDisplayController hangar = Hangar("B");
@@ -376,10 +376,10 @@ public class RewardsAndHangarTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J37 customise view
+    // ------------------------------------------------------------------ customise view
 
     [Fact]
-    public void J37_PaintAndCrosshairViewsPreviewTheChosenItemAndLeavingRestoresTheDefault()
+    public void PaintAndCrosshairViewsPreviewTheChosenItemAndLeavingRestoresTheDefault()
     {
         Play.Menu();
         UIPlaneDisplayController hangar = Hangar("B");

@@ -5,13 +5,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 5: saved data, settings and the two languages (J1–J8, J44).</summary>
+/// <summary>Saved data, settings and the two languages.</summary>
 public class SaveAndLanguageTests : GameTest
 {
-    // ------------------------------------------------------------------ J1 encrypted save store
+    // ------------------------------------------------------------------ encrypted save store
 
     [Fact]
-    public void J1_SecureValuesSurviveSaveAndReloadInAnUnreadableFile()
+    public void SecureValuesSurviveSaveAndReloadInAnUnreadableFile()
     {
         SecurePlayerPrefs.SetInt("Level3B", 3);
         SecurePlayerPrefs.SetFloat("volume", 0.25f);
@@ -65,10 +65,10 @@ public class SaveAndLanguageTests : GameTest
         Assert.False(SecurePlayerPrefs.HasKey("LootBoxes"));
     }
 
-    // ------------------------------------------------------------------ J2 plane stat tables
+    // ------------------------------------------------------------------ plane stat tables
 
     [Fact]
-    public void J2_PlaneManagerLoadsTheStatAndValueTables()
+    public void PlaneManagerLoadsTheStatAndValueTables()
     {
         Scenes.RegisterAll();
         SceneManager.LoadScene(Scenes.MenuIndex);
@@ -91,10 +91,10 @@ public class SaveAndLanguageTests : GameTest
         Assert.Equal(2f, values.reloadDuration);
     }
 
-    // ------------------------------------------------------------------ J3 one persistent manager object
+    // ------------------------------------------------------------------ one persistent manager object
 
     [Fact]
-    public void J3_FirstMusicObjectSurvivesSceneLoadsAndCopiesAreDropped()
+    public void FirstMusicObjectSurvivesSceneLoadsAndCopiesAreDropped()
     {
         Scenes.RegisterAll();
         SceneManager.LoadScene(Scenes.MenuIndex);
@@ -112,10 +112,10 @@ public class SaveAndLanguageTests : GameTest
         Assert.Same(first, all[0]);
     }
 
-    // ------------------------------------------------------------------ J4 chosen plane carried to the mission
+    // ------------------------------------------------------------------ chosen plane carried to the mission
 
     [Fact]
-    public void J4_ThePlaneShownInTheHangarIsFlownInTheMission()
+    public void ThePlaneShownInTheHangarIsFlownInTheMission()
     {
         SecurePlayerPrefs.SetInt("BRISTOL", 1);     // owned: the hangar's Start button shows
         Play.Menu();
@@ -138,10 +138,10 @@ public class SaveAndLanguageTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J5 translate a key
+    // ------------------------------------------------------------------ translate a key
 
     [Fact]
-    public void J5_KeysAreTranslatedInTheActiveLanguage()
+    public void KeysAreTranslatedInTheActiveLanguage()
     {
         Play.Menu();
         LanguageManager language = LanguageManager.Instance;
@@ -181,10 +181,10 @@ public class SaveAndLanguageTests : GameTest
         Assert.Equal("NO TRANSLATION", texts.GetTextFormatted("gone", new[] { "3" })); // listed, not in the file
     }
 
-    // ------------------------------------------------------------------ J6 player switches language
+    // ------------------------------------------------------------------ player switches language
 
     [Fact]
-    public void J6_LanguageButtonsSwitchSaveAndUpdateEveryLabel()
+    public void LanguageButtonsSwitchSaveAndUpdateEveryLabel()
     {
         Play.Menu();
         Text play = GameObject.Find("Play").GetComponentInChildren<Text>();
@@ -209,7 +209,7 @@ public class SaveAndLanguageTests : GameTest
     }
 
     [Fact]
-    public void J6_TutorialLanguageButtonsAlsoRefreshFactAndRewardDays()
+    public void TutorialLanguageButtonsAlsoRefreshFactAndRewardDays()
     {
         Scenes.RegisterAll();
         SceneManager.LoadScene(Scenes.MenuIndex);
@@ -229,10 +229,10 @@ public class SaveAndLanguageTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J7 UI follows the language
+    // ------------------------------------------------------------------ UI follows the language
 
     [Fact]
-    public void J7_LabelsPicturesAndObjectsFollowTheLanguage()
+    public void LabelsPicturesAndObjectsFollowTheLanguage()
     {
         Play.Menu();
         Text play = GameObject.Find("Play").GetComponentInChildren<Text>();
@@ -281,10 +281,10 @@ public class SaveAndLanguageTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J44 loading fact and plane
+    // ------------------------------------------------------------------ loading fact and plane
 
     [Fact]
-    public void J44_LoadingScreenShowsAPlaneAndAFactInTheActiveLanguage()
+    public void LoadingScreenShowsAPlaneAndAFactInTheActiveLanguage()
     {
         Play.Menu();
         UILoadingScreenRandomFact fact = MenuScene.Last.loadingScreen.randomFact;
@@ -308,10 +308,10 @@ public class SaveAndLanguageTests : GameTest
         return bodies;
     }
 
-    // ------------------------------------------------------------------ J8 plane names and side
+    // ------------------------------------------------------------------ plane names and side
 
     [Fact]
-    public void J8_PlaneNamesAndSideComeFromTheTypeList()
+    public void PlaneNamesAndSideComeFromTheTypeList()
     {
         Scenes.RegisterAll();
         SceneManager.LoadScene(Scenes.MenuIndex);

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 8: the store, purchases and ads (J24–J29). The billing stand-in answers unpaid unless a test sets it paid,
+/// The store, purchases and ads. The billing stand-in answers unpaid unless a test sets it paid,
 /// and the receipt check refuses every receipt: no purchase is ever granted here.
 /// </summary>
 public class StoreTests : GameTest
@@ -43,10 +43,10 @@ public class StoreTests : GameTest
         SecurePlayerPrefs.Save();
     }
 
-    // ------------------------------------------------------------------ J24 store products shown
+    // ------------------------------------------------------------------ store products shown
 
     [Fact]
-    public void J24_CardsShowTheProductsAndNotAvailableForWhatIsOwned()
+    public void CardsShowTheProductsAndNotAvailableForWhatIsOwned()
     {
         Play.Menu();
         UIStoreController store = OpenStore();
@@ -76,10 +76,10 @@ public class StoreTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J25 buy a product
+    // ------------------------------------------------------------------ buy a product
 
     [Fact]
-    public void J25_AnUnpaidPurchaseFailsGrantsNothingAndAnotherCanStart()
+    public void AnUnpaidPurchaseFailsGrantsNothingAndAnotherCanStart()
     {
         Play.Menu();
         UIStoreController store = OpenStore();
@@ -106,7 +106,7 @@ public class StoreTests : GameTest
     }
 
     [Fact]
-    public void J25_APaidAnswerIsStillRefusedByTheReceiptCheckAndGrantsNothing()
+    public void APaidAnswerIsStillRefusedByTheReceiptCheckAndGrantsNothing()
     {
         Play.Menu();
         UIStoreController store = OpenStore();
@@ -130,10 +130,10 @@ public class StoreTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J26 store menu pages
+    // ------------------------------------------------------------------ store menu pages
 
     [Fact]
-    public void J26_PagesSpawnTheirCardsAndSwitchGridsWithTheirAnimations()
+    public void PagesSpawnTheirCardsAndSwitchGridsWithTheirAnimations()
     {
         Play.Menu();
         UIStoreController store = OpenStore();
@@ -173,10 +173,10 @@ public class StoreTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J27 open the store elsewhere
+    // ------------------------------------------------------------------ open the store elsewhere
 
     [Fact]
-    public void J27_LockedPlaneNoAdsAndLootBoxButtonsOpenTheStoreAtTheirPage()
+    public void LockedPlaneNoAdsAndLootBoxButtonsOpenTheStoreAtTheirPage()
     {
         Play.Menu();
         MenuObjects menu = MenuScene.Last;
@@ -232,7 +232,7 @@ public class StoreTests : GameTest
                 Assert.Equal(box.itemDisplayNameText.text, Text(PlayerPrefs.GetString("skin_prompt")));
                 PlaneModelType plane = box.buyPlaneButton.GetComponent<UIBuyPlaneFromLootBox>().planeModelType;
                 Assert.True(PlaneUnlockManager.Instance.IsPlaneTotallyLocked(plane));
-                box.buyPlaneButton.GetComponent<Button>().Click();       // J27: the store at that plane
+                box.buyPlaneButton.GetComponent<Button>().Click();       // the store at that plane
                 Assert.Equal("Store", UIManager.Instance.currentState);
                 bool british = PlaneManager.Instance.IsThisPlaneBritish(plane);
                 Assert.Equal(british, UIStoreController.Instance.britishRoot.activeSelf);
@@ -252,10 +252,10 @@ public class StoreTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J28 ads set up, ad-free state
+    // ------------------------------------------------------------------ ads set up, ad-free state
 
     [Fact]
-    public void J28_AdsStartAndNoAdsPurchasedIsSavedAndHidesTheButtons()
+    public void AdsStartAndNoAdsPurchasedIsSavedAndHidesTheButtons()
     {
         Play.Menu();
         Assert.True(Advertisement.isInitialized);
@@ -281,10 +281,10 @@ public class StoreTests : GameTest
         Assert.Empty(EngineHost.ScriptExceptions);
     }
 
-    // ------------------------------------------------------------------ J29 ads shown
+    // ------------------------------------------------------------------ ads shown
 
     [Fact]
-    public void J29_BetweenLevelsAnAdIsShownOnceEnoughMissionsAreDone()
+    public void BetweenLevelsAnAdIsShownOnceEnoughMissionsAreDone()
     {
         FinishedMissions(11);                                            // past alwaysPlayAdsAfterLevelNum (10)
         Play.Menu();
@@ -334,7 +334,7 @@ public class StoreTests : GameTest
     }
 
     [Fact]
-    public void J29_StartingAMissionAsksForTheBetweenLevelsAd()
+    public void StartingAMissionAsksForTheBetweenLevelsAd()
     {
         FinishedMissions(11);
         Play.Mission("B", 1);

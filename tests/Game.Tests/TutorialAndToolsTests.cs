@@ -36,7 +36,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J99_SlideshowPagesAdvanceAndGoBackThenTheLastSavesCompletion()
+    public void SlideshowPagesAdvanceAndGoBackThenTheLastSavesCompletion()
     {
         TutorialReset tutorial = FirstRun().tutorial;
         TutorialPageActivator first = tutorial.tutorialPages[0], last = tutorial.tutorialPages[1];
@@ -88,7 +88,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J97_TipsShowOnceInTurnWithTextArrowAndSlowedTimeThenTimeComesBack()
+    public void TipsShowOnceInTurnWithTextArrowAndSlowedTimeThenTimeComesBack()
     {
         MenuObjects menu = MainMenu();
         TutorialManager tips = TutorialManager.Instance;
@@ -132,7 +132,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J98_AScreenQueuesItsTipsOnceEnoughMissionsAreDone()
+    public void AScreenQueuesItsTipsOnceEnoughMissionsAreDone()
     {
         GameSettings.Instance.LootboxCount = 2; // the main menu's tips: loot boxes and pilot points
         GameSettings.Instance.CurrentSkillPoints = 5;
@@ -176,7 +176,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J100_GamepadMappingFromTheSlideshowHoldsTheDailyRewardThenCompletesTheTutorial()
+    public void GamepadMappingFromTheSlideshowHoldsTheDailyRewardThenCompletesTheTutorial()
     {
         SecurePlayerPrefs.SetString("DailyRewardsUnlockDay", DateTime.Now.AddDays(-1).ToLongDateString());
         SecurePlayerPrefs.SetInt("currentDailyRewardCount", 1); // a daily reward is due
@@ -214,7 +214,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J101_ResetAllTutorialsShowsEveryTipAgain()
+    public void ResetAllTutorialsShowsEveryTipAgain()
     {
         MenuObjects menu = MainMenu();
         TutorialManager tips = TutorialManager.Instance;
@@ -236,7 +236,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J104_CheatsAndStartingSetUpsDoWhatTheySay()
+    public void CheatsAndStartingSetUpsDoWhatTheySay()
     {
         MainMenu();
         LevelManager levels = LevelManager.Instance;
@@ -281,7 +281,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J106_CloudFaderHidesTheCloudsBetweenThePlaneAndAPoint()
+    public void CloudFaderHidesTheCloudsBetweenThePlaneAndAPoint()
     {
         Play.Mission("B", 1);
         LODGroup inTheWay = GameObject.Find("Cloud0").GetComponentInChildren<LODGroup>();
@@ -305,7 +305,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J107_DataFileHelpersReadAndWriteTheirXml()
+    public void DataFileHelpersReadAndWriteTheirXml()
     {
         PlaneStatsXmlLoader stats = PlaneStatsXmlLoader.Load(System.IO.Path.Combine(SceneKit.DataFolder, "PlaneStats.xml"));
         int count = stats.data.Length;
@@ -367,7 +367,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J103_MissionChecksPassTheExampleMissionsAndNameTheEscortTargets()
+    public void MissionChecksPassTheExampleMissionsAndNameTheEscortTargets()
     {
         MissionCreationManager checks = OpenMission("MissionB2");
         Assert.Equal("<color=green> ALL GREEN, MISSION CHECKS OUT </color>", Validate(checks).Trim());
@@ -388,7 +388,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J103_MissionChecksReportEachFault()
+    public void MissionChecksReportEachFault()
     {
         MissionCreationManager checks = OpenMission("MissionB1");
         DevPlane[] planes = UnityEngine.Object.FindObjectsOfType<DevPlane>();
@@ -444,7 +444,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J105_EditorKeysWorkOnlyInTheEditor()
+    public void EditorKeysWorkOnlyInTheEditor()
     {
         Play.Mission("B", 1);
         System.Collections.Generic.List<AIPlaneEntity> enemies = PlaneManager.Instance.GetActivePlanesOfType(AIPlaneType.ENEMY);
@@ -480,7 +480,7 @@ public class TutorialAndToolsTests : GameTest
     }
 
     [Fact]
-    public void J105_EditorFailKeyEndsTheMissionInDefeat()
+    public void EditorFailKeyEndsTheMissionInDefeat()
     {
         Play.Mission("G", 1);
         Application.isEditor = true;

@@ -5,7 +5,7 @@ using Xunit;
 public class WidgetTests : GameTest
 {
     [Fact]
-    public void J57_ControlsMoveToTheChosenSide()
+    public void ControlsMoveToTheChosenSide()
     {
         UISetLocationOfObject location = new GameObject("Stick").AddComponent<UISetLocationOfObject>();
         location.rectTransform = location.gameObject.AddComponent<RectTransform>();
