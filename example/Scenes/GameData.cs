@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Inspector data of the game's managers that the scenes share: plane type infos, plane unlock levels, XP awards,
 /// difficulty mods, the reward catalogue and the tutorial list. Names follow the translation keys of
-/// Translations.xml (DATA.md §8); plane names and unlock levels come from PlaneStats.xml.
+/// Translations.xml; plane names and unlock levels come from PlaneStats.xml.
 /// </summary>
 public static class GameData
 {

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// </summary>
 public class PlanePrefabs
 {
-    // Layers (DATA.md §4): 23 plane bodies (crash contacts), 24 player/ally shot colliders, 25 ignored
+    // Layers: 23 plane bodies (crash contacts), 24 player/ally shot colliders, 25 ignored
     // volumes (play area, AI area, waypoints), 26 enemy shot colliders; 28, 29 and 31 are ignored by the
     // avoidance and crash colliders: sticky-aim volumes, avoidance volumes, the wingman-area tag collider.
     public const int PlaneBodyLayer = 23;

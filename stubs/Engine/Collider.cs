@@ -1,6 +1,6 @@
 // Stand-ins for UnityEngine.Collider, SphereCollider and BoxCollider: shapes for trigger overlaps and Physics
 // queries (see Physics.cs). There is no rigid-body simulation.
-// DECISION: every collider is a trigger (the game only uses trigger colliders). A sphere's world radius is
+// Every collider is a trigger (the game only uses trigger colliders). A sphere's world radius is
 // radius * the largest |lossyScale| component; a box is an oriented box (rotation, size * lossyScale). Both are
 // centred on their object (center is zero). Colliders take part only while not destroyed and on an active object.
 using System;

@@ -4,7 +4,7 @@
 // inside a collider does not hit it. RaycastAll is sorted by distance.
 // Trigger events (after each FixedUpdate pass): a pair of colliders (all are triggers) on different GameObjects
 // gets OnTriggerEnter(other) when it starts overlapping and OnTriggerExit(other) when it stops, sent to
-// every script on each of the two objects. DECISION: a pair also "stops" when one collider is
+// every script on each of the two objects. A pair also "stops" when one collider is
 // deactivated or destroyed; then only the side still active receives OnTriggerExit.
 using System;
 using System.Collections.Generic;
