@@ -116,7 +116,7 @@ public class UILootboxController : MonoBehaviour
                 increasedXP += Time.unscaledDeltaTime * timerSpeed;
                 if (increasedXP >= 1)
                 {
-                    int temp = (int)Mathf.RoundToInt(increasedXP);
+                    int temp = Mathf.RoundToInt(increasedXP);
                     increasedXP = 0;
                     experienceManager.IncreaseXPVisual(temp);
                     StartPlayingXPAudio();
@@ -364,7 +364,7 @@ public class UILootboxController : MonoBehaviour
             prizeRevealedAnimator.Play("LootBox_Duplicate");
             UpdateDisplay();
             animateDupBar = true;
-            timerSpeedRate = (float)((float)1 + (total / 150));
+            timerSpeedRate = 1 + (total / 150);
         }
     }
 

@@ -103,7 +103,7 @@ public class LevelManager : MonoBehaviour {
             {
                 //And if THIS is not the last mission, and NOT the end of the campaign
                 //And the NEXT mission is no longer locked. 
-                if (i < (totalLevels - 1) && (int)britishMissionStates[i+1] != (int) MissionState.LOCKED)
+                if (i < (totalLevels - 1) && britishMissionStates[i+1] != MissionState.LOCKED)
                 {
                     //Then Set this one as FINISHED. 
                     SetMissionState(i + 1, true, MissionState.FINISHED);
@@ -112,7 +112,7 @@ public class LevelManager : MonoBehaviour {
             //Repeat for german states. 
             if (germanMissionStates[i] == MissionState.UNLOCKED)
             {
-                if (i < (totalLevels - 1) && (int)germanMissionStates[i + 1] != (int)MissionState.LOCKED)
+                if (i < (totalLevels - 1) && germanMissionStates[i + 1] != MissionState.LOCKED)
                 {
                     SetMissionState(i + 1, false, MissionState.FINISHED);
                 }
@@ -471,7 +471,7 @@ public class LevelManager : MonoBehaviour {
             return true;
         }
         //If the first mission on the given page is unlocked, then we are unlocked. 
-        return (int)GetMissionState(missionsPerPageCount * _pageNum + 1, true) != (int)MissionState.LOCKED &&
+        return GetMissionState(missionsPerPageCount * _pageNum + 1, true) != MissionState.LOCKED &&
             GetMissionState(missionsPerPageCount * _pageNum + 1, false) != MissionState.LOCKED;
     }
 

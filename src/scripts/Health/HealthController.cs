@@ -336,7 +336,7 @@ public class HealthController : MonoBehaviour {
 
     public bool DoesPlayerReceivesNearDeathXPAward()
     {
-        float lowestHealthAsPercentage = (float)lowestHealthOfPlane / (float)startingHealth;
+        float lowestHealthAsPercentage = lowestHealthOfPlane / (float)startingHealth;
         if (lowestHealthAsPercentage <= 0.1f)
         {
             return true;
