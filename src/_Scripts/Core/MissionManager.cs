@@ -156,14 +156,14 @@ public class MissionManager : MonoBehaviour
             !missionSceneMissing)
         {
             //Check the wave to see if the defeat threshold has been hit. 
-            int i = 0;
+            int spawnWaveThreshold = 0;
             timer += Time.deltaTime;
             if (AiWavesOfPlanesSpawnThreshold.Length > missionController.GetCurrentWave())
             {
-                i = AiWavesOfPlanesSpawnThreshold[missionController.GetCurrentWave()];
+                spawnWaveThreshold = AiWavesOfPlanesSpawnThreshold[missionController.GetCurrentWave()];
             }
            
-            if (missionController.CheckForWaveCompletion(i))
+            if (missionController.CheckForWaveCompletion(spawnWaveThreshold))
             {
                 missionController.AdvanceWave();
             }
