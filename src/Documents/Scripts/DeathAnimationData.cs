@@ -1,11 +1,4 @@
 using System;
-using UnityEngine;
-
-public enum DailyRewardType
-{
-    EXPERIENCE,
-    LOOTBOX
-}
 
 [Serializable]
 public struct DeathAnimationData
