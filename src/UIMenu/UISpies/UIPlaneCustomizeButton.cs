@@ -31,9 +31,9 @@ public class UIPlaneCustomizeButton : MonoBehaviour
 
 		int unlockStatus = rewardManager.GetItemUnlockStatus(rewardObject);
 
-        if (unlockStatus == 0) { uIButtonSetVisualStatus.SetLocked(); }
-        if (unlockStatus == 1) { uIButtonSetVisualStatus.SetUnlocked(); }
-        if (unlockStatus == 2) { uIButtonSetVisualStatus.SetNew(); }
+        if (unlockStatus == (int)RewardManager.UnlockStatus.locked) { uIButtonSetVisualStatus.SetLocked(); }
+        if (unlockStatus == (int)RewardManager.UnlockStatus.notNew) { uIButtonSetVisualStatus.SetUnlocked(); }
+        if (unlockStatus == (int)RewardManager.UnlockStatus.isNew) { uIButtonSetVisualStatus.SetNew(); }
 
         RewardManager.RewardObject currentlySelected = rewardManager.CurrentlySelectedReward(rewardObject.typeOfReward, rewardObject.specificRewardPlaneModelType);
         if (currentlySelected == rewardObject)

@@ -34,10 +34,10 @@ public class LanguageDictionary
             if (curString != null)
             {
 				// Pad any missing languages with empty strings
-				if(curString.Length != 2)
+				if(curString.Length != (int)LanguageType.COUNT)
 				{
 					string[] oldString = curString;
-					curString = new string[2];
+					curString = new string[(int)LanguageType.COUNT];
 					for(int j = 0; j < curString.Length; ++j)
 					{
 						if(j < oldString.Length)
@@ -80,7 +80,7 @@ public class LanguageDictionary
 	
 	public void AddEntry(string _key, string _englishText)
 	{
-		string[] result = new string[2];
+		string[] result = new string[(int)LanguageType.COUNT];
 		result[0] = _englishText;
 		for(int i = 1; i < result.Length; ++i) result[i] = "NO TRANSLATION";
 		if(!translations.ContainsKey(_key))
