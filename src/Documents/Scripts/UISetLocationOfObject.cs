@@ -20,15 +20,15 @@ public class UISetLocationOfObject : MonoBehaviour
 
     public void GoToRightSide()
     {
-        ToGoLocation ( rightSide );
+        GoToLocation ( rightSide );
     }
 
     public void GoToLeftSide()
     {
-        ToGoLocation ( leftSide );
+        GoToLocation ( leftSide );
     }
 
-    void ToGoLocation( LocationData _TargetSide )
+    void GoToLocation( LocationData _TargetSide )
     {
         rectTransform.anchoredPosition = _TargetSide.position;
         rectTransform.sizeDelta = _TargetSide.widthHeigth;
