@@ -32,17 +32,17 @@ public class LanguageScriptController : MonoBehaviour
 	}
     public string GetTextFormatted(string _keyName, string[] _args)
     {
-        string temp = GetText(_keyName);
+        string text = GetText(_keyName);
 
         for (int i = 0; i < _args.Length; ++i)
         {
-            if (temp.Contains("%f"))
+            if (text.Contains("%f"))
             {
-                int temp2 = temp.IndexOf("%f");
-                temp = temp.Substring(0, temp2) + _args[i] + temp.Substring(temp2 + 2);
+                int index = text.IndexOf("%f");
+                text = text.Substring(0, index) + _args[i] + text.Substring(index + 2);
             }
         }
 
-        return temp;
+        return text;
     }
 }

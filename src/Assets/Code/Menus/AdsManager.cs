@@ -78,13 +78,13 @@ public class AdsManager : MonoBehaviour
 			return;
 		
 		//Regardless of the player choice, always make sure that he has completed X level.  numer X is defined on the adsmanager object. 
-		int temp = LevelManager.Instance.HowManyLevelsPlayerCompleted();
-		if(temp <= dontPlayAdsBeforeLevelNum)
+		int levelsCompleted = LevelManager.Instance.HowManyLevelsPlayerCompleted();
+		if(levelsCompleted <= dontPlayAdsBeforeLevelNum)
 			return; //The player has not played long enough to watch an ad.  stop.
-		if(temp <= alwaysPlayAdsAfterLevelNum)
+		if(levelsCompleted <= alwaysPlayAdsAfterLevelNum)
 		{ //The player is on the ramp cure.  Calculate the chance he will see an ad or not.
-			float temp2 = (temp - dontPlayAdsBeforeLevelNum)*1.0f/(alwaysPlayAdsAfterLevelNum-dontPlayAdsBeforeLevelNum)*1.0f;
-			if(UnityEngine.Random.value > temp2)
+			float adChance = (levelsCompleted - dontPlayAdsBeforeLevelNum)*1.0f/(alwaysPlayAdsAfterLevelNum-dontPlayAdsBeforeLevelNum)*1.0f;
+			if(UnityEngine.Random.value > adChance)
 				return; //rolled to low. Player doesn't get to watch an ad.  stop.
 		}
 		if(randomForRewardVideoBetweenLevels > UnityEngine.Random.value) {

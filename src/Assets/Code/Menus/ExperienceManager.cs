@@ -210,18 +210,18 @@ public class ExperienceManager : MonoBehaviour
 
 	public void AddXPAwardEarned(XPAwardsType xPAwardsType, bool IsAILevelBasedReward, AIDifficulty aIDifficulty = 0, bool _displayAward = true)
 	{
-		XPAward temp = GetXPAwardFromType(xPAwardsType);
+		XPAward award = GetXPAwardFromType(xPAwardsType);
 
 
 		XPAwardEarned tempAward = new XPAwardEarned();
-		tempAward.xPAward = temp;
+		tempAward.xPAward = award;
 		tempAward.isAILevelBasedReward = IsAILevelBasedReward;
 		tempAward.levelOfAIKilled = ((int)aIDifficulty + 1);
 		tempAward.count = 1;
 
 		if(IsAILevelBasedReward)
 		{
-			tempAward.bonusRewards = (Mathf.RoundToInt(temp.xPAmountToReward * tempAward.levelOfAIKilled))-(int)temp.xPAmountToReward;
+			tempAward.bonusRewards = (Mathf.RoundToInt(award.xPAmountToReward * tempAward.levelOfAIKilled))-(int)award.xPAmountToReward;
 		}
 
 		bool found = false;
@@ -242,7 +242,7 @@ public class ExperienceManager : MonoBehaviour
 
 		// Give player bullet time charge
 		if (timeManager != null) {
-			timeManager.ModBulletTimeCharge(bulletTimeChargeBonusPerXP * (temp.xPAmountToReward + tempAward.bonusRewards) / 100.0f);
+			timeManager.ModBulletTimeCharge(bulletTimeChargeBonusPerXP * (award.xPAmountToReward + tempAward.bonusRewards) / 100.0f);
 		}
 
 		if(_displayAward)
@@ -345,11 +345,11 @@ public class ExperienceManager : MonoBehaviour
 		currentXPVisual += XP;
 		if(currentXPVisual >= GetNextLevelReqXP(currentPlayerLevelVisual))
 		{
-			int temp = 0;
-			temp = currentXPVisual-GetNextLevelReqXP(currentPlayerLevelVisual);
+			int leftoverXP = 0;
+			leftoverXP = currentXPVisual-GetNextLevelReqXP(currentPlayerLevelVisual);
 			currentXPVisual = 0;
 			PlayerLevelUpVisual();
-			IncreaseXPVisual(temp);
+			IncreaseXPVisual(leftoverXP);
 		}
 	}
 	
@@ -371,11 +371,11 @@ public class ExperienceManager : MonoBehaviour
 		currentXP += XP;
 		if(currentXP >= GetNextLevelReqXP(currentPlayerLevel))
 		{
-			int temp = 0;
-			temp = currentXP-GetNextLevelReqXP(currentPlayerLevel);
+			int leftoverXP = 0;
+			leftoverXP = currentXP-GetNextLevelReqXP(currentPlayerLevel);
 			currentXP = 0;
 			PlayerLevelUp();
-			IncreaseXP(temp);
+			IncreaseXP(leftoverXP);
 		}
 	}
 	
