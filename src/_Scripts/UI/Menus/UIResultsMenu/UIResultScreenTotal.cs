@@ -76,7 +76,7 @@ public class UIResultScreenTotal : MonoBehaviour
 		
 		totalBonusPercent = 0;
 		totalBonus = 0;
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < (int)DifficultyModType.COUNT; i++) {
 			if (GameSettings.Instance.IsDifficultyModActive ((DifficultyModType)i)) {
 				totalBonusPercent += experienceManager.GetDifficultyModXPPercent ((DifficultyModType)i);
 				totalBonus += experienceManager.CalculateDifficultyModXP ((DifficultyModType)i, total);

@@ -352,7 +352,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 
 	public override void ResetControlBindings()
 	{
-		controlBindings = new ControllerControlBinding[18];
+		controlBindings = new ControllerControlBinding[(int) PlayerInputButtonType.BUTTON_COUNT];
 
 		controlBindings[ (int) PlayerInputButtonType.MENU_CANCEL ]		   = new ControllerControlBinding( KeyCode.JoystickButton1, "controller_menu_cancel" );
 		controlBindings[ (int) PlayerInputButtonType.MENU_CONFIRM ]		   = new ControllerControlBinding( KeyCode.JoystickButton0, "controller_menu_confirm" );
@@ -375,7 +375,7 @@ public class ControllerInputImplementation : InputImplementationBase, ISwipeHand
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_PREV_ARROW ] = new ControllerControlBinding( KeyCode.JoystickButton4, "controller_prev_arrow" );
 		controlBindings[ (int) PlayerInputButtonType.GAMEPLAY_NEXT_ARROW ] = new ControllerControlBinding( KeyCode.JoystickButton5, "controller_next_arrow" );
 
-		axisBindings = new ControllerControlBinding[3];
+		axisBindings = new ControllerControlBinding[(int) PlayerInputAxisType.AXIS_COUNT];
 
 		axisBindings[ (int) PlayerInputAxisType.HORIZONTAL_MOVEMENT ]   = new ControllerControlBinding( "joystick_axis_1", "controller_horizontal", false );
 		axisBindings[ (int) PlayerInputAxisType.VERTICAL_MOVEMENT ] 	= new ControllerControlBinding( "joystick_axis_2", "controller_vertical", true );

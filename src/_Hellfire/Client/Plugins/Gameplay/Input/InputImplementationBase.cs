@@ -24,9 +24,9 @@ public abstract class InputImplementationBase : MonoBehaviour
 
 	protected virtual void Start()
 	{
-		buttonStates = new PlayerInputButtonState[18];
+		buttonStates = new PlayerInputButtonState[(int) PlayerInputButtonType.BUTTON_COUNT];
 
-		axisStates = new float[3];
+		axisStates = new float[(int) PlayerInputAxisType.AXIS_COUNT];
 
 		inputManager = PlayerInputManager.Instance;
 	}

@@ -52,12 +52,12 @@ public class TiltInputImplementation : InputImplementationBase, ISwipeHandler
 			Vector2 tiltDirection = tiltController.GetLatestInput();
 
 			// Horizontal
-			axisStates[0] = tiltDirection.x;
+			axisStates[ (int) PlayerInputAxisType.HORIZONTAL_MOVEMENT ] = tiltDirection.x;
 
 			// Vertical
-			axisStates[1] = tiltDirection.y;
+			axisStates[ (int) PlayerInputAxisType.VERTICAL_MOVEMENT ] = tiltDirection.y;
 
-			axisStates[2] = uIThrottleController.GetThrottleValue();
+			axisStates[ (int) PlayerInputAxisType.SPEED_MODIFIER ] = uIThrottleController.GetThrottleValue();
 
 			for ( int i = (int)PlayerInputButtonType.GAMEPLAY_DODGE_LEFT; i <= (int)PlayerInputButtonType.GAMEPLAY_DODGE_DOWN; i++ )
 			{

@@ -42,12 +42,12 @@ public class TouchInputImplementation : InputImplementationBase, ISwipeHandler
 			Vector2 joystickDirection = joystickController.GetLatestInput();
 
 			// Horizontal
-			axisStates[0] = joystickDirection.x;
+			axisStates[ (int) PlayerInputAxisType.HORIZONTAL_MOVEMENT ] = joystickDirection.x;
 
 			// Vertical
-			axisStates[1] = joystickDirection.y;
+			axisStates[ (int) PlayerInputAxisType.VERTICAL_MOVEMENT ] = joystickDirection.y;
 
-			axisStates[2] = uIThrottleController.GetThrottleValue();
+			axisStates[ (int) PlayerInputAxisType.SPEED_MODIFIER ] = uIThrottleController.GetThrottleValue();
 
 			for ( int i = (int)PlayerInputButtonType.GAMEPLAY_DODGE_LEFT; i <= (int)PlayerInputButtonType.GAMEPLAY_DODGE_DOWN; i++ )
 			{
