@@ -54,9 +54,7 @@ public class PlaneShootingController : MonoBehaviour
 
     public string GetAmmoStringForWeapon(int _weaponIndex)
     {
-        string ret = string.Empty;
-        ret = (weapons[_weaponIndex].clipSize - weapons[_weaponIndex].curAmmoCount) + "/" + weapons[_weaponIndex].clipSize;
-        return ret;
+        return (weapons[_weaponIndex].clipSize - weapons[_weaponIndex].curAmmoCount) + "/" + weapons[_weaponIndex].clipSize;
     }
 
     public float GetAmmoFillPercent(int _weaponIndex)

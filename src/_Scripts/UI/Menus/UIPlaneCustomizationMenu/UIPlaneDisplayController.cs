@@ -6,9 +6,9 @@ public class UIPlaneDisplayController : MonoBehaviour
 {
 
 	private static UIPlaneDisplayController instance;
-	public UIPlaneDisplayController.PlaneStoreData[] britishPlanes;
-	public UIPlaneDisplayController.PlaneStoreData[] germanPlanes;
-	private UIPlaneDisplayController.PlaneStoreData[] currentPlanes;
+	public PlaneStoreData[] britishPlanes;
+	public PlaneStoreData[] germanPlanes;
+	private PlaneStoreData[] currentPlanes;
 	public Material originalMaterial;
 	public Material instanceMaterial;
 	public Animator uIAnimator;

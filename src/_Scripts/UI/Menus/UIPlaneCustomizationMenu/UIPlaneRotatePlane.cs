@@ -14,7 +14,7 @@ public class UIPlaneRotatePlane : MonoBehaviour, IPointerUpHandler, IDragHandler
 	private bool setStartOffset;
 
 	void Start(){
-		screenScale = new Vector2 (canvasScaler.referenceResolution.x / (float)Screen.width, canvasScaler.referenceResolution.y / (float)Screen.height);
+		screenScale = new Vector2 (canvasScaler.referenceResolution.x / Screen.width, canvasScaler.referenceResolution.y / Screen.height);
 	}
 
 	public void OnDrag (PointerEventData _data)

@@ -88,14 +88,14 @@ public class UIResultScreenTotal : MonoBehaviour
 		totalBonusPercentTextDisplay.text = totalBonusPercent.ToString () + " %";
 		totalBonusXPTextDisplay.text = total.ToString ();
 		
-		uIButtonScrollThoughList.SetAmountOfPages (Mathf.CeilToInt (uIResultScreenAchievementIcons.Count * 1f / ((float)amountOfRewardsPerPage * 1f)));
+		uIButtonScrollThoughList.SetAmountOfPages (Mathf.CeilToInt (uIResultScreenAchievementIcons.Count * 1f / (amountOfRewardsPerPage * 1f)));
 		
 		
 
 		//ACTUALLY IMPLIMENT DATA RESULTS TO LevelUI
 
 		uILevelUpScreenController.ResetCachedValues ();
-		experienceManager.IncreaseXP (Mathf.RoundToInt((float)total));
+		experienceManager.IncreaseXP (Mathf.RoundToInt(total));
 		experienceManager.SaveXPAndLevel ();
 
 		MissionStatsManager.Instance.ReportMissionStats (true);
@@ -183,7 +183,7 @@ public class UIResultScreenTotal : MonoBehaviour
 	void PrintAccomp (ExperienceManager.XPAwardEarned _XPAwardEarned)
 	{
 		
-		GameObject temp = Instantiate (textAccompObject) as GameObject;
+		GameObject temp = Instantiate (textAccompObject);
 		temp.transform.SetParent (this.transform, false);
 		temp.GetComponent<UIResultScreenAchievementIcon> ().InitAchievement (experienceManager.GetTranslatedDisplayName (_XPAwardEarned.xPAward.displayName),
 		                                                                     _XPAwardEarned.count,
