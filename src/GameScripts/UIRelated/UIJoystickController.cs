@@ -69,7 +69,7 @@ public class UIJoystickController : MonoBehaviour
 
 	protected void Update()
 	{
-		int lastNonValidTouchID = -1;
+		int activeTouchIndex = -1;
 
         int numberOfTouchesInControlArea = 0;
         for(int i = 0; i < Input.touchCount; ++i)
@@ -85,7 +85,7 @@ public class UIJoystickController : MonoBehaviour
             if ((numberOfTouchesInControlArea == 0 && Input.touches[i].fingerId == touchID) ||
                 RectTransformUtility.RectangleContainsScreenPoint(touchZone, Input.touches[i].position))
             {
-                lastNonValidTouchID = i;
+                activeTouchIndex = i;
 
                 if(!isTouchActive ||
                    Input.touches[i].fingerId != touchID)
@@ -116,7 +116,7 @@ public class UIJoystickController : MonoBehaviour
 		}
 
         Vector2 touchPosition = Vector2.zero;
-        isTouchActive = lastNonValidTouchID != -1;
+        isTouchActive = activeTouchIndex != -1;
 
         if (!isTouchActive)
         {
@@ -124,7 +124,7 @@ public class UIJoystickController : MonoBehaviour
         }
         else
         {
-            touchPosition = Input.touches[lastNonValidTouchID].position;
+            touchPosition = Input.touches[activeTouchIndex].position;
         }
 
 		if (isTouchActive)

@@ -6,7 +6,7 @@ public class UILevelSelectButton : MonoBehaviour {
     UIManager uIManager;
 
     private int levelNumber;
-    private string missionType;
+    private string missionTeam;
 
     public Button button;
     public Text textNum;
@@ -27,7 +27,7 @@ public class UILevelSelectButton : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        MissionState _missionState = LevelManager.Instance.GetMissionState(this.levelNumber, this.missionType == "B");
+        MissionState _missionState = LevelManager.Instance.GetMissionState(this.levelNumber, this.missionTeam == "B");
         if(_missionState != missionState)
         {
             switch (_missionState)
@@ -60,7 +60,7 @@ public class UILevelSelectButton : MonoBehaviour {
     public void SetButtonInit(int _LevelNumber, string _MissionTeam, MissionState _missionStatus, MissionType _MissionIconEnum)
     {
         levelNumber = _LevelNumber;
-        missionType = _MissionTeam;
+        missionTeam = _MissionTeam;
         textNum.text = _LevelNumber.ToString();
         GameModeIcon.sprite = missionIcons[(int)_MissionIconEnum];
         //Set the sprite of the button
@@ -94,7 +94,7 @@ public class UILevelSelectButton : MonoBehaviour {
     /// </summary>
     public void SetButtonPressed()
     { 
-        LevelManager.Instance.SetCurrentLevelSelection(this.levelNumber, this.missionType);
+        LevelManager.Instance.SetCurrentLevelSelection(this.levelNumber, this.missionTeam);
         uIManager.ActivateUIMenu("PlaneSelect");
     }
 }

@@ -17,23 +17,23 @@ public class PlaneStatsXmlLoader
         data[0] = new PlaneStats();
     }
 
-    public void Save(ref byte[] _path)
+    public void Save(ref byte[] _fileData)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(PlaneStatsXmlLoader));
 
         using (MemoryStream stream = new MemoryStream())
         {
             serializer.Serialize(stream, this);
-            _path = stream.ToArray();
+            _fileData = stream.ToArray();
         }
     }
 
-    public static PlaneStatsXmlLoader Load(byte[] _path)
+    public static PlaneStatsXmlLoader Load(byte[] _fileData)
     {
         var serializer = new XmlSerializer(typeof(PlaneStatsXmlLoader));
         XmlReaderSettings settings = new XmlReaderSettings();
         settings.XmlResolver = null;
-        using (MemoryStream stream = new MemoryStream(_path))
+        using (MemoryStream stream = new MemoryStream(_fileData))
         using (XmlReader reader = XmlReader.Create(stream, settings))
         {
             return serializer.Deserialize(reader) as PlaneStatsXmlLoader;

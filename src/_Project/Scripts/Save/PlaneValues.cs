@@ -64,23 +64,23 @@ public class PlaneValues
     public float aiAceBaseHealth;
     public float aiAceAggressiveness;
 
-    public void Save(ref byte[] _path)
+    public void Save(ref byte[] _fileData)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(PlaneValues));
 
         using (MemoryStream stream = new MemoryStream())
         {
             serializer.Serialize(stream, this);
-            _path = stream.ToArray();
+            _fileData = stream.ToArray();
         }
     }
 
-    public static PlaneValues Load(byte[] _path)
+    public static PlaneValues Load(byte[] _fileData)
     {
         var serializer = new XmlSerializer(typeof(PlaneValues));
         XmlReaderSettings settings = new XmlReaderSettings();
         settings.XmlResolver = null;
-        using (MemoryStream stream = new MemoryStream(_path))
+        using (MemoryStream stream = new MemoryStream(_fileData))
         using (XmlReader reader = XmlReader.Create(stream, settings))
         {
             return serializer.Deserialize(reader) as PlaneValues;
