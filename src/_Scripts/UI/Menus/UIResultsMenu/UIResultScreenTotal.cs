@@ -76,7 +76,7 @@ public class UIResultScreenTotal : MonoBehaviour
 		
 		totalBonusPercent = 0;
 		totalBonus = 0;
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < (int)DifficultyModType.COUNT; i++) {
 			if (GameSettings.Instance.IsDifficultyModActive ((DifficultyModType)i)) {
 				totalBonusPercent += experienceManager.GetDifficultyModXPPercent ((DifficultyModType)i);
 				totalBonus += experienceManager.CalculateDifficultyModXP ((DifficultyModType)i, total);
@@ -88,14 +88,14 @@ public class UIResultScreenTotal : MonoBehaviour
 		totalBonusPercentTextDisplay.text = totalBonusPercent.ToString () + " %";
 		totalBonusXPTextDisplay.text = total.ToString ();
 		
-		uIButtonScrollThoughList.SetAmountOfPages (Mathf.CeilToInt (uIResultScreenAchievementIcons.Count * 1f / ((float)amountOfRewardsPerPage * 1f)));
+		uIButtonScrollThoughList.SetAmountOfPages (Mathf.CeilToInt (uIResultScreenAchievementIcons.Count * 1f / (amountOfRewardsPerPage * 1f)));
 		
 		
 
 		//ACTUALLY IMPLIMENT DATA RESULTS TO LevelUI
 
 		uILevelUpScreenController.ResetCachedValues ();
-		experienceManager.IncreaseXP (Mathf.RoundToInt((float)total));
+		experienceManager.IncreaseXP (Mathf.RoundToInt(total));
 		experienceManager.SaveXPAndLevel ();
 
 		MissionStatsManager.Instance.ReportMissionStats (true);
@@ -183,7 +183,7 @@ public class UIResultScreenTotal : MonoBehaviour
 	void PrintAccomp (ExperienceManager.XPAwardEarned _XPAwardEarned)
 	{
 		
-		GameObject temp = Instantiate (textAccompObject) as GameObject;
+		GameObject temp = Instantiate (textAccompObject);
 		temp.transform.SetParent (this.transform, false);
 		temp.GetComponent<UIResultScreenAchievementIcon> ().InitAchievement (experienceManager.GetTranslatedDisplayName (_XPAwardEarned.xPAward.displayName),
 		                                                                     _XPAwardEarned.count,
