@@ -177,8 +177,8 @@ public class AIPlaneEntity : MonoBehaviour {
         pathPool = planeMgr.aiPathPool;
         effectsController.objectPool = planeMgr.effectsObjectPool;
 
-        scorePointsWorth = planeMgr.baseAIScore * (int)(((int)difficulty) + 1);
-        experiencePointsWorth = planeMgr.baseAIExperience * (int)(((int)difficulty) + 1);
+        scorePointsWorth = planeMgr.baseAIScore * ((int)difficulty + 1);
+        experiencePointsWorth = planeMgr.baseAIExperience * ((int)difficulty + 1);
 
         parameters = new AIPlaneParameters();
         planeMgr.SetupParameters(ref parameters, ref planeParameters, ((int)difficulty / 9.0f), isAce, GetComponent<PlaneModelLoader>().planeModel);
@@ -798,8 +798,7 @@ public class AIPlaneEntity : MonoBehaviour {
     public void LoseTrackingForAnyAIHuntingPlane() {
 
         //first, get any planes of the opposite type, as they are the ones we need to remove as attack targets
-        PlaneManager pm = planeMgr;
-        List<AIPlaneEntity> otherPlanes = pm.GetActivePlanesOfType(planeType == AIPlaneType.ENEMY ? AIPlaneType.ALLY: AIPlaneType.ENEMY);
+        List<AIPlaneEntity> otherPlanes = planeMgr.GetActivePlanesOfType(planeType == AIPlaneType.ENEMY ? AIPlaneType.ALLY: AIPlaneType.ENEMY);
 
         //go through the list and remove this plane if it's targeted
         for (int i = 0; i < otherPlanes.Count; i++) {

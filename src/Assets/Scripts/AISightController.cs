@@ -138,7 +138,7 @@ public class AISightController : MonoBehaviour {
                 sightTarget = new AISightTarget();
                 sightTarget.target = _plane;
                 sightTarget.targetHealth = _plane.GetComponent<HealthController>();
-                sightTarget.ai = _plane.GetComponent<AIPlaneEntity>(); ;
+                sightTarget.ai = _plane.GetComponent<AIPlaneEntity>();
 
                 sightTargets.Add(_planeID, sightTarget);
             }

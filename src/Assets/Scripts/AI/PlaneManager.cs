@@ -206,8 +206,7 @@ public class PlaneManager : MonoBehaviour
 
 	public int GetActivePlanesOfTypeCount (AIPlaneType _type)
 	{
-		List<AIPlaneEntity> _list = GetActivePlanesOfType (_type);
-		return _list.Count;
+		return GetActivePlanesOfType (_type).Count;
 	}
 
 	public int GetActivePlanesOfTypeCountEscort ()
@@ -284,8 +283,7 @@ public class PlaneManager : MonoBehaviour
 
 	public GameObject SpawnPlaneDisplayPrefab (PlaneModelType _type)
 	{
-		GameObject _go = planeObjectPool.GetObjectOfType (planeModelPrefabs [(int)_type], true);
-		return _go;
+		return planeObjectPool.GetObjectOfType (planeModelPrefabs [(int)_type], true);
 	}
 
 	public void SetupParameters (ref AIPlaneParameters _params, ref PlaneParameters _planeParams, float _difficulty, bool _IsAce, PlaneModelType _modelType)

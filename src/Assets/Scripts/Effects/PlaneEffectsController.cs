@@ -181,7 +181,7 @@ public class PlaneEffectsController : VehicleEffectsControllerBase
         {
             //normal engine particles
             if (defaultEngineParticles != null) { Destroy(defaultEngineParticles); }
-            defaultEngineParticles = Instantiate(defaultEngineParticlesPrefab) as GameObject;
+            defaultEngineParticles = Instantiate(defaultEngineParticlesPrefab);
             defaultEngineParticles.transform.SetParent(this.transform);
             defaultEngineParticles.transform.localPosition = Vector3.zero;
             defaultEngineParticles.SetActive(true);
@@ -190,7 +190,7 @@ public class PlaneEffectsController : VehicleEffectsControllerBase
         if ((levelManager.isInMenu() || cloudBurstParticles == null) && cloudBurstPrefab != null)
         {
             if (cloudBurstParticles != null) { Destroy(cloudBurstParticles.gameObject); }
-            cloudBurstParticles = (Instantiate(cloudBurstPrefab) as GameObject).GetComponent<ParticleSystem>();
+            cloudBurstParticles = Instantiate(cloudBurstPrefab).GetComponent<ParticleSystem>();
             cloudBurstParticles.GetComponent<ParticleBurstSetMaterial>().Setup();
             cloudBurstParticles.transform.SetParent(this.transform);
             cloudBurstParticles.Stop(false);

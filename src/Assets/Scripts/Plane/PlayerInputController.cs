@@ -68,7 +68,7 @@ public class PlayerInputController : MonoBehaviour
 		planeShooting 		= GetComponent<PlaneShootingController>();
 		effectsController 	= GetComponent<PlaneEffectsController>();
 		cameraController 	= GetComponent<PlayerCameraController>();
-		cameraFollowController = FindObjectOfType<CameraFollowController>() as CameraFollowController;
+		cameraFollowController = FindObjectOfType<CameraFollowController>();
 		maneuverController 	= GetComponent<PlaneManeuverController>();
 		gameManager 		= GameManager.Instance;
 

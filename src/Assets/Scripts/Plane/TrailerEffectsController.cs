@@ -26,7 +26,7 @@ public class TrailerEffectsController : MonoBehaviour
 
     private void Start()
     {
-        bulletInterval = 1f / (float)bulletsPerSecond;
+        bulletInterval = 1f / bulletsPerSecond;
         if (queuedHits == null)
         {
             queuedHits = new System.Collections.Generic.List<HitEffectTicket>();
