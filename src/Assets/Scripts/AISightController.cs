@@ -167,19 +167,19 @@ public class AISightController : MonoBehaviour {
         AISightTarget target = null;
 
         foreach (KeyValuePair<int, AISightTarget> entry in sightTargets) {
-            bool peekIsTooFar = false;
+            bool skipTarget = false;
             target = entry.Value;
 
             //if we are ignoring the player, and this entry is the player, skip it
             if (ignorePlayer && target.target.GetComponent<PlayerInputController>()) { 
-                peekIsTooFar = true;
+                skipTarget = true;
             }
 
             if (ignorePlayer && target.target.GetComponent<AIPlaneEntity>() != null && target.target.GetComponent<AIPlaneEntity>().GetAIPlaneState() == AIPlaneState.WINGMANING) {
-                peekIsTooFar = true;
+                skipTarget = true;
             }
 
-            if (!peekIsTooFar) {
+            if (!skipTarget) {
                 //if this target is the follow target, always select it as the closest target (it gets always included in the sightTargets list anyway)
                 if (target.target.transform == followState.GetFollowTarget()) {
                     closestTarget = target;

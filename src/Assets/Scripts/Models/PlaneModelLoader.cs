@@ -295,10 +295,10 @@ public class PlaneModelLoader : MonoBehaviour
                 healthController.stateToPlay = "Look_Back";
             }
 
-            PlayerCameraController followController = GetComponent<PlayerCameraController>();
-            if (followController != null)
+            PlayerCameraController cameraController = GetComponent<PlayerCameraController>();
+            if (cameraController != null)
             {
-                followController.LoadCameraMode();
+                cameraController.LoadCameraMode();
                 model.stickyAimCollider.SetActive(false);
             }
 
