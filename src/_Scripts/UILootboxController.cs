@@ -183,7 +183,7 @@ public class UILootboxController : MonoBehaviour
     {
         this.noLootBoxAvailable.SetActive(false);
 
-        if (IsALootBoxAvailable())
+        if (IsNoLootBoxAvailable())
         {
             this.noLootBoxAvailable.SetActive(true);
             LootboxBackgroundImage.sprite = LootboxBackgroundSprites[1];
@@ -215,7 +215,7 @@ public class UILootboxController : MonoBehaviour
     }
 
 
-    public bool IsALootBoxAvailable()
+    public bool IsNoLootBoxAvailable()
     {
         if (GetLootBoxCount() <= 0)
         {
@@ -225,7 +225,7 @@ public class UILootboxController : MonoBehaviour
         return false;
     }
 
-    public static bool IsALootBoxAvailableStatic()
+    public static bool IsNoLootBoxAvailableStatic()
     {
         if (GameSettings.Instance.LootboxCount <= 0)
         {
@@ -243,7 +243,7 @@ public class UILootboxController : MonoBehaviour
 
     public void TappedLootBox()
     {
-        if (!IsALootBoxAvailable())
+        if (!IsNoLootBoxAvailable())
         {
             this.openBoxButton.interactable = false;
             this.backButton.interactable = false;
@@ -314,7 +314,7 @@ public class UILootboxController : MonoBehaviour
 
         for (int i = 0; i < uILootboxAvailable.Length; i++)
         {
-            uILootboxAvailable[i].Refresh(IsALootBoxAvailable());
+            uILootboxAvailable[i].Refresh(IsNoLootBoxAvailable());
         }
     }
 

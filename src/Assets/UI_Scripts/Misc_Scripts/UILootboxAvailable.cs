@@ -6,17 +6,17 @@ public class UILootboxAvailable : MonoBehaviour
 
     private void Start()
     {
-        Refresh(UILootboxController.IsALootBoxAvailableStatic());
+        Refresh(UILootboxController.IsNoLootBoxAvailableStatic());
     }
 
     private void OnEnable()
     {
-        Refresh(UILootboxController.IsALootBoxAvailableStatic());
+        Refresh(UILootboxController.IsNoLootBoxAvailableStatic());
     }
     
-    public void Refresh(bool isLootBoxAvailable)
+    public void Refresh(bool isNoLootBoxAvailable)
     {
-        if (isLootBoxAvailable)
+        if (isNoLootBoxAvailable)
         {
             uIButtonSetVisualStatus.SetUnlocked();
         }

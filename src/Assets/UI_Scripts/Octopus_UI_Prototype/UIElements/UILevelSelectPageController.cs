@@ -49,7 +49,7 @@ public class UILevelSelectPageController : MonoBehaviour
 
             MissionState thisMissionState = levelManager.GetMissionState(j + MissionNunOffset, _isBritish);
             string thisTeamString = LevelManager.Instance.MissionBoolToString(_isBritish);
-            gameObject.GetComponent<UILevelSelectButton>().SetButtonInit(j + MissionNunOffset, thisTeamString, thisMissionState, GetSpriteIndexFromMissionEnum(j + MissionNunOffset, thisTeamString));
+            gameObject.GetComponent<UILevelSelectButton>().SetButtonInit(j + MissionNunOffset, thisTeamString, thisMissionState, GetMissionTypeOfMission(j + MissionNunOffset, thisTeamString));
 
         }
     }
@@ -59,7 +59,7 @@ public class UILevelSelectPageController : MonoBehaviour
         canNotProgressWarning.SetActive(!levelManager.IsPageUnlocked(uIButtonSnapThroughGrid.GetCurrentIndex()));
     }
 
-    private MissionType GetSpriteIndexFromMissionEnum(int _missionNumber, string _missionTeam)
+    private MissionType GetMissionTypeOfMission(int _missionNumber, string _missionTeam)
     {
         tempMissionModeContainer = MissionType.AIR_COMBAT;
 
